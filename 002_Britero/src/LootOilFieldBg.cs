@@ -1,0 +1,30 @@
+using UnityEngine;
+using Britero;
+using System.Collections.Generic;
+
+/// <summary>
+/// Full-screen background for the oil field loot challenge.
+/// </summary>
+public class LootOilFieldBg : Scene
+{
+	public LootOilFieldBg() {
+		CacheGroupName = "lootOilField";
+	}
+	
+	public override GameObject Create() {
+		CreateFromPrefab (Game.Instance.CanvasObject, "UI/Challenge/pan_loot_oilfield");
+		return RootObject;
+	}
+
+	public override void Enter(string option, Dictionary<string, object> data)
+	{
+		base.Enter (option, data);
+		// First sibling, so it draws behind every other screen on the canvas.
+		RootObject.transform.SetAsFirstSibling ();
+	}	
+	
+	public override void Exit()
+	{
+		Hide();
+	}
+}

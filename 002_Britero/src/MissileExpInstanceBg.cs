@@ -1,0 +1,30 @@
+using UnityEngine;
+using Britero;
+using System.Collections.Generic;
+
+/// <summary>
+/// Full-screen background for the missile experience challenge.
+/// </summary>
+public class MissileExpInstanceBg : Scene
+{
+	public MissileExpInstanceBg() {
+		CacheGroupName = "challenge";
+	}
+	
+	public override GameObject Create() {
+		CreateFromPrefab (Game.Instance.CanvasObject, "UI/Challenge/pan_missile_instance");
+		return RootObject;
+	}
+
+	public override void Enter(string option, Dictionary<string, object> data)
+	{
+		base.Enter (option, data);
+		// First sibling, so it draws behind every other screen on the canvas.
+		RootObject.transform.SetAsFirstSibling ();
+	}	
+	
+	public override void Exit()
+	{
+		Hide();
+	}
+}
