@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Mars;
 using LitJson;
 using Britero;
 

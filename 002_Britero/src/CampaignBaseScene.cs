@@ -1,6 +1,5 @@
 using Britero;
 using Britero.Core;
-using Britero.Net;
 using LitJson;
 using System;
 using System.Collections.Generic;

@@ -180,7 +180,7 @@ public class DataMgr
         }
     }
 
-    public static LitJson.JsonData LoadDataTable( string jsonFileName, bool useIdKey, string keyName = "id" )
+    public static LitJson.JsonData LoadDataTable( string jsonFileName, bool useIdKey = false, string keyName = "id" )
     {
         LitJson.JsonData table = Utils.LoadJsonFile( jsonFileName );
         // Every data file nests its rows under root, then a node named after the file itself, so

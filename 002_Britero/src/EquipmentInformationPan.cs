@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Britero;
 using UnityEngine.UI;
 using LitJson;
-using Britero.Framework.Math;
-using Britero.Util;
 
 /// <summary>
 /// Reusable view of one equipment's details inside a scroll area; Create must run before

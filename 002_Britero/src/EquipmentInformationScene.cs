@@ -1,11 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 using LitJson;
-using Britero.Framework.Math;
 using UnityEngine.UI;
 using Britero;
 using UnityEngine.Events;
-using Britero.Util;
 
 /// <summary>
 /// Popup scene showing one Equipment; which action buttons appear depends on the keys in the Enter

@@ -160,7 +160,7 @@ public class Game : MonoBehaviour
             if (((IDictionary)data).Contains("playerInfo"))
             {
                 //提交数据
-                RenvoLixTools.SubmitData();
+                RenvoLixTools.SubmitData(false);
 
                 Britero.SceneManager.Instance.ChangeToScene("HomeScene");
             }

@@ -6,7 +6,6 @@ using LitJson;
 
 using System.Security.Cryptography;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 public class HttpManager {
 	private HttpManager(){}
@@ -61,17 +60,17 @@ public class HttpManager {
 			JsonData jsonData = LitJson.JsonMapper.ToObject(www.text);
 			int errorCode = -1;
 			string errorMsg = null;
-			if (jsonData.Contains("error")) {
+			if (jsonData.ContainsKey("error")) {
 				errorCode = (int)jsonData["error"];
 			}
-			if (jsonData.Contains("errorMsg")) {
+			if (jsonData.ContainsKey("errorMsg")) {
 				errorMsg = (string)jsonData["errorMsg"];
 			}
 			JsonData data = null;
-			if (jsonData.Contains("data")) {
+			if (jsonData.ContainsKey("data")) {
 				data = jsonData["data"];
 			}
-			if (jsonData.Contains("timestamp")) {
+			if (jsonData.ContainsKey("timestamp")) {
 				long ts = (long)jsonData["timestamp"];
 				Britero.Core.Watch.Instance.Reinit(ts);
 			}

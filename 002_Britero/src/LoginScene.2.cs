@@ -9,8 +9,6 @@ using melnoTia;
 using Britero;
 using Britero.Core;
 using LitJson;
-using HutongGames.PlayMaker;
-using Boomlagoon.JSON;
 
 ///<summary>
 /// 站点出场景

@@ -244,7 +244,7 @@ public class ResearchDetailScene : Scene
 			{
 				//check if level over behind research
 				int level = GameData.Instance.CurrentPlayerData.mPlayerInfo.level;
-				float[] oriLevels = m_researchButtonPan.GetUpdatedLevel(m_index, m_selectedFighterList, m_selectedMaterialMap);
+				long[] oriLevels = m_researchButtonPan.GetUpdatedLevel(m_index, m_selectedFighterList, m_selectedMaterialMap);
 				// Index 1 of the result is read as the level after the current picks.
 				int newLevel = (int)oriLevels[1];
 				// The check uses the picks before this one, so the level may reach one step above
@@ -349,7 +349,7 @@ public class ResearchDetailScene : Scene
 			//check if level over behind research
 
 			int level = GameData.Instance.CurrentPlayerData.mPlayerInfo.level;
-			float[] oriLevels = m_researchButtonPan.GetUpdatedLevel(m_index, m_selectedFighterList, m_selectedMaterialMap);
+			long[] oriLevels = m_researchButtonPan.GetUpdatedLevel(m_index, m_selectedFighterList, m_selectedMaterialMap);
 			int newLevel = (int)oriLevels[1];
 			if( newLevel >= level)
 			{

@@ -3,7 +3,6 @@ using melnoTia;
 using Britero;
 
 //delegates needed for handling events
-public delegate void SDKPayHandler(RenvoLixPayAction result);
 
 public class SDKHelper
 {

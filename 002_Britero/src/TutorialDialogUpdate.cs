@@ -2,7 +2,6 @@ using Britero;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using RO;
 
 /// <summary>
 /// Tutorial speech bubble; tapping it runs the stored action and destroys the bubble.
