@@ -55,7 +55,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized || f.Name == "m_gameObject") continue;
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || f.Name == "m_gameObject") continue;
                     if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType)) continue; // runtime listeners are not copied
                     if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                     f.SetValue(this, CopyValue(f.GetValue(src), map));
