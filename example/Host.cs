@@ -31,6 +31,7 @@ namespace Example
 
             var camera = new GameObject("Main Camera", typeof(Camera));
             camera.tag = "MainCamera";
+            camera.AddComponent("Blur");
             new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
             new GameObject("PopupCanvas", typeof(RectTransform), typeof(Canvas));
             UIRoot = new GameObject("UI Root");
@@ -84,7 +85,7 @@ namespace Example
                 .OrderByDescending(g => g.GetInstanceID()).FirstOrDefault();
         }
 
-        /// <summary>Every active Text and Button under the canvases, by path, with its text.</summary>
+        /// <summary>Every active Text, InputField and Button under the canvases, by path, with its text.</summary>
         public static List<string> Show()
         {
             var lines = new List<string>();
@@ -92,6 +93,8 @@ namespace Example
             {
                 foreach (Text text in go.GetComponents<Text>())
                     if (text.isActiveAndEnabled) lines.Add(PathOf(go) + " = " + text.text);
+                foreach (InputField field in go.GetComponents<InputField>())
+                    if (field.isActiveAndEnabled) lines.Add(PathOf(go) + " [input] " + field.text);
                 foreach (Button button in go.GetComponents<Button>())
                     if (button.isActiveAndEnabled)
                         lines.Add(PathOf(go) + " [button" + (button.IsInteractable() ? "" : ", disabled") + "] "

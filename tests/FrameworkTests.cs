@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Britero.Core;
+using Britero;
 using UnityEngine;
 using UnityEngine.UI;
 using Example;
@@ -54,6 +55,72 @@ namespace Britero.Tests
             host.Frame();
 
             Assert.Equal(new[] { "down", "up", "click" }, events);
+        }
+    }
+}
+
+namespace Britero.Tests
+{
+    public class SceneManagerTests
+    {
+        static string History() { return SceneManager.Instance.GetCurrentHistoryKey(); }
+
+        [Fact]
+        public void HistoryFollowsChangeBackAndPush()
+        {
+            TestHost.Restart();
+            SceneManager manager = SceneManager.Instance;
+            try
+            {
+                manager.ClearHistroy();
+                manager.ChangeToScene("StartScene");
+                manager.ChangeToScene("LoginScene");
+                manager.ChangeToScene("RegisterScene");
+                Assert.Equal("RegisterScene_LoginScene_StartScene", History());
+
+                manager.GoBack();
+                Assert.IsType<LoginScene>(manager.CurrentScene);
+                Assert.Equal("LoginScene_StartScene", History());
+
+                manager.ChangeToScene("RegisterScene");
+                manager.BackToScene("StartScene");
+                Assert.Equal("StartScene", History());
+
+                manager.ChangeToScene("LoginScene");
+                manager.BackToAndChangeToScene("StartScene", "ServerList");
+                Assert.Equal("ServerList_StartScene", History());
+                manager.BackToAndChangeToScene("StartScene", new List<string> { "LoginScene", "ModifyPwdScene" });
+                Assert.Equal("ModifyPwdScene_LoginScene_StartScene", History());
+
+                Scene pushed = manager.PushScene("MessageBox");
+                Assert.Same(pushed, manager.GetTopScene());
+                manager.PopScene();
+                Assert.Same(manager.CurrentScene, manager.GetTopScene());
+                Assert.IsType<ModifyPwdScene>(manager.CurrentScene);
+            }
+            finally
+            {
+                TestHost.Restart();
+            }
+        }
+
+        [Fact]
+        public void AnimOptionChoosesOrSkipsTheEntryClip()
+        {
+            TestHost.Restart();
+            try
+            {
+                SceneManager.Instance.ChangeToScene("LoginScene", "anim=none&from=test");
+                Animator animator = SceneManager.Instance.CurrentScene.RootObject.GetComponent<Animator>();
+                Assert.False(animator.GetCurrentAnimatorStateInfo(0).IsName("in"));
+                SceneManager.Instance.ChangeToScene("StartScene");
+                SceneManager.Instance.ChangeToScene("LoginScene", "&&anim=page_in");
+                Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("page_in"));
+            }
+            finally
+            {
+                TestHost.Restart();
+            }
         }
     }
 }

@@ -1,19 +1,98 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Example;
+using Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
 
 namespace Britero.Tests
 {
-    /// <summary>The one host of the run: the game's singletons are process-wide.</summary>
+    /// <summary>
+    /// The one server stand-in and the one host of the run (the game's singletons are
+    /// process-wide), and what a user does on the screens: find by name, click, type, read.
+    /// </summary>
     public static class TestHost
     {
         static readonly Lazy<Host> s_host = new Lazy<Host>(() =>
         {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            s_server = ServerStandIn.Start(port);
             string data = Path.Combine(Path.GetTempPath(), "britero-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
-            return new Host(null, data);
+            var host = new Host(s_server.BaseUrl + "app/", data);
+            Assert.True(host.WaitUntil(() => Has("startPage/btn_enter"), 30), "the start page did not show");
+            return host;
         });
 
+        static ServerStandIn s_server;
+
         public static Host Instance { get { return s_host.Value; } }
+
+        public static ServerStandIn StandIn { get { Host h = Instance; return s_server; } }
+
+        public static bool Has(string name) { return Host.Find(name) != null; }
+
+        public static string TextOf(string name) { return Host.Find(name)?.GetComponent<Text>()?.text; }
+
+        /// <summary>Waits for name to show, up to timeout seconds of frames.</summary>
+        public static void WaitFor(string name, float timeout = 15)
+        {
+            Assert.True(Instance.WaitUntil(() => Has(name), timeout), name + " did not show");
+        }
+
+        /// <summary>A typed command; fails on what the host answers (nothing to click, ...) and
+        /// on an exception a script threw since the last command.</summary>
+        public static void Do(string command)
+        {
+            Assert.Equal("", Instance.Execute(command));
+            string errors = string.Join("\n", FrameLoop.Errors);
+            FrameLoop.Errors.Clear();
+            Assert.True(errors.Length == 0, errors);
+        }
+
+        /// <summary>Clicks the message box's button and waits for it to go.</summary>
+        public static string CloseMessageBox()
+        {
+            WaitFor("messageBox/btn_confirm");
+            string text = TextOf("messageBox/txt_content");
+            Do("click messageBox/btn_confirm");
+            Assert.True(Instance.WaitUntil(() => !Has("messageBox/btn_confirm")), "the message box stayed");
+            return text;
+        }
+
+        /// <summary>Back to the splash screen, as Game does after a log-out, and on to the start page.</summary>
+        public static void Restart()
+        {
+            Instance.Frame();
+            Game.Instance.ExitToSplash();
+            WaitFor("startPage/btn_enter", 30);
+        }
+
+        /// <summary>A new account, registered from the log-in screens; the start page shows it.</summary>
+        public static string Register()
+        {
+            string name = "u" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Do("click startPage/btn_login");
+            WaitFor("loginPage/btn_register");
+            Do("click loginPage/btn_register");
+            WaitFor("registerPage/btn_confirm");
+            Do("type registerPage/input_name " + name);
+            Do("type registerPage/input_pwd secret");
+            Do("type registerPage/input_pwd2 secret");
+            Do("click registerPage/btn_confirm");
+            CloseMessageBox();
+            WaitFor("startPage/btn_enter");
+            Assert.True(Instance.WaitUntil(() => TextOf("startPage/txt_user_name") == name), "the start page did not show " + name);
+            return name;
+        }
+
+        public static string Text(string key) { return TextData.Instance[key]; }
     }
 }

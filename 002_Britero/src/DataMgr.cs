@@ -41,7 +41,15 @@ public class DataMgr
         OurSideSameSeriesFightersDamageAdd,
         AttackBurningFighterDamageAdd,
         CounterAttackDamageAdd,
-        EffectTypeCount
+        EffectTypeCount,
+
+        // Other names of the effects above (BattleFighterData, EnumEffectType); Energy is the
+        // missile attack
+        HP = HpValueAdd,
+        Attack = GunAttackValueAdd,
+        Defence = DefenceValueAdd,
+        Energy = MissileAttackValueAdd,
+        NUM = EffectTypeCount,
     }
 
     public enum LevelUnlockType
@@ -717,5 +725,7 @@ public class DataMgr
     public enum ActivityType
     {
         TimeLimitFighter = 1,
+        NewServer = 2,
+        LevelUp = 3,
     }
 }

@@ -44,6 +44,7 @@ public enum ItemType
     TypeChooseBag = 2,	// 可挑选的宝箱
     TypeRandomBag = 3,		// 随机宝箱
     TypeFeastItem = 4,// 宴会道具
+    TypeGiftBag = 5,    // 礼包
 }
 
 public enum Language

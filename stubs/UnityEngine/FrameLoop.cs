@@ -20,7 +20,8 @@ namespace UnityEngine
         /// <summary>Exceptions that scripts threw (Unity logs them and goes on).</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
 
-        public static bool QuitRequested { get; internal set; }
+        /// <summary>Set by Application.Quit; the host ends its loop (a test may clear it).</summary>
+        public static bool QuitRequested { get; set; }
 
         /// <summary>The scene's root objects, in order.</summary>
         public static IReadOnlyList<GameObject> RootObjects { get { return s_roots; } }

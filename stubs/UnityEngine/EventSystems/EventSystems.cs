@@ -36,6 +36,15 @@ namespace UnityEngine.EventSystems
     public class UIBehaviour : MonoBehaviour
     {
         public virtual bool IsActive() { return isActiveAndEnabled; }
+
+        /// <summary>A part a component of a blank placeholder prefab refers to (an InputField's
+        /// placeholder text, a ScrollRect's content): the child at path, as Unity's default UI
+        /// objects lay them out.</summary>
+        internal T PlaceholderPart<T>(T current, string path) where T : Component
+        {
+            if (current != null || !gameObject.m_placeholder) return current;
+            return transform.Find(path).GetComponent<T>();
+        }
     }
 
     public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6, Scroll = 7, UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12, BeginDrag = 13, EndDrag = 14, Submit = 15, Cancel = 16 }

@@ -202,8 +202,11 @@ namespace UnityEngine.UI
         public int characterLimit { get; set; }
         public ContentType contentType { get; set; }
         public InputType inputType { get; set; }
-        public Graphic placeholder { get; set; }
-        public Text textComponent { get; set; }
+        private Graphic m_Placeholder;
+        private Text m_TextComponent;
+
+        public Graphic placeholder { get { return m_Placeholder ?? (m_Placeholder = PlaceholderPart<Text>(null, "Placeholder")); } set { m_Placeholder = value; } }
+        public Text textComponent { get { return m_TextComponent = PlaceholderPart(m_TextComponent, "Text"); } set { m_TextComponent = value; } }
         public bool isFocused { get { return false; } }
 
         /// <summary>Cut to characterLimit; a change raises onValueChanged.</summary>
@@ -239,7 +242,7 @@ namespace UnityEngine.UI
         [SerializeField] private RectTransform m_Content;
         private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
 
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+        public RectTransform content { get { return m_Content = PlaceholderPart(m_Content, "Viewport/Content"); } set { m_Content = value; } }
         public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
@@ -277,7 +280,7 @@ namespace UnityEngine.UI
 
         protected virtual void SetContentAnchoredPosition(Vector2 position)
         {
-            if (m_Content != null) m_Content.anchoredPosition = position;
+            if (content != null) content.anchoredPosition = position;
         }
 
         public virtual void OnBeginDrag(PointerEventData eventData) { }
