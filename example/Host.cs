@@ -40,11 +40,14 @@ namespace Example
                 if (UIRoot.AddComponent(script) == null) Console.Error.WriteLine("not in the build yet: " + script);
         }
 
-        /// <summary>One frame, kept to 30 a second in real time (the servers answer in real time).</summary>
+        /// <summary>False runs frames as fast as they come (game time then runs ahead of real time).</summary>
+        public bool Paced { get; set; } = true;
+
+        /// <summary>One frame, kept to 30 a second in real time unless not Paced.</summary>
         public void Frame()
         {
             double wait = m_nextFrameAt - m_clock.Elapsed.TotalSeconds;
-            if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
+            if (wait > 0 && Paced) Thread.Sleep(TimeSpan.FromSeconds(wait));
             m_nextFrameAt = Math.Max(m_nextFrameAt, m_clock.Elapsed.TotalSeconds - FrameTime) + FrameTime;
             FrameLoop.RunFrame(FrameTime);
         }
@@ -54,10 +57,12 @@ namespace Example
             for (int i = 0, n = Math.Max(1, (int)Math.Round(seconds / FrameTime)); i < n && !FrameLoop.QuitRequested; i++) Frame();
         }
 
-        /// <summary>Runs frames until the condition holds; false when the time runs out first.</summary>
+        /// <summary>Runs frames until the condition holds; false when timeoutSeconds of real time
+        /// run out first.</summary>
         public bool WaitUntil(Func<bool> condition, float timeoutSeconds = 10f)
         {
-            for (float t = 0; t < timeoutSeconds; t += FrameTime)
+            var clock = Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < timeoutSeconds)
             {
                 if (condition()) return true;
                 Frame();

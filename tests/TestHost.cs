@@ -26,7 +26,8 @@ namespace Britero.Tests
             s_server = ServerStandIn.Start(port);
             string data = Path.Combine(Path.GetTempPath(), "britero-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
-            var host = new Host(s_server.BaseUrl + "app/", data);
+            // Frames run as fast as they come: game time runs ahead of real time.
+            var host = new Host(s_server.BaseUrl + "app/", data) { Paced = false };
             Assert.True(host.WaitUntil(() => Has("startPage/btn_enter"), 30), "the start page did not show");
             return host;
         });

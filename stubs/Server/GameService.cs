@@ -1,16 +1,32 @@
 // Stand-in for the game server (/game/<action>): keeps each player's document in memory and
 // answers as HttpManager reads it, {"error":0,"data":{...},"timestamp":ms}. A new player starts
 // from PlayerDocument.json (the full document PlayerData.UpdateAll reads); each action applies the
-// plain effect its name and fields say and answers with the keys UpdateAll reads.
+// plain effect its name and fields say and answers with the keys UpdateAll reads. The actions are
+// the methods marked [Action] in the GameService.*.cs files.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
 
 namespace Server
 {
-    public class GameService : IServiceHandler
+    [AttributeUsage(AttributeTargets.Method)]
+    public class ActionAttribute : Attribute
+    {
+        public string Name { get; private set; }
+        public ActionAttribute(string name) { Name = name; }
+    }
+
+    /// <summary>An action's caller: the account and its player document (null before createPlayer).</summary>
+    public class Caller
+    {
+        public string Uid;
+        public JsonObject Player;
+    }
+
+    public partial class GameService : IServiceHandler
     {
         public const int ErrorDuplicateNickname = 2001;
         public const int ErrorInvalidNickname = 5002;
@@ -19,6 +35,7 @@ namespace Server
 
         readonly UserCenterService m_users;
         readonly string m_dataFolder;
+        readonly Dictionary<string, MethodInfo> m_actions = new Dictionary<string, MethodInfo>();
         readonly Dictionary<string, JsonObject> m_playersByUid = new Dictionary<string, JsonObject>();
         readonly Dictionary<string, JsonObject> m_playersById = new Dictionary<string, JsonObject>();
 
@@ -26,13 +43,24 @@ namespace Server
         {
             m_users = users;
             m_dataFolder = Path.Combine(resourcesFolder, "data");
+            foreach (MethodInfo m in GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                ActionAttribute a = m.GetCustomAttribute<ActionAttribute>();
+                if (a != null) m_actions[a.Name] = m;
+            }
         }
 
-        /// <summary>A row of a data table (data/&lt;table&gt;.json) by its id, or null.</summary>
-        public JsonObject TableRow(string table, string id)
+        /// <summary>The rows of a data table (data/&lt;table&gt;.json).</summary>
+        public JsonObject[] Table(string table)
         {
             var root = JsonNode.Parse(File.ReadAllText(Path.Combine(m_dataFolder, table + ".json")));
-            return root["root"][table].AsArray().OfType<JsonObject>().FirstOrDefault(r => (string)r["id"] == id);
+            return root["root"][table].AsArray().OfType<JsonObject>().ToArray();
+        }
+
+        /// <summary>A row of a data table by its id, or null.</summary>
+        public JsonObject TableRow(string table, string id)
+        {
+            return Table(table).FirstOrDefault(r => (string)r["id"] == id);
         }
 
         public static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); } }
@@ -45,46 +73,79 @@ namespace Server
 
         public Reply Handle(string action, string body)
         {
+            MethodInfo method;
+            if (!m_actions.TryGetValue(action, out method)) return null;
             JsonObject request;
             try { request = JsonNode.Parse(body).AsObject(); }
             catch (Exception) { return Answer(ErrorBadRequest, null); }
             JsonObject command = request["command"] as JsonObject ?? new JsonObject();
             int? uid = m_users.UidOfSessionKey((string)request["header"]?["sk"]);
             if (uid == null) return Answer(ErrorSessionEnded, null);
-            string uidText = uid.ToString();
-            JsonObject player = PlayerByUid(uidText);
-
-            switch (action)
+            var caller = new Caller { Uid = uid.ToString(), Player = PlayerByUid(uid.ToString()) };
+            // Every action but the ones that make or look up a player needs the caller's player.
+            if (caller.Player == null && method.GetParameters()[0].Name != "anyCaller") return Answer(ErrorBadRequest, null);
+            try
             {
-                case "getPlayerByUserCenterId":
-                    if ((string)command["userCenterId"] != uidText) return Answer(ErrorBadRequest, null);
-                    return Answer(0, player == null ? new JsonObject() : player.DeepClone());
-                case "createPlayer":
-                    return CreatePlayer(uidText, player, command);
-                case "getPlayerByPlayerId":
-                    JsonObject other;
-                    if (!m_playersById.TryGetValue((string)command["playerId"] ?? "", out other)) return Answer(ErrorBadRequest, null);
-                    return Answer(0, other.DeepClone());
-                case "refreshPlayerInfo":
-                case "checkPlayerCoins":
-                    if (player == null) return Answer(ErrorBadRequest, null);
-                    return Answer(0, new JsonObject { ["playerInfo"] = player["playerInfo"].DeepClone() });
+                return (Reply)method.Invoke(this, new object[] { caller, command });
             }
-            return null;
+            catch (TargetInvocationException e) when (e.InnerException is InvalidOperationException || e.InnerException is NullReferenceException || e.InnerException is FormatException)
+            {
+                // A command without the fields the action needs.
+                return Answer(ErrorBadRequest, null);
+            }
         }
 
-        Reply CreatePlayer(string uid, JsonObject existing, JsonObject command)
+        /// <summary>{"error":code,"data":data,"timestamp":now}.</summary>
+        public static Reply Answer(int error, JsonNode data)
+        {
+            var answer = new JsonObject { ["error"] = error, ["timestamp"] = Now };
+            if (data != null) answer["data"] = data;
+            return Reply.Text(answer.ToJsonString(), "application/json; charset=utf-8");
+        }
+
+        public static Reply Ok(JsonObject data) { return Answer(0, data); }
+
+        [Action("getPlayerByUserCenterId")]
+        Reply GetPlayerByUserCenterId(Caller anyCaller, JsonObject command)
+        {
+            if ((string)command["userCenterId"] != anyCaller.Uid) return Answer(ErrorBadRequest, null);
+            return Ok(anyCaller.Player == null ? new JsonObject() : (JsonObject)anyCaller.Player.DeepClone());
+        }
+
+        [Action("getPlayerByPlayerId")]
+        Reply GetPlayerByPlayerId(Caller anyCaller, JsonObject command)
+        {
+            JsonObject other;
+            if (!m_playersById.TryGetValue((string)command["playerId"] ?? "", out other)) return Answer(ErrorBadRequest, null);
+            return Ok((JsonObject)other.DeepClone());
+        }
+
+        [Action("refreshPlayerInfo")]
+        Reply RefreshPlayerInfo(Caller caller, JsonObject command)
+        {
+            return Ok(new JsonObject { ["playerInfo"] = caller.Player["playerInfo"].DeepClone() });
+        }
+
+        /// <summary>Payments stay unpaid, so the coins are as they were.</summary>
+        [Action("checkPlayerCoins")]
+        Reply CheckPlayerCoins(Caller caller, JsonObject command)
+        {
+            return RefreshPlayerInfo(caller, command);
+        }
+
+        [Action("createPlayer")]
+        Reply CreatePlayer(Caller anyCaller, JsonObject command)
         {
             string nickName = ((string)command["nickName"] ?? "").Trim();
             string fighterKey = (string)command["fighterKey"] ?? "";
-            if (existing != null || (string)command["userCenterId"] != uid) return Answer(ErrorBadRequest, null);
+            if (anyCaller.Player != null || (string)command["userCenterId"] != anyCaller.Uid) return Answer(ErrorBadRequest, null);
             if (nickName.Length == 0) return Answer(ErrorInvalidNickname, null);
             if (m_playersById.Values.Any(p => (string)p["playerInfo"]["nickName"] == nickName)) return Answer(ErrorDuplicateNickname, null);
             JsonObject fighterType = TableRow("fighter_type", fighterKey);
             if (fighterType == null) return Answer(ErrorBadRequest, null);
 
             var doc = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "PlayerDocument.json"))).AsObject();
-            string playerId = "p" + uid;
+            string playerId = "p" + anyCaller.Uid;
             JsonObject info = doc["playerInfo"].AsObject();
             info["id"] = playerId;
             info["nickName"] = nickName;
@@ -98,17 +159,9 @@ namespace Server
             doc["playerMissiles"][0]["missileKey"] = missileKey;
             doc["playerGallery"]["fighterKeys"] = new JsonArray(fighterKey);
             doc["playerGallery"]["missileKeys"] = new JsonArray(missileKey);
-            m_playersByUid[uid] = doc;
+            m_playersByUid[anyCaller.Uid] = doc;
             m_playersById[playerId] = doc;
-            return Answer(0, doc.DeepClone());
-        }
-
-        /// <summary>{"error":code,"data":data,"timestamp":now}.</summary>
-        public static Reply Answer(int error, JsonNode data)
-        {
-            var answer = new JsonObject { ["error"] = error, ["timestamp"] = Now };
-            if (data != null) answer["data"] = data;
-            return Reply.Text(answer.ToJsonString(), "application/json; charset=utf-8");
+            return Ok((JsonObject)doc.DeepClone());
         }
     }
 }
