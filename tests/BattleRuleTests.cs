@@ -201,7 +201,7 @@ namespace Britero.Tests
                 Assert.Equal("lost 2 3 - stayed", Outcome(1, 0, 0, 1));
                 Assert.Equal("lost 2 3 campaign_killall_round_fail fled", Outcome(2, 1, 0));
                 Assert.Equal(all, Outcome(2, rounds, 0));
-                Assert.Matches("^lost 1 3 campaign_my_hp_below stayed$", Outcome(3, 0, 0));
+                Assert.Equal("lost 1 3 campaign_my_hp_below stayed", Outcome(3, 0, 0));
                 Assert.Equal(all, Outcome(3, 100, 0));
                 Assert.Matches("^lost \\d+ [1-3] campaign_my_fighter_lost stayed$", Outcome(4, 0, 0));
                 Assert.Equal(all, Outcome(4, 1, 0));
