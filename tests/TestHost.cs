@@ -95,5 +95,75 @@ namespace Britero.Tests
         }
 
         public static string Text(string key) { return TextData.Instance[key]; }
+
+        static string s_homeAccount;
+        static string s_homePlayerId;
+
+        /// <summary>The home screen, with the run's one player: the first call registers an
+        /// account, enters the game and plays the tutorial; later calls go back to the home screen
+        /// (entering the game with that account again when it is not in).</summary>
+        public static void Home()
+        {
+            Instance.Frame();
+            if (s_homeAccount == null)
+            {
+                Restart();
+                string account = Register();
+                Do("click startPage/btn_enter");
+                Tutorial("p" + account.Substring(1, 5), 1, false);
+                s_homeAccount = account;
+                s_homePlayerId = GameData.Instance.MyPlayerData.mPlayerInfo.id;
+            }
+            else if (GameData.Instance.MyPlayerData.mPlayerInfo.id != s_homePlayerId)
+            {
+                EnterGame();
+            }
+            SceneManager.Instance.BackToScene("HomeScene");
+            Instance.Wait(0.2f);
+            Assert.True(SceneManager.Instance.GetTopScene() is HomeScene && Has("home/btn_setting"), "not on the home screen");
+        }
+
+        /// <summary>From the splash screen: logs in with the account of Home() and enters the
+        /// game, up to the home screen (and the notice it pops up).</summary>
+        public static void EnterGame()
+        {
+            Restart();
+            Do("click startPage/btn_login");
+            WaitFor("loginPage/btn_login");
+            Do("type loginPage/input_name " + s_homeAccount);
+            Do("type loginPage/input_password secret");
+            Do("click loginPage/btn_login");
+            CloseMessageBox();
+            WaitFor("startPage/btn_enter");
+            Do("click startPage/btn_enter");
+            Assert.True(Instance.WaitUntil(() => SceneManager.Instance.CurrentScene is HomeScene, 30), "the game did not enter the home screen");
+        }
+
+        /// <summary>The tutorial, from its intro to the home screen: picks the fighter of cell
+        /// number `cell` (0-3), names the force (after trying an empty name, when asked) and taps
+        /// through the home screen's tutorial dialogs.</summary>
+        public static void Tutorial(string nickName, int cell, bool tryEmptyName)
+        {
+            WaitFor("tutorial_choose_first_fighter/btn_confirm", 30);
+            Do("click holder_fighter_cell" + (cell + 1) + "/tutorial_choose_first_fighter_cell");
+            Do("click tutorial_choose_first_fighter/btn_confirm");
+            WaitFor("tutorial_create_force/btn_confirm");
+            if (tryEmptyName)
+            {
+                Do("type tutorial_create_force/input_name");
+                Do("click tutorial_create_force/btn_confirm");
+                Assert.Equal(Text("nickname_rule"), CloseMessageBox());
+            }
+            Do("type tutorial_create_force/input_name " + nickName);
+            Do("click tutorial_create_force/btn_confirm");
+            Assert.True(Instance.WaitUntil(() => SceneManager.Instance.CurrentScene is HomeScene, 120), "the tutorial did not reach the home screen");
+            // Each tap saves the step; the next step's dialog shows once the server has answered.
+            while (Instance.WaitUntil(() => Has("home/tutorial_dialog") || TutorialManager.Instance.IsFinish()) && !TutorialManager.Instance.IsFinish())
+            {
+                Do("click home/tutorial_dialog");
+                Instance.Frame();
+            }
+            Assert.True(TutorialManager.Instance.IsFinish(), "the tutorial did not finish");
+        }
     }
 }

@@ -44,7 +44,7 @@ public class BlackmarketFirstRechargeScene : Scene
                     var datas = new Dictionary<string, object>();
                     // Passed on to BlackmarketBaseScene as its reinit data.
                     datas["reinit"] = 3;
-                    SceneManager.Instance.BackToAndChangeToScene("HomeScene", "BlackmarketBaseScene",reinitData:datas);
+                    SceneManager.Instance.BackToAndChangeToScene("HomeScene", "BlackmarketBaseScene",data:datas);
                  });
 
         var giftPan = new BlackmarketFirstRechargeGiftPan();

@@ -26,6 +26,7 @@ public class TutorialAnimationScene : Britero.Scene
     public override GameObject Create()
     {
         CreateFromPrefab(Game.Instance.PopupCanvasObject, "UI/Tutorial/tutorial_animation");
+        RootObject.AddComponent<TutorialAnimationUpdate>();
         m_rootAnimator = RootObject.GetComponent<Animator>();
         m_btnSkip = FindChildObject("btn_skip").GetComponent<Button>();
         m_nextSkipIndex = 0;

@@ -15,6 +15,7 @@ public class TutorialBlackScreen1Scene : Britero.Scene
     public override GameObject Create()
     {
         CreateFromPrefab(Game.Instance.PopupCanvasObject, "UI/Tutorial/balckscreen_1");
+        RootObject.AddComponent<TutorialBlackScreen1Update>();
 
         return RootObject;
     }

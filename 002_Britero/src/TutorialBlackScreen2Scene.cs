@@ -15,6 +15,7 @@ public class TutorialBlackScreen2Scene : Britero.Scene
     public override GameObject Create()
     {
         CreateFromPrefab(Game.Instance.PopupCanvasObject, "UI/Tutorial/balckscreen_2");
+        RootObject.AddComponent<TutorialBlackScreen2Update>();
 
         return RootObject;
     }

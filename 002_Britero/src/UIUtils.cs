@@ -60,6 +60,7 @@ public static class UIUtils
     	}
     	
     	GameObject go = scene.InstantiatePrefab(scene.RootObject, "UI/Common/prompt");
+        go.AddComponent<PromptUpdate>();
         go.SendMessage("init", message);
     }
     

@@ -1,0 +1,112 @@
+// Game-server actions of the account-level screens: the tutorial's progress, renaming, gift codes
+// (GiftCodes.json: each code's award, "itemKey:count,..."; one use per player), the mails, and the
+// debug and last-battle calls no screen makes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace Server
+{
+    public partial class GameService
+    {
+        readonly Dictionary<string, HashSet<string>> m_usedGiftCodes = new Dictionary<string, HashSet<string>>();
+
+        [Action("updateClientFlag")]
+        Reply UpdateClientFlag(Caller caller, JsonObject command)
+        {
+            caller.Player["playerInfo"]["clientFlag"] = (int)command["flag"];
+            return RefreshPlayerInfo(caller, command);
+        }
+
+        [Action("updatePlayerInfoNickName")]
+        Reply UpdatePlayerInfoNickName(Caller caller, JsonObject command)
+        {
+            string nickName = ((string)command["nickName"] ?? "").Trim();
+            if (nickName.Length == 0) return Answer(ErrorInvalidNickname, null);
+            if (m_playersById.Values.Any(p => p != caller.Player && (string)p["playerInfo"]["nickName"] == nickName)) return Answer(ErrorDuplicateNickname, null);
+            caller.Player["playerInfo"]["nickName"] = nickName;
+            return RefreshPlayerInfo(caller, command);
+        }
+
+        /// <summary>cmd 0 with the award added to the items; 1 for a code not in the table, 2 for
+        /// one the player has used.</summary>
+        [Action("getAwardWithCode")]
+        Reply GetAwardWithCode(Caller caller, JsonObject command)
+        {
+            string code = ((string)command["code"]).Trim();
+            var codes = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GiftCodes.json"))).AsObject();
+            if (!codes.ContainsKey(code)) return Ok(new JsonObject { ["cmd"] = 1 });
+            HashSet<string> used;
+            if (!m_usedGiftCodes.TryGetValue(caller.Uid, out used)) m_usedGiftCodes[caller.Uid] = used = new HashSet<string>();
+            if (!used.Add(code)) return Ok(new JsonObject { ["cmd"] = 2 });
+
+            string award = (string)codes[code];
+            JsonArray items = caller.Player["playerItems"].AsArray();
+            var updated = new JsonArray();
+            foreach (string part in award.Split(','))
+            {
+                string[] kv = part.Split(':');
+                JsonObject item = items.OfType<JsonObject>().FirstOrDefault(i => (string)i["itemKey"] == kv[0]);
+                if (item == null)
+                {
+                    item = new JsonObject { ["id"] = "i" + Guid.NewGuid().ToString("N").Substring(0, 8), ["itemKey"] = kv[0], ["count"] = 0,
+                        ["totalBuy"] = 0, ["dailyBuy"] = 0, ["nextDailyBuyResetTime"] = 0 };
+                    items.Add(item);
+                }
+                item["count"] = (int)item["count"] + int.Parse(kv[1]);
+                updated.Add(item.DeepClone());
+            }
+            return Ok(new JsonObject { ["cmd"] = 0, ["awardStr"] = award, ["updatedItems"] = updated });
+        }
+
+        /// <summary>The world boss part of a refresh (HttpClient.RefreshPlayerInfo asks for both).</summary>
+        [Action("refreshWorldBossInfo")]
+        Reply RefreshWorldBossInfo(Caller caller, JsonObject command)
+        {
+            return Ok(new JsonObject { ["playerWorldBoss"] = caller.Player["playerWorldBoss"].DeepClone() });
+        }
+
+        /// <summary>The mail's award is taken: state 2.</summary>
+        [Action("getMailAward")]
+        Reply GetMailAward(Caller caller, JsonObject command)
+        {
+            return SetMailStates(caller, new[] { (string)command["mailId"] }, 2);
+        }
+
+        /// <summary>mailIdList: the mails' ids, comma-separated; unread ones become read (state 1).</summary>
+        [Action("setMailReadStatus")]
+        Reply SetMailReadStatus(Caller caller, JsonObject command)
+        {
+            return SetMailStates(caller, ((string)command["mailIdList"]).Split(','), 1);
+        }
+
+        Reply SetMailStates(Caller caller, string[] ids, int state)
+        {
+            var mails = caller.Player["playerMails"].AsArray().OfType<JsonObject>().Where(m => ids.Contains((string)m["id"])).ToArray();
+            if (mails.Length != ids.Length) return Answer(ErrorBadRequest, null);
+            var updated = new JsonArray();
+            foreach (JsonObject mail in mails)
+            {
+                if ((int)mail["state"] < state) mail["state"] = state;
+                updated.Add(mail.DeepClone());
+            }
+            return Ok(new JsonObject { ["updatedMails"] = updated });
+        }
+
+        [Action("battleDebug")]
+        Reply BattleDebug(Caller caller, JsonObject command)
+        {
+            Console.WriteLine("battleDebug from " + caller.Uid + ": " + (string)command["debugLog"]);
+            return Ok(new JsonObject());
+        }
+
+        /// <summary>The stand-in keeps no battle records, so there is no last battle to tell of.</summary>
+        [Action("getLastBattleInfo")]
+        Reply GetLastBattleInfo(Caller caller, JsonObject command)
+        {
+            return Ok(new JsonObject());
+        }
+    }
+}
