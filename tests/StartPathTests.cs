@@ -19,14 +19,13 @@ namespace Britero.Tests
             try
             {
                 StandIn.App.UpdateState = 1;
-                Restart0();
-                Assert.Equal(Text("app_get_new_version"), TextOf("message_box_two_button/txt_content"));
+                Restart0("message_box_two_button/txt_content", "app_get_new_version");
                 Do("click message_box_two_button/btn_cancel");
                 WaitFor("startPage/btn_enter");
 
                 StandIn.App.UpdateState = 2;
-                Restart0();
-                Assert.Equal(Text("app_force_update"), CloseMessageBox());
+                Restart0("messageBox/txt_content", "app_force_update");
+                CloseMessageBox();
                 Assert.True(FrameLoop.QuitRequested);
             }
             finally
@@ -37,11 +36,11 @@ namespace Britero.Tests
             }
         }
 
-        /// <summary>To the splash screen, waiting only for its app-center answer.</summary>
-        static void Restart0()
+        /// <summary>To the splash screen, waiting for its app-center answer's prompt.</summary>
+        static void Restart0(string prompt, string key)
         {
             Game.Instance.ExitToSplash();
-            Assert.True(Instance.WaitUntil(() => Has("PopupCanvas/message_box_two_button") || Has("PopupCanvas/messageBox")), "no update prompt");
+            Assert.True(Instance.WaitUntil(() => TextOf(prompt) == Text(key)), "no update prompt " + key);
         }
 
         [Fact]
