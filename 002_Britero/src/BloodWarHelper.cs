@@ -4,15 +4,11 @@
 public static class BloodWarHelper
 {
     /// <summary>
-    /// The screen a player enters the blood war on: before today's run is started (no team size
-    /// yet) the start screen, during the run the run's home screen.
+    /// The screen a player enters the blood war on. BloodWarBattleEnd shows the day's run in each of
+    /// its states: not started (team size 0), between battles, ended.
     /// </summary>
     public static string GetBloodWarSceneName(PlayerBloodWarState playerBloodWarState)
     {
-        if (playerBloodWarState.Type == 0)
-        {
-            return "BloodWarStartScene";
-        }
-        return "BloodWarHomeScene";
+        return "BloodWarBattleEnd";
     }
 }

@@ -234,6 +234,7 @@ public class BloodWarRankingScene : Scene
             if (m_selectedPlayerId == null)
             {
                 GameObject promptObject = InstantiatePrefab(RootObject, "UI/Common/prompt");
+                promptObject.AddComponent<PromptUpdate>();
                 promptObject.SendMessage("init", TextData.Instance["please_select_ranking_player"]);
                 return;
             }

@@ -61,11 +61,12 @@ namespace Server
             return Ok(new JsonObject { ["cmd"] = 0, ["awardStr"] = award, ["updatedItems"] = updated });
         }
 
-        /// <summary>The world boss part of a refresh (HttpClient.RefreshPlayerInfo asks for both).</summary>
+        /// <summary>The world boss part of a refresh (HttpClient.RefreshPlayerInfo asks for both):
+        /// the boss's hours and hp and the player's part (GameService.WorldBoss).</summary>
         [Action("refreshWorldBossInfo")]
         Reply RefreshWorldBossInfo(Caller caller, JsonObject command)
         {
-            return Ok(new JsonObject { ["playerWorldBoss"] = caller.Player["playerWorldBoss"].DeepClone() });
+            return Ok(WorldBossInfo(caller.Player));
         }
 
         /// <summary>The mail's award is taken: state 2.</summary>
