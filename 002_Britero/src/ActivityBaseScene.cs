@@ -170,7 +170,7 @@ public class ActivityBaseScene : Britero.Scene
             if ((int)data["reinit"] == (int)DataMgr.ActivityType.NewServer) {
                 page = m_activitys[3];
             } else if ((int)data["reinit"] == (int)DataMgr.ActivityType.LevelUp) {
-                page = m_activitys[4];
+                page = m_activitys[2];
             }
         }
         HideDailyMissionPage();
@@ -386,6 +386,7 @@ public class ActivityBaseScene : Britero.Scene
     public void CreateDailyMissile()
     {
         GameObject obj = InstantiatePrefab(m_panContent, "UI/activity/daily_mission_list");
+        obj.AddComponent<DailyMissionUpdate>();
         m_dailyMissionPan = new DailyMissionPan();
         m_dailyMissionPan.Create(obj, this);
         m_dailyMissionPan.Hide();
@@ -411,6 +412,7 @@ public class ActivityBaseScene : Britero.Scene
     public void CreateTimeLimitFighter()
     {
         GameObject obj = InstantiatePrefab(m_panContent, "UI/TimeLimitFighter/time_limit_fighter");
+        obj.AddComponent<TimeLimitFighterUpdate>();
         m_timeLimitFighterPan = new TimeLimitFighterPan();
         m_timeLimitFighterPan.Create(obj, this);
         m_timeLimitFighterPan.Hide();

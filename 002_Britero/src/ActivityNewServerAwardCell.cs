@@ -120,7 +120,7 @@ public class ActivityNewServerAwardCell
 			}
 		};
 		
-		HttpClient.GetActRegisterBonus (successHandler, failHandler);
+		HttpClient.GetUserRegisterBonus (successHandler, failHandler);
 	}
 	#endregion
 }

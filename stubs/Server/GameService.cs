@@ -63,7 +63,10 @@ namespace Server
             return Table(table).FirstOrDefault(r => (string)r["id"] == id);
         }
 
-        public static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); } }
+        /// <summary>Milliseconds added to the real clock: a test moves the server's time of day with it.</summary>
+        public static long ClockShift { get; set; }
+
+        public static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + ClockShift; } }
 
         /// <summary>The player's document (the server's state of it), or null.</summary>
         public JsonObject PlayerByUid(string uid)
@@ -109,6 +112,7 @@ namespace Server
         Reply GetPlayerByUserCenterId(Caller anyCaller, JsonObject command)
         {
             if ((string)command["userCenterId"] != anyCaller.Uid) return Answer(ErrorBadRequest, null);
+            if (anyCaller.Player != null) ActNewDay(anyCaller.Player);
             return Ok(anyCaller.Player == null ? new JsonObject() : (JsonObject)anyCaller.Player.DeepClone());
         }
 
