@@ -83,6 +83,7 @@ public class EquipmentInformationScene : Scene
                 Scene.AddButtonAction(m_btnEnhanceGray, () =>
                 {
                     GameObject promptObject = InstantiatePrefab(RootObject, "UI/Common/prompt", true);
+                    promptObject.AddComponent<PromptUpdate>();
                     promptObject.SendMessage("init", TextData.Instance["enhance_to_max_level"]);
                 }, true);
             }
@@ -121,6 +122,7 @@ public class EquipmentInformationScene : Scene
             if ((int)m_equipment.StaticData["rating"] < 4)
             {
                 GameObject promptObject = InstantiatePrefab(RootObject, "UI/Common/prompt", true);
+                promptObject.AddComponent<PromptUpdate>();
                 promptObject.SendMessage("init", TextData.Instance["can_not_reforge_equipment_rating_low_than_four"]);
                 return;
             }

@@ -124,7 +124,7 @@ public class LineupFighterSelectScene : Britero.Scene
 	
 	public override void Exit()
 	{
-		animator.SetTrigger("out");
+		act.SetTrigger("out");
 	}
 	
 	public override void DidOut ()

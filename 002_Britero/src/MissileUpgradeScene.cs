@@ -332,6 +332,7 @@ public class MissileUpgradeScene : Britero.Scene
 		if (money > GameData.Instance.CurrentPlayerData.mPlayerInfo.cash)
 		{
 			GameObject iconObj = InstantiatePrefab(RootObject, "UI/Common/prompt", true);
+			iconObj.AddComponent<PromptUpdate>();
 			iconObj.SendMessage("init", TextData.Instance["not_enough_cash"]);
 			return;
 		}
