@@ -38,13 +38,13 @@ namespace Britero.Tests
             WaitFor("equipment_list/btn_melt");
         }
 
-        /// <summary>Taps the first card of the equipment named textKey that is in no lineup slot;
-        /// returns that equipment's id.</summary>
-        static string TapCard(string textKey)
+        /// <summary>Taps the first card of the equipment named textKey (in no lineup slot when
+        /// free); returns that equipment's id.</summary>
+        static string TapCard(string textKey, bool free = false)
         {
             GameObject card = Host.Find("equipment_list").GetComponentsInChildren<Transform>().Select(t => t.gameObject)
                 .First(g => g.name == "equipment_cell" && Scene.FindChildObject(g, "txt_equipment_name").GetComponent<Text>().text == Text(textKey)
-                    && !Scene.FindChildObject(g, "pan_equipped").activeSelf);
+                    && !(free && Scene.FindChildObject(g, "pan_equipped").activeSelf));
             int index = card.transform.parent.GetComponentsInChildren<Transform>().Count(t => t.name == "equipment_cell" && t.GetSiblingIndex() < card.transform.GetSiblingIndex());
             string id = GameData.Instance.MyPlayerData.mPlayerEquipments.Equipments[index].Id;
             Scene.FindChildObject(card, "btn_equipment").GetComponent<Button>().onClick.Invoke();
@@ -167,7 +167,7 @@ namespace Britero.Tests
         {
             OpenList();
             Do("click equipment_list/btn_melt");
-            string id = TapCard("name_30001");
+            string id = TapCard("name_30001", true);
             Assert.Equal("100", TextOf("equipment_list/txt_melt_cash"));
             int cash = ServerCash();
             int count = GameData.Instance.MyPlayerData.mPlayerEquipments.Equipments.Count;
