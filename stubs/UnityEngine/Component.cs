@@ -17,7 +17,7 @@ namespace UnityEngine
     public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName, int order = 0) { } }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class RequireComponent : Attribute { public RequireComponent(Type type) { } }
+    public class RequireComponent : Attribute { public Type m_Type0; public RequireComponent(Type type) { m_Type0 = type; } }
 
     public class Component : Object
     {

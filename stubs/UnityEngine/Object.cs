@@ -214,6 +214,9 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (typeof(Transform).IsAssignableFrom(type)) return GetExistingComponent(type);
+            // A component that requires a RectTransform (a UI Graphic) turns the Transform into one.
+            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (r.m_Type0 == typeof(RectTransform) && !(m_transform is RectTransform)) UseRectTransform();
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = this;
             c.name = name;
@@ -223,6 +226,24 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+        /// <summary>Replaces the Transform with a RectTransform in its place, keeping its values,
+        /// parent and children.</summary>
+        void UseRectTransform()
+        {
+            var rect = new RectTransform();
+            rect.m_gameObject = this;
+            rect.CopyLocal(m_transform);
+            rect.m_parent = m_transform.m_parent;
+            if (rect.m_parent != null) rect.m_parent.m_children[rect.m_parent.m_children.IndexOf(m_transform)] = rect;
+            foreach (Transform child in m_transform.m_children)
+            {
+                child.m_parent = rect;
+                rect.m_children.Add(child);
+            }
+            m_components[m_components.IndexOf(m_transform)] = rect;
+            m_transform = rect;
+        }
 
         /// <summary>By class name (the engine's, then the game's).</summary>
         public Component AddComponent(string className)

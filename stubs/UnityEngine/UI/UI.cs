@@ -9,6 +9,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public class Graphic : UIBehaviour
     {
         [SerializeField] private Color m_Color = Color.white;
