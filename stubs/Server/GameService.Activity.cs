@@ -15,7 +15,6 @@ namespace Server
         // The codes the award cells tell apart: out of order, and not (or no longer) to be had now
         const int ErrorActOutOfOrder = 1;
         const int ErrorActNotNow = 2;
-        const int ErrorActNoEnoughCoins = 2006;
 
         // The daily missions the activity actions count (daily_task_type's "type")
         const int TaskActivityAward = 0, TaskLimitFighterDraft = 1, TaskSignIn = 2, TaskSupplies = 3;
@@ -334,7 +333,7 @@ namespace Server
             else
             {
                 int price = (int)Table("store_fighter_data")[2]["gold"] * draws;
-                if ((int)info["coins"] < price) return Answer(ErrorActNoEnoughCoins, null);
+                if ((int)info["coins"] < price) return Answer(ErrorNoEnoughCoins, null);
                 info["coins"] = (int)info["coins"] - price;
             }
             string[] fighters = ((string)player["actLimitTimeFighter"]["awardFighters"]).Split(',');

@@ -11,9 +11,6 @@ namespace Server
 {
     public partial class GameService
     {
-        public const int ErrorNoEnoughCoins = 2006;
-        public const int ErrorNoEnoughCash = 2010;
-        public const int ErrorNotMeetLevelCondition = 2026;
 
         static readonly string[] s_stats = { "attack", "defence", "hp", "energy" };
         static readonly string[] s_statNames = { "Attack", "Defence", "Hp", "Energy" };

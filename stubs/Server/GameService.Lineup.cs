@@ -12,7 +12,6 @@ namespace Server
 {
     public partial class GameService
     {
-        public const int ErrorNoEnoughCash = 2010;
         public const int ErrorEnhanceToMaxLevel = 2018;
 
         /// <summary>A slot's positions and the player lists their ids name.</summary>

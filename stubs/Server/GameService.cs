@@ -29,6 +29,9 @@ namespace Server
     public partial class GameService : IServiceHandler
     {
         public const int ErrorDuplicateNickname = 2001;
+        public const int ErrorNoEnoughCoins = 2006;
+        public const int ErrorNoEnoughCash = 2010;
+        public const int ErrorNotMeetLevelCondition = 2026;
         public const int ErrorInvalidNickname = 5002;
         public const int ErrorSessionEnded = 5004;
         public const int ErrorBadRequest = 9001;
@@ -84,7 +87,7 @@ namespace Server
             JsonObject command = request["command"] as JsonObject ?? new JsonObject();
             int? uid = m_users.UidOfSessionKey((string)request["header"]?["sk"]);
             if (uid == null) return Answer(ErrorSessionEnded, null);
-            var caller = new Caller { Uid = uid.ToString(), Player = PlayerByUid(uid.ToString()) };
+            var caller = new Caller { Uid = uid.ToString(), Player = Reparsed(PlayerByUid(uid.ToString())) };
             // Every action but the ones that make or look up a player needs the caller's player.
             if (caller.Player == null && method.GetParameters()[0].Name != "anyCaller") return Answer(ErrorBadRequest, null);
             try
@@ -95,6 +98,35 @@ namespace Server
             {
                 // A command without the fields the action needs.
                 return Answer(ErrorBadRequest, null);
+            }
+        }
+
+        /// <summary>The player's document with every number value read anew from its text, so
+        /// that it converts to int, long or double alike (a value written as an int would not cast
+        /// to long). The objects and arrays stay the same ones.</summary>
+        static JsonObject Reparsed(JsonObject player)
+        {
+            if (player != null) Normalize(player);
+            return player;
+        }
+
+        static void Normalize(JsonNode node)
+        {
+            if (node is JsonObject obj)
+            {
+                foreach (string key in obj.Select(p => p.Key).ToArray())
+                {
+                    if (obj[key] is JsonValue v) { if (!v.TryGetValue(out System.Text.Json.JsonElement _)) obj[key] = JsonNode.Parse(v.ToJsonString()); }
+                    else if (obj[key] != null) Normalize(obj[key]);
+                }
+            }
+            else if (node is JsonArray array)
+            {
+                for (int i = 0; i < array.Count; i++)
+                {
+                    if (array[i] is JsonValue v) { if (!v.TryGetValue(out System.Text.Json.JsonElement _)) array[i] = JsonNode.Parse(v.ToJsonString()); }
+                    else if (array[i] != null) Normalize(array[i]);
+                }
             }
         }
 
