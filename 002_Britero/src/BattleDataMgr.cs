@@ -119,7 +119,7 @@ public class BattleDataMgr
     // Chapter data ----------------------------------------------------------
     public JsonData GetChapterDataById(string chapterId)
     {
-        return ChapterData[(int)ChapterDataLookup[chapterId]];
+        return ChapterData[(int)ChapterDataLookup[chapterId] - 1];
     }
 
 	public string GetChapterName(string chapterId)
