@@ -68,6 +68,7 @@ public class ResearchDetailScene : Scene
 			if(m_selectedFighterList.Count == 0 && m_selectedMaterialMap.Count == 0)
 			{
 				GameObject o = InstantiatePrefab(RootObject, "UI/Common/prompt", true);
+				o.AddComponent<PromptUpdate>();
 				o.SendMessage("init", TextData.Instance["please_choose_fighter_or_material"]);
 				return;
 			}

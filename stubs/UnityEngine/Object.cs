@@ -159,7 +159,8 @@ namespace UnityEngine
         {
             return !t.IsAbstract && !t.IsInterface && typeof(Component).IsAssignableFrom(t)
                 && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour)
-                && !typeof(Transform).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null;
+                && !typeof(Transform).IsAssignableFrom(t)
+                && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
         }
 
         /// <summary>The component of the type; in a placeholder tree a missing one is added, as

@@ -1,0 +1,67 @@
+// Game-server action of the research screen: the chosen fighters and material units are used up
+// and their research exp (fighter_rating_data, as ResearchButtonPan.GetUpdatedLevel counts it)
+// raises the research's level (research_center_level_exp: the highest row the total exp reaches).
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace Server
+{
+    public partial class GameService
+    {
+        [Action("upgradeResearch")]
+        Reply UpgradeResearch(Caller caller, JsonObject command)
+        {
+            JsonObject player = caller.Player;
+            JsonObject research = player["playerResearchs"].AsArray().OfType<JsonObject>().FirstOrDefault(r => (string)r["id"] == (string)command["updatedResearchId"]);
+            JsonArray fighters = player["playerFighters"].AsArray();
+            JsonArray materials = player["playerFighterMaterials"].AsArray();
+            if (research == null) return Answer(ErrorBadRequest, null);
+
+            // Checked first, so a wrong request changes nothing.
+            var usedFighters = command["destroyedFighterIdList"].AsArray().Select(id => fighters.OfType<JsonObject>().FirstOrDefault(f => (string)f["id"] == (string)id)).ToArray();
+            var usedMaterials = command["destroyedFighterMaterialIdList"].AsArray().OfType<JsonObject>()
+                .Select(m => new { Stack = materials.OfType<JsonObject>().FirstOrDefault(s => (string)s["id"] == (string)m["id"]), Count = (int)m["count"] }).ToArray();
+            if (usedFighters.Any(f => f == null || (string)f["lineupSlotId"] != "" || (int)f["wingPositionIndex"] != -1)
+                || usedMaterials.Any(m => m.Stack == null || m.Count < 1 || m.Count > (int)m.Stack["count"]))
+                return Answer(ErrorBadRequest, null);
+
+            long exp = (long)research["exp"];
+            var deleted = new JsonArray();
+            foreach (JsonObject fighter in usedFighters)
+            {
+                JsonObject rating = RatingRow((string)fighter["fighterKey"]);
+                exp += (int)rating["material_mul"] * (int)rating["material_research_center_xp_add"];
+                fighters.Remove(fighter);
+                deleted.Add(new JsonObject { ["id"] = (string)fighter["id"] });
+            }
+            var updatedMaterials = new JsonArray();
+            foreach (var used in usedMaterials)
+            {
+                string fighterKey = (string)TableRow("fighter_material_type", (string)used.Stack["fighterMaterialKey"])["id_fighter"];
+                exp += used.Count * (int)RatingRow(fighterKey)["material_research_center_xp_add"];
+                used.Stack["count"] = (int)used.Stack["count"] - used.Count;
+                // An empty stack goes; the client drops it on reading count 0.
+                if ((int)used.Stack["count"] == 0) materials.Remove(used.Stack);
+                updatedMaterials.Add(used.Stack.DeepClone());
+            }
+
+            JsonObject[] levels = Table("research_center_level_exp");
+            int level = (int)research["level"];
+            for (int i = 0; i < levels.Length && exp >= (long)levels[i]["exp"]; i++) level = i;
+            research["exp"] = exp;
+            research["level"] = level;
+            return Ok(new JsonObject
+            {
+                ["updatedResearchs"] = new JsonArray(research.DeepClone()),
+                ["deletedFighters"] = deleted,
+                ["updatedFighterMaterials"] = updatedMaterials,
+            });
+        }
+
+        /// <summary>The fighter_rating_data row of a fighter type's rating.</summary>
+        JsonObject RatingRow(string fighterKey)
+        {
+            return TableRow("fighter_rating_data", ((int)TableRow("fighter_type", fighterKey)["rating"]).ToString());
+        }
+    }
+}
