@@ -280,6 +280,7 @@ public class BlackmarketItemPan
         if (m_storeItemBuySelected == null)
         {
             var prompt = m_scene.InstantiatePrefab(m_scene.RootObject, "UI/Common/prompt");
+            prompt.AddComponent<PromptUpdate>();
             prompt.SendMessage("init", TextData.Instance["please_select_a_item"]);
         }
         else
@@ -296,6 +297,7 @@ public class BlackmarketItemPan
         if (m_storeItemBuySelected == null)
         {
             var prompt = m_scene.InstantiatePrefab(m_scene.RootObject, "UI/Common/prompt");
+            prompt.AddComponent<PromptUpdate>();
             prompt.SendMessage("init", TextData.Instance["please_select_a_item"]);
         }
         else
@@ -328,6 +330,7 @@ public class BlackmarketItemPan
             else if (buyLimit <= 0)
             {
                 var prompt = m_scene.InstantiatePrefab(m_scene.RootObject, "UI/Common/prompt");
+                prompt.AddComponent<PromptUpdate>();
                 prompt.SendMessage("init", TextData.Instance["can_not_buy_anymore_today"]);
             }
             else if (buyLimit > 1)
@@ -391,6 +394,7 @@ public class BlackmarketItemPan
         m_scrollRect.onValueChanged.Invoke(new Vector2(horizontal, vertical));
 
         var prompt = m_scene.InstantiatePrefab(m_scene.RootObject, "UI/Common/prompt");
+        prompt.AddComponent<PromptUpdate>();
         prompt.SendMessage("init", TextData.Instance["buy_success"]);
     }
 
