@@ -264,19 +264,6 @@ namespace Server
             return RefreshPlayerInfo(caller, command);
         }
 
-        /// <summary>One energy item is used up and its energy (the item's param) added.</summary>
-        [Action("usePveEnergyItem")]
-        Reply UsePveEnergyItem(Caller caller, JsonObject command)
-        {
-            string itemKey = (string)command["itemTypeId"];
-            JsonObject info = caller.Player["playerInfo"].AsObject();
-            JsonObject item = ById(caller.Player["playerItems"], "itemKey", itemKey);
-            if (item == null || (int)item["count"] < 1 || (itemKey != "210015" && itemKey != "210016")) return Answer(ErrorBadRequest, null);
-            item["count"] = (int)item["count"] - 1;
-            info["pveEnergy"] = (int)info["pveEnergy"] + (int)TableRow("item_type", itemKey)["param"];
-            return Ok(new JsonObject { ["playerInfo"] = info.DeepClone(), ["updatedItems"] = new JsonArray(item.DeepClone()) });
-        }
-
         /// <summary>
         /// The players ranked by their campaign stars (those with none are not ranked): the
         /// caller's rank and score and the first ten, each with their lineup's fighters. It may be

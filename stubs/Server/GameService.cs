@@ -49,7 +49,7 @@ namespace Server
             foreach (MethodInfo m in GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 ActionAttribute a = m.GetCustomAttribute<ActionAttribute>();
-                if (a != null) m_actions[a.Name] = m;
+                if (a != null) m_actions.Add(a.Name, m);
             }
         }
 
