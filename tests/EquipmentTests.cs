@@ -126,13 +126,14 @@ namespace Britero.Tests
         public void ReforgeSpendsMetalAndRaisesThePercent()
         {
             OpenList();
-            TapCard("name_44001");
-            Do("click equipment_information/btn_reforge");
-            Assert.Equal(string.Format(Text("reforge_unlock_at_level"), 3), Prompt());
-
             int level = GameData.Instance.MyPlayerData.mPlayerInfo.level;
             try
             {
+                SetPlayerInfo("level", 2);
+                TapCard("name_44001");
+                Do("click equipment_information/btn_reforge");
+                Assert.Equal(string.Format(Text("reforge_unlock_at_level"), 3), Prompt());
+
                 SetPlayerInfo("level", 3);
                 Do("click equipment_information/btn_back");
                 TapCard("name_30001");

@@ -15,7 +15,6 @@ namespace Server
 {
     public partial class GameService
     {
-        public const int ErrorNoEnoughCoins = 2006;
         public const int ErrorPvpDailyCountNotZero = 2050;
 
         static readonly Random s_storeRandom = new Random();

@@ -11,7 +11,6 @@ namespace Server
 {
     public partial class GameService
     {
-        public const int ErrorNoEnoughCoins = 2006;
         public const int ErrorNoEnoughPveEnergy = 2032;
         // The energy a campaign fight takes (CampaignBaseScene lets none start below it).
         const int PveEnergyCost = 5;
@@ -162,7 +161,6 @@ namespace Server
             return chapterData;
         }
 
-        static string NewId(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8); }
 
         /// <summary>
         /// Adds count of typeKey to the player, by its type (type_data): items and packs count up,

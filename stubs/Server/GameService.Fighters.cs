@@ -21,7 +21,6 @@ namespace Server
             return list.AsArray().OfType<JsonObject>().FirstOrDefault(o => (string)o[field] == value);
         }
 
-        static string NewId(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8); }
 
         static int[] Needs(JsonObject ratingRow, string column)
         {

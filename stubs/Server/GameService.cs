@@ -69,6 +69,9 @@ namespace Server
         /// <summary>Milliseconds added to the real clock: a test moves the server's time of day with it.</summary>
         public static long ClockShift { get; set; }
 
+        /// <summary>A new object id in a player's document.</summary>
+        static string NewId(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8); }
+
         public static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + ClockShift; } }
 
         /// <summary>The player's document (the server's state of it), or null.</summary>
