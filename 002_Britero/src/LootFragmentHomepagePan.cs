@@ -341,7 +341,7 @@ public class LootFragmentHomepagePan
                             sceneData["ownFragmentKey"] = ownFragmentKey;
                             sceneData["missileKey"] = missileKey;
 
-                            Britero.SceneManager.Instance.ChangeToScene("LootFragmentEnemyListScene", sceneData: sceneData);
+                            Britero.SceneManager.Instance.ChangeToScene("LootFragmentEnemyListScene", data: sceneData);
 
                         }
                         else
@@ -354,7 +354,7 @@ public class LootFragmentHomepagePan
                                 sceneData["fragmentKey"] = fragmentKey;
                                 sceneData["ownFragmentKey"] = ownFragmentKey;
                                 sceneData["missileKey"] = missileKey;
-                                Britero.SceneManager.Instance.ChangeToScene("LootFragmentEnemyListScene", sceneData: sceneData);
+                                Britero.SceneManager.Instance.ChangeToScene("LootFragmentEnemyListScene", data: sceneData);
                             });
                         }
                        
@@ -425,7 +425,7 @@ public class LootFragmentHomepagePan
                             sceneData["fragmentKey"] = fragmentKey;
                             sceneData["ownFragmentKey"] = ownFragmentKey;
                             sceneData["engineKey"] = engineKey;
-                            Britero.SceneManager.Instance.ChangeToScene("LootFragmentEnemyListScene", sceneData: sceneData);
+                            Britero.SceneManager.Instance.ChangeToScene("LootFragmentEnemyListScene", data: sceneData);
 
                         }
                         else
@@ -438,7 +438,7 @@ public class LootFragmentHomepagePan
                                 sceneData["fragmentKey"] = fragmentKey;
                                 sceneData["ownFragmentKey"] = ownFragmentKey;
                                 sceneData["engineKey"] = engineKey;
-                                Britero.SceneManager.Instance.ChangeToScene("LootFragmentEnemyListScene", sceneData: sceneData);
+                                Britero.SceneManager.Instance.ChangeToScene("LootFragmentEnemyListScene", data: sceneData);
                             });
 
                         }
@@ -522,7 +522,7 @@ public class LootFragmentHomepagePan
             data["selectedEngine"] = m_selectedEngine;
             // The success scene is pushed before the refresh, so this view is rebuilt underneath
             // it.
-            Britero.SceneManager.Instance.PushScene("LootFragmentCombineSuccessScene", sceneData: data);
+            Britero.SceneManager.Instance.PushScene("LootFragmentCombineSuccessScene", data: data);
       
             PlayerFragments playerFragments = GameData.Instance.CurrentPlayerData.mPlayerFragments;
             

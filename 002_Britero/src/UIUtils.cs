@@ -97,7 +97,7 @@ public static class UIUtils
         Britero.SceneManager.Instance.PushScene("MessageBoxTwoButton", null, args, isBlurCurrentScene);
     }
     
-    public static void ShowConfirmBoxWithTitleTip(string title, string content, string tip, UnityEngine.Events.UnityAction action, UnityEngine.Events.UnityAction cancelAction, bool isBlurCurrentScene = true)
+    public static void ShowConfirmBoxWithTitleTip(string title, string content, string tip, UnityEngine.Events.UnityAction action, UnityEngine.Events.UnityAction cancelAction = null, bool isBlurCurrentScene = true)
     {
     	Dictionary<string, object> args = new Dictionary<string, object>();
     	// Title, tip and cancel entries are left out of args when null, so the dialog sees them as

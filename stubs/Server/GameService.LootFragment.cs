@@ -1,0 +1,194 @@
+// Game-server actions of the fragment raid: the player's fragments, who owns a fragment, looting
+// one from another player or from an NPC (npc_data: its formation in loot_fragment_enemy_data and
+// its level), and combining a full set into its missile or engine. Also the fights the loot modes
+// share: the stand-in does not fight (the client plays the fight from the seed); see Fight.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace Server
+{
+    public partial class GameService
+    {
+        // Fights without a round limit of their own last BattleComputer's 30 rounds.
+        const int BattleRounds = 30;
+        // A won raid gives this much player exp and cash for each level of the enemy.
+        const int LootExpPerLevel = 10;
+        const int LootCashPerLevel = 100;
+
+        static string NewId(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8); }
+
+        // A number of the documents as read (parsed) or as set by an action (int or long alike),
+        // and a number to set that reads back either way.
+        static long Num(JsonNode n) { return long.Parse(n.ToJsonString()); }
+        static JsonNode N(long v) { return JsonNode.Parse(v.ToString()); }
+
+        /// <summary>The fighters in the player's lineup.</summary>
+        static IEnumerable<JsonObject> LineupFighters(JsonObject player)
+        {
+            var ids = new HashSet<string>(player["playerLineupSlots"].AsArray().Select(s => (string)s["fighterId"]).Where(id => !string.IsNullOrEmpty(id)));
+            return player["playerFighters"].AsArray().OfType<JsonObject>().Where(f => ids.Contains((string)f["id"]));
+        }
+
+        static long LineupHp(JsonObject player) { return LineupFighters(player).Sum(f => Num(f["hp"])); }
+
+        /// <summary>The fight's result as the client plays it: result (1 won, 0 lost), battleDamage,
+        /// battleSeed. The attacker's lineup deals its whole attack every round up to the round limit
+        /// and wins when that reaches the enemy's hp.</summary>
+        static JsonObject Fight(JsonObject attacker, long enemyHp, int rounds)
+        {
+            long damage = Math.Min(LineupFighters(attacker).Sum(f => Num(f["attack"])) * rounds, enemyHp);
+            return new JsonObject { ["result"] = damage >= enemyHp ? 1 : 0, ["battleDamage"] = (int)damage, ["battleSeed"] = (long)Random.Shared.Next(1, int.MaxValue) };
+        }
+
+        /// <summary>What a fight's other side sees of a player: enough to build its lineup.</summary>
+        static JsonObject Defender(JsonObject player)
+        {
+            var defender = new JsonObject();
+            foreach (string key in new[] { "playerInfo", "playerFighters", "playerMissiles", "playerEquipments", "playerLineupSlots", "playerWingPosition", "playerResearchs" })
+                defender[key] = player[key].DeepClone();
+            return defender;
+        }
+
+        /// <summary>Adds exp; the level rises to the last row of player_level_exp (the exp each
+        /// level starts at) the total has reached.</summary>
+        void AddPlayerExp(JsonObject player, int exp)
+        {
+            JsonNode info = player["playerInfo"];
+            long total = Num(info["exp"]) + exp;
+            info["exp"] = N(total);
+            info["level"] = N(Math.Max(Num(info["level"]), Table("player_level_exp").Count(r => Num(r["exp"]) <= total)));
+        }
+
+        static JsonObject Fragment(JsonObject player, string typeId)
+        {
+            return player["fragmentSelfList"].AsArray().OfType<JsonObject>().FirstOrDefault(f => (string)f["typeId"] == typeId);
+        }
+
+        /// <summary>Adds delta of a fragment (a new entry when the player has none); one that goes to
+        /// 0 leaves the list. Gives the entry as it is now.</summary>
+        static JsonObject ChangeFragment(JsonObject player, string typeId, int delta)
+        {
+            JsonArray list = player["fragmentSelfList"].AsArray();
+            JsonObject fragment = Fragment(player, typeId);
+            if (fragment == null)
+            {
+                fragment = new JsonObject { ["id"] = NewId("fr"), ["typeId"] = typeId, ["num"] = 0 };
+                list.Add(fragment);
+            }
+            fragment["num"] = N(Num(fragment["num"]) + delta);
+            if (Num(fragment["num"]) <= 0) list.Remove(fragment);
+            return fragment;
+        }
+
+        [Action("getFragmentSelf")]
+        Reply GetFragmentSelf(Caller caller, JsonObject command)
+        {
+            return Ok(new JsonObject { ["fragmentSelfList"] = caller.Player["fragmentSelfList"].DeepClone() });
+        }
+
+        /// <summary>The other players who own the fragment typeId.</summary>
+        [Action("getFragmentOwner")]
+        Reply GetFragmentOwner(Caller caller, JsonObject command)
+        {
+            string typeId = (string)command["typeId"];
+            var owners = new JsonArray();
+            foreach (JsonObject other in m_playersById.Values.Where(p => p != caller.Player))
+            {
+                JsonObject fragment = Fragment(other, typeId);
+                if (fragment == null) continue;
+                owners.Add(new JsonObject
+                {
+                    ["id"] = (string)fragment["id"], ["playerId"] = other["playerInfo"]["id"].DeepClone(), ["typeId"] = typeId,
+                    ["nickName"] = other["playerInfo"]["nickName"].DeepClone(), ["level"] = other["playerInfo"]["level"].DeepClone(),
+                    ["fighterKeys"] = new JsonArray(LineupFighters(other).Select(f => (JsonNode)(string)f["fighterKey"]).ToArray()),
+                });
+            }
+            return Ok(new JsonObject { ["fragmentOwners"] = owners });
+        }
+
+        /// <summary>Fights lootPlayerId's lineup; a win takes one of its fragment typeId.</summary>
+        [Action("lootFragment")]
+        Reply LootFragment(Caller caller, JsonObject command)
+        {
+            string typeId = (string)command["typeId"];
+            JsonObject defender;
+            if (!m_playersById.TryGetValue((string)command["lootPlayerId"] ?? "", out defender) || defender == caller.Player || Fragment(defender, typeId) == null)
+                return Answer(ErrorBadRequest, null);
+            JsonObject result = Fight(caller.Player, LineupHp(defender), BattleRounds);
+            if ((int)result["result"] > 0) ChangeFragment(defender, typeId, -1);
+            JsonObject data = LootAnswer(caller.Player, typeId, result, (int)Num(defender["playerInfo"]["level"]));
+            data["defender"] = Defender(defender);
+            return Ok(data);
+        }
+
+        /// <summary>Fights the NPC's formation at its level (loot_fragment_enemy_level_data's buff,
+        /// in tenths); a win gives one fragment typeId.</summary>
+        [Action("lootFragmentNpc")]
+        Reply LootFragmentNpc(Caller caller, JsonObject command)
+        {
+            string typeId = (string)command["typeId"];
+            JsonObject npc = TableRow("npc_data", (string)command["npcId"]);
+            int npcLevel = (int)Num(command["npcLevel"]);
+            if (npc == null || npcLevel != Num(npc["level"]) || TableRow("fragment_type", typeId) == null) return Answer(ErrorBadRequest, null);
+            string enemies = (string)Table("loot_fragment_enemy_data")[(int)Num(npc["enemy_index"])]["enemy_list"];
+            long buff = Num(Table("loot_fragment_enemy_level_data")[npcLevel - 1]["buff"]);
+            long hp = enemies.Split(',').Sum(key => Num(TableRow("fighter_type", key)["base_hp"]) * buff / 10);
+            return Ok(LootAnswer(caller.Player, typeId, Fight(caller.Player, hp, BattleRounds), npcLevel));
+        }
+
+        /// <summary>A raid's answer: the fight with its awards, whether the fragment was taken, and
+        /// what changed.</summary>
+        JsonObject LootAnswer(JsonObject player, string typeId, JsonObject result, int enemyLevel)
+        {
+            bool won = (int)result["result"] > 0;
+            int exp = won ? LootExpPerLevel * enemyLevel : 0, cash = won ? LootCashPerLevel * enemyLevel : 0;
+            result["playerExp"] = exp;
+            result["cash"] = cash;
+            result["fighterExp"] = 0;
+            var data = new JsonObject { ["result"] = result, ["lootSuccess"] = won };
+            if (won)
+            {
+                data["updateFragmentSelfList"] = new JsonArray(ChangeFragment(player, typeId, 1).DeepClone());
+                AddPlayerExp(player, exp);
+                player["playerInfo"]["cash"] = N(Num(player["playerInfo"]["cash"]) + cash);
+            }
+            data["playerInfo"] = player["playerInfo"].DeepClone();
+            return data;
+        }
+
+        /// <summary>One of each part (fragment_type) of combineTarType becomes that missile or
+        /// engine.</summary>
+        [Action("combineFragment")]
+        Reply CombineFragment(Caller caller, JsonObject command)
+        {
+            string key = (string)command["combineTarType"];
+            JsonObject player = caller.Player;
+            string[] parts = Table("fragment_type").Where(r => (string)r["id_missile"] == key).Select(r => (string)r["id"]).ToArray();
+            if (parts.Length == 0 || parts.Any(p => Fragment(player, p) == null)) return Answer(ErrorBadRequest, null);
+            var updated = new JsonArray();
+            var deleted = new JsonArray();
+            foreach (string part in parts)
+            {
+                JsonObject fragment = ChangeFragment(player, part, -1);
+                if (Num(fragment["num"]) > 0) updated.Add(fragment.DeepClone());
+                else deleted.Add(new JsonObject { ["id"] = (string)fragment["id"] });
+            }
+            var data = new JsonObject { ["updateFragmentSelfList"] = updated, ["delFragmentSelfList"] = deleted };
+            if (TableRow("missile_type", key) != null)
+            {
+                var missile = new JsonObject { ["id"] = NewId("m"), ["missileKey"] = key, ["lineupSlotId"] = "", ["isInnateMissile"] = 0, ["level"] = 1, ["exp"] = 0, ["expInCurrentLevel"] = 0 };
+                player["playerMissiles"].AsArray().Add(missile);
+                data["updatedMissiles"] = new JsonArray(missile.DeepClone());
+            }
+            else
+            {
+                var engine = new JsonObject { ["id"] = NewId("e"), ["equipmentKey"] = key, ["lineupSlotId"] = "", ["level"] = 1, ["alIncreasePercent"] = 0, ["mgIncreasePercent"] = 0, ["tiIncreasePercent"] = 0 };
+                player["playerEquipments"].AsArray().Add(engine);
+                data["updatedEquipments"] = new JsonArray(engine.DeepClone());
+            }
+            return Ok(data);
+        }
+    }
+}
