@@ -95,7 +95,9 @@ namespace Server
             if (caller.Player == null && method.GetParameters()[0].Name != "anyCaller") return Answer(ErrorBadRequest, null);
             try
             {
-                return (Reply)method.Invoke(this, new object[] { caller, command });
+                var reply = (Reply)method.Invoke(this, new object[] { caller, command });
+                Reparsed(PlayerByUid(caller.Uid));
+                return reply;
             }
             catch (TargetInvocationException e) when (e.InnerException is InvalidOperationException || e.InnerException is NullReferenceException || e.InnerException is FormatException)
             {
