@@ -18,16 +18,8 @@ namespace Server
         /// <summary>The player's daily counts (PlayerActivity's), started over at the day's end.</summary>
         JsonObject DailyActivity(JsonObject player)
         {
-            JsonObject activity = player["activity"].AsObject();
-            if (Now >= Num(activity["nextResetTime"]))
-            {
-                foreach (string key in new[] { "getSupplyValue", "fighterExpInstanceChallengedTimes", "missileExpInstanceChallengedTimes",
-                    "missileExpInstanceBuyTimes", "cashBossChallengedTimes", "cashBossBuyTimes" })
-                    activity[key] = N(0);
-                activity["hasSignIn"] = false;
-                activity["nextResetTime"] = N(new DateTimeOffset(DateTime.UtcNow.Date.AddDays(1)).ToUnixTimeMilliseconds());
-            }
-            return activity;
+            ActNewDay(player);
+            return player["activity"].AsObject();
         }
 
         /// <summary>A boss row's fight: its fighters' hp together, and its round limit.</summary>
