@@ -113,7 +113,7 @@ public class BattleDataMgr
     public JsonData GetLevelDataById(string levelId)
     {
         // Throws when the id is not in the lookup. No null is returned.
-        return LevelData[(int)LevelDataLookup[levelId]];
+        return LevelData[(int)LevelDataLookup[levelId] - 1];
     }
 
     // Chapter data ----------------------------------------------------------
