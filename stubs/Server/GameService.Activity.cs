@@ -73,20 +73,16 @@ namespace Server
             answer["activity"] = player["activity"].DeepClone();
         }
 
-        /// <summary>Gives an award (type ids and counts) and puts what changed in the answer: coins
-        /// (gold), cash (money), items and gift packages, fighters.</summary>
+        /// <summary>Gives an award (type ids and counts; see Give, fighters go in the gallery too)
+        /// and puts what changed in the answer.</summary>
         void ActGive(JsonObject player, IList<string> ids, IList<int> nums, JsonObject answer)
         {
-            JsonObject[] typeData = Table("type_data");
             for (int i = 0; i < ids.Count; i++)
             {
-                int type = int.Parse(ids[i].Substring(0, ids[i].Length - 4));
-                if (type == (int)typeData[0]["gold"]) player["playerInfo"]["coins"] = (int)player["playerInfo"]["coins"] + nums[i];
-                else if (type == (int)typeData[0]["money"]) player["playerInfo"]["cash"] = (int)player["playerInfo"]["cash"] + nums[i];
-                else if (type == (int)typeData[0]["item"] || type == (int)typeData[0]["gift_package"]) ActAddItem(player, ids[i], nums[i], answer);
-                else if (type == (int)typeData[0]["fighter"]) for (int n = 0; n < nums[i]; n++) ActNewFighter(player, ids[i], answer);
-                else throw new InvalidOperationException("no award of type " + type);
+                if (TypeOfKey(ids[i]) == (int)Table("type_data")[0]["fighter"]) for (int n = 0; n < nums[i]; n++) ActNewFighter(player, ids[i], answer);
+                else Give(player, ids[i], nums[i], answer);
             }
+            ActCheckExchanges(player, answer);
             answer["playerInfo"] = player["playerInfo"].DeepClone();
         }
 
@@ -97,74 +93,31 @@ namespace Server
             ActGive(player, parts.Select(p => p[0]).ToList(), parts.Select(p => int.Parse(p[1])).ToList(), answer);
         }
 
-        static JsonArray AnswerList(JsonObject answer, string key)
+        /// <summary>An exchange mission is finished while its cost is held: checked again when
+        /// the action changed items.</summary>
+        void ActCheckExchanges(JsonObject player, JsonObject answer)
         {
-            if (answer[key] == null) answer[key] = new JsonArray();
-            return answer[key].AsArray();
-        }
-
-        void ActAddItem(JsonObject player, string itemKey, int count, JsonObject answer)
-        {
-            JsonArray items = player["playerItems"].AsArray();
-            JsonObject item = items.OfType<JsonObject>().FirstOrDefault(it => (string)it["itemKey"] == itemKey);
-            if (item == null)
-            {
-                item = new JsonObject { ["id"] = "i" + Guid.NewGuid().ToString("N").Substring(0, 8), ["itemKey"] = itemKey, ["count"] = 0,
-                    ["totalBuy"] = 0, ["dailyBuy"] = 0, ["nextDailyBuyResetTime"] = 0 };
-                items.Add(item);
-            }
-            item["count"] = (int)item["count"] + count;
-            JsonArray updated = AnswerList(answer, "updatedItems");
-            updated.Remove(updated.OfType<JsonObject>().FirstOrDefault(it => (string)it["id"] == (string)item["id"]));
-            updated.Add(item.DeepClone());
-
-            // An exchange mission is finished while its cost is held.
+            if (answer["updatedItems"] == null) return;
             foreach (JsonObject task in player["playerActTasks"].AsArray().OfType<JsonObject>().Where(t => (int)t["taskType"] == 3))
             {
                 string process = ActHolds(player, (string)task["cost"]) ? (string)task["goal"] : "0";
                 if ((string)task["process"] == process) continue;
                 task["process"] = process;
-                JsonArray tasks = AnswerList(answer, "updatedPlayerActTasks");
-                tasks.Remove(tasks.OfType<JsonObject>().FirstOrDefault(t => (string)t["id"] == (string)task["id"]));
-                tasks.Add(task.DeepClone());
+                Updated(answer, "updatedPlayerActTasks", task);
             }
         }
 
         static bool ActHolds(JsonObject player, string cost)
         {
-            return cost.Split(',').Select(c => c.Split(':')).All(c => player["playerItems"].AsArray().OfType<JsonObject>()
-                .Any(it => (string)it["itemKey"] == c[0] && (int)it["count"] >= int.Parse(c[1])));
+            return cost.Split(',').Select(c => c.Split(':')).All(c => ItemCount(player, c[0]) >= int.Parse(c[1]));
         }
 
-        /// <summary>A new fighter of the type's base stats, with its innate missile; the gallery
-        /// holds both.</summary>
+        /// <summary>A new fighter (see NewFighter); the gallery holds it and its innate missile.</summary>
         JsonObject ActNewFighter(JsonObject player, string fighterKey, JsonObject answer)
         {
-            JsonObject type = TableRow("fighter_type", fighterKey);
-            string missileKey = (string)type["id_innate_missile"];
-            string partnerships = (string)type["id_partnership_list"];
-            var missile = new JsonObject { ["id"] = "m" + Guid.NewGuid().ToString("N").Substring(0, 8), ["missileKey"] = missileKey,
-                ["lineupSlotId"] = "", ["isInnateMissile"] = 1, ["level"] = 1, ["exp"] = 0, ["expInCurrentLevel"] = 0 };
-            var fighter = new JsonObject { ["id"] = "f" + Guid.NewGuid().ToString("N").Substring(0, 8), ["fighterKey"] = fighterKey,
-                ["lineupSlotId"] = "", ["wingPositionIndex"] = -1, ["innateMissileId"] = (string)missile["id"], ["level"] = 1, ["exp"] = 0,
-                ["expInCurrentLevel"] = 0, ["potentialCount"] = 0, ["advanceTime"] = 0, ["refitTime"] = 0 };
-            foreach (string stat in new[] { "attack", "defence", "hp", "energy" })
-            {
-                fighter[stat] = (int)type["base_" + stat];
-                fighter["preview" + char.ToUpper(stat[0]) + stat.Substring(1)] = 0;
-                fighter["refit" + char.ToUpper(stat[0]) + stat.Substring(1)] = 0;
-            }
-            fighter["partnershipList"] = new JsonArray(partnerships == "-1" ? new JsonNode[0] : partnerships.Split(',').Select(p => (JsonNode)0).ToArray());
-            player["playerMissiles"].AsArray().Add(missile);
-            player["playerFighters"].AsArray().Add(fighter);
-            AnswerList(answer, "updatedMissiles").Add(missile.DeepClone());
-            AnswerList(answer, "updatedFighters").Add(fighter.DeepClone());
-            foreach (var (list, key) in new[] { ("fighterKeys", fighterKey), ("missileKeys", missileKey) })
-            {
-                JsonArray keys = player["playerGallery"][list].AsArray();
-                if (!keys.Any(k => (string)k == key)) keys.Add(key);
-            }
-            answer["playerGallery"] = player["playerGallery"].DeepClone();
+            JsonObject fighter = NewFighter(player, fighterKey, answer);
+            AddToGallery(player, "fighterKeys", fighterKey, answer);
+            AddToGallery(player, "missileKeys", (string)TableRow("fighter_type", fighterKey)["id_innate_missile"], answer);
             return fighter;
         }
 
@@ -197,9 +150,18 @@ namespace Server
             if (window < 0 || (int)activity["getSupplyValue"] >= window + 1) return Answer(ErrorActNotNow, null);
             activity["getSupplyValue"] = window + 1;
             JsonObject info = caller.Player["playerInfo"].AsObject();
-            info["pveEnergy"] = (int)info["pveEnergy"] + (int)Table("game_server_config")[0]["daily_energy_bonus"];
+            info["pveEnergy"] = (int)info["pveEnergy"] + (int)Config()["daily_energy_bonus"];
             var answer = new JsonObject { ["playerInfo"] = info.DeepClone() };
             ActCountTask(caller.Player, TaskSupplies, answer);
+            return Ok(answer);
+        }
+
+        /// <summary>An award cell's bonus (bonusIds, bonusNums) given; it counts as an activity award.</summary>
+        Reply ActBonus(JsonObject player, JsonNode bonus)
+        {
+            var answer = new JsonObject();
+            ActGive(player, bonus["bonusIds"].AsArray().Select(b => (string)b).ToList(), bonus["bonusNums"].AsArray().Select(b => (int)b).ToList(), answer);
+            ActCountTask(player, TaskActivityAward, answer);
             return Ok(answer);
         }
 
@@ -212,10 +174,7 @@ namespace Server
             JsonNode bonus = activity["levelUpBonus"].AsArray().FirstOrDefault(b => (int)b["needLevel"] > status);
             if (bonus == null || (int)bonus["needLevel"] > (int)caller.Player["playerInfo"]["level"]) return Answer(ErrorActNotNow, null);
             activity["levelUpAwardStatus"] = (int)bonus["needLevel"];
-            var answer = new JsonObject();
-            ActGive(caller.Player, bonus["bonusIds"].AsArray().Select(b => (string)b).ToList(), bonus["bonusNums"].AsArray().Select(b => (int)b).ToList(), answer);
-            ActCountTask(caller.Player, TaskActivityAward, answer);
-            return Ok(answer);
+            return ActBonus(caller.Player, bonus);
         }
 
         /// <summary>The next day's award, once the day of the month has come (as the cells show it).</summary>
@@ -229,10 +188,7 @@ namespace Server
             JsonNode bonus = days[status];
             if ((int)bonus["day"] > LocalTime(Now).Day) return Answer(ErrorActNotNow, null);
             activity["userRegisterAwardStatus"] = status + 1;
-            var answer = new JsonObject();
-            ActGive(caller.Player, bonus["bonusIds"].AsArray().Select(b => (string)b).ToList(), bonus["bonusNums"].AsArray().Select(b => (int)b).ToList(), answer);
-            ActCountTask(caller.Player, TaskActivityAward, answer);
-            return Ok(answer);
+            return ActBonus(caller.Player, bonus);
         }
 
         /// <summary>A daily mission done today gives its score, once.</summary>
@@ -270,7 +226,7 @@ namespace Server
         Reply FinishActTask(Caller caller, JsonObject command)
         {
             JsonArray tasks = caller.Player["playerActTasks"].AsArray();
-            JsonObject task = tasks.OfType<JsonObject>().First(t => (string)t["id"] == (string)command["taskId"]);
+            JsonObject task = Find(tasks, "id", (string)command["taskId"]);
             string cost = (string)task["cost"];
             if ((string)task["process"] != (string)task["goal"] || (cost != "" && !ActHolds(caller.Player, cost))) return Answer(ErrorActNotNow, null);
 
@@ -285,9 +241,7 @@ namespace Server
             {
                 answer["updatedPlayerActTasks"] = new JsonArray(task.DeepClone());
             }
-            if (cost != "")
-                foreach (string[] c in cost.Split(',').Select(c => c.Split(':')))
-                    ActAddItem(caller.Player, c[0], -int.Parse(c[1]), answer);
+            if (cost != "") GiveAll(caller.Player, cost, -1, answer);
             ActGive(caller.Player, (string)task["reward"], answer);
             ActCountTask(caller.Player, TaskActivityAward, answer);
             return Ok(answer);
@@ -330,12 +284,7 @@ namespace Server
                 if ((long)limit["nextFreeTime"] > Now) return Answer(ErrorActNotNow, null);
                 limit["nextFreeTime"] = LocalMs(LocalTime(Now).Date.AddDays(1));
             }
-            else
-            {
-                int price = (int)Table("store_fighter_data")[2]["gold"] * draws;
-                if ((int)info["coins"] < price) return Answer(ErrorNoEnoughCoins, null);
-                info["coins"] = (int)info["coins"] - price;
-            }
+            else if (!Pay(player, (int)Table("store_fighter_data")[2]["gold"] * draws)) return Answer(ErrorNoEnoughCoins, null);
             string[] fighters = ((string)player["actLimitTimeFighter"]["awardFighters"]).Split(',');
             var answer = new JsonObject();
             var results = new JsonArray();

@@ -8,7 +8,6 @@
 // the row's max_rank, within its daily and total limits (-1: none).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -20,9 +19,6 @@ namespace Server
         public const int ErrorNoEnoughPvpEnergy = 2039;
         public const int ErrorNoEnoughPvpScore = 2047;
         public const string PvpPointsItem = "210036";
-
-        // What a player document tells of its lineup (an NPC's document holds only these).
-        static readonly string[] LineupKeys = { "playerInfo", "playerFighters", "playerMissiles", "playerEquipments", "playerLineupSlots", "playerWingPosition", "playerResearchs" };
 
         // The ladder: rank - 1 to its holder's document (a player's, or an NPC's).
         readonly List<JsonObject> m_ladder = new List<JsonObject>();
@@ -41,7 +37,7 @@ namespace Server
         {
             int defenderRank = (int)command["defenderRank"];
             int rank = LadderRank(caller.Player);
-            if (!Opponents(rank).Contains(defenderRank)) return Answer(ErrorBadRequest, null);
+            if (!Opponents(rank).Contains(defenderRank)) return BadRequest();
             JsonObject info = caller.Player["playerInfo"].AsObject();
             RestorePvpEnergy(caller.Player);
             int energy = (int)info["pvpEnergy"];
@@ -51,10 +47,8 @@ namespace Server
                 info["pvpEnergyFullTime"] = Math.Max((long)info["pvpEnergyFullTime"], Now) + PvpEnergyRestoreTime();
 
             JsonObject defender = m_ladder[defenderRank - 1];
-            var defenderData = new JsonObject();
-            foreach (string key in LineupKeys)
-                defenderData[key] = defender[key].DeepClone();
-            JsonObject result = BattleResult(Power(caller.Player, 0, null), Power(defender, 0, null), TotalHp(defender));
+            JsonObject defenderData = Defender(defender);
+            JsonObject result = BattleResult(Power(caller.Player, 0, null), Power(defender, 0, null), LineupHp(defender));
             var updatedItems = new JsonArray();
             if ((int)result["result"] > 0)
             {
@@ -66,7 +60,7 @@ namespace Server
                 }
                 int points = Table("pvp_point_award_data").Where(r => rank >= (int)r["start_rank"] && rank <= (int)r["end_rank"])
                     .Select(r => (int)r["point_award"]).FirstOrDefault();
-                if (points > 0) updatedItems.Add(AddItem(caller.Player, PvpPointsItem, points));
+                if (points > 0) updatedItems.Add(AddItem(caller.Player, PvpPointsItem, points).DeepClone());
             }
             JsonObject answer = PvpAnswer(caller);
             answer["defenderPlayerData"] = defenderData;
@@ -80,12 +74,11 @@ namespace Server
         {
             JsonObject[] rows = Table("store_pvp_data");
             int index = Array.FindIndex(rows, r => (string)r["id"] == (string)command["itemId"]);
-            if (index < 0) return Answer(ErrorBadRequest, null);
+            if (index < 0) return BadRequest();
             JsonObject row = rows[index];
             JsonObject store = PvpStoreState(caller.Player, rows.Length);
             int maxRank = (int)store["maxRank"];
-            int[] daily = ((string)store["dailyBuyCount"]).Split(',').Select(int.Parse).ToArray();
-            int[] total = ((string)store["totalBuyCount"]).Split(',').Select(int.Parse).ToArray();
+            int[] daily = IntList(store["dailyBuyCount"]), total = IntList(store["totalBuyCount"]);
             if (maxRank == 0 || maxRank > (int)row["max_rank"]
                 || ((int)row["daily_limit"] >= 0 && daily[index] >= (int)row["daily_limit"])
                 || ((int)row["total_limit"] >= 0 && total[index] >= (int)row["total_limit"]))
@@ -97,7 +90,7 @@ namespace Server
             total[index]++;
             store["dailyBuyCount"] = string.Join(",", daily);
             store["totalBuyCount"] = string.Join(",", total);
-            var updatedItems = new JsonArray(AddItem(caller.Player, PvpPointsItem, -price), AddItem(caller.Player, (string)row["id"], 1));
+            var updatedItems = new JsonArray(AddItem(caller.Player, PvpPointsItem, -price).DeepClone(), AddItem(caller.Player, (string)row["id"], 1).DeepClone());
             return Ok(new JsonObject { ["playerPvpStoreState"] = store.DeepClone(), ["updatedItems"] = updatedItems });
         }
 
@@ -147,7 +140,7 @@ namespace Server
                 {
                     ["name"] = (string)info["nickName"],
                     ["level"] = (int)info["level"],
-                    ["fighterKeys"] = new JsonArray(LineupFighters(doc, 0).Select(f => (JsonNode)(string)f["fighterKey"]).ToArray()),
+                    ["fighterKeys"] = LineupFighterKeys(doc),
                 },
             };
         }
@@ -156,7 +149,7 @@ namespace Server
         /// lineup slot with its innate missile.</summary>
         JsonObject NpcDocument(JsonObject npc)
         {
-            var template = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "PlayerDocument.json"))).AsObject();
+            JsonObject template = NewPlayerDocument();
             var doc = new JsonObject { ["isNpc"] = 1 };
             foreach (string key in LineupKeys) doc[key] = template[key].DeepClone();
             doc["playerInfo"]["id"] = "npc" + (string)npc["id"];
@@ -174,7 +167,7 @@ namespace Server
                 fighter["fighterKey"] = keys[i];
                 fighter["lineupSlotId"] = (string)slots[i]["id"];
                 fighter["innateMissileId"] = "nm" + i;
-                foreach (string stat in new[] { "attack", "defence", "hp", "energy" })
+                foreach (string stat in s_stats)
                     fighter[stat] = (int)type["base_" + stat];
                 fighters.Add(fighter);
                 JsonObject missile = template["playerMissiles"][0].DeepClone().AsObject();
@@ -206,7 +199,7 @@ namespace Server
 
         long PvpEnergyRestoreTime()
         {
-            return (long)Table("game_server_config")[0]["stamina_restore_time"] * 1000;
+            return (long)Config()["stamina_restore_time"] * 1000;
         }
 
         /// <summary>The challenges that came back since they were spent: the most less one for each
@@ -222,26 +215,11 @@ namespace Server
 
         static string Today { get { return DateTime.UtcNow.ToString("yyyy-MM-dd"); } }
 
-        /// <summary>The fighters in the lineup's slots, in slot order; count 0: all.</summary>
-        static IEnumerable<JsonObject> LineupFighters(JsonObject doc, int count)
-        {
-            var fighters = doc["playerFighters"].AsArray().OfType<JsonObject>().ToDictionary(f => (string)f["id"]);
-            var inLineup = doc["playerLineupSlots"].AsArray().OfType<JsonObject>().OrderBy(s => (int)s["slotIndex"])
-                .Where(s => fighters.ContainsKey((string)s["fighterId"] ?? "")).Select(s => fighters[(string)s["fighterId"]]);
-            return count > 0 ? inLineup.Take(count) : inLineup;
-        }
-
         /// <summary>A side's power: its lineup's attack, defence, hp and energy added up, each raised
         /// by its buff in percent (attack, defence, hp, energy; null: none).</summary>
         static long Power(JsonObject doc, int count, int[] buffs)
         {
-            string[] stats = { "attack", "defence", "hp", "energy" };
-            return LineupFighters(doc, count).Sum(f => Enumerable.Range(0, 4).Sum(i => (long)(int)f[stats[i]] * (100 + (buffs == null ? 0 : buffs[i])) / 100));
-        }
-
-        static long TotalHp(JsonObject doc)
-        {
-            return LineupFighters(doc, 0).Sum(f => (long)(int)f["hp"]);
+            return LineupFighters(doc, count).Sum(f => Enumerable.Range(0, 4).Sum(i => (long)(int)f[s_stats[i]] * (100 + (buffs == null ? 0 : buffs[i])) / 100));
         }
 
         /// <summary>A fight's result as the screens read it: result 0 for a loss, else a star for
@@ -252,27 +230,6 @@ namespace Server
             int stars = power > enemyPower ? (int)Math.Min(3, power / Math.Max(1, enemyPower)) : 0;
             long damage = stars > 0 ? enemyHp : enemyHp * power / Math.Max(1, enemyPower);
             return new JsonObject { ["result"] = stars, ["battleSeed"] = (long)m_battleRandom.Next(), ["battleDamage"] = (int)damage };
-        }
-
-        static int ItemCount(JsonObject player, string itemKey)
-        {
-            JsonObject item = player["playerItems"].AsArray().OfType<JsonObject>().FirstOrDefault(i => (string)i["itemKey"] == itemKey);
-            return item == null ? 0 : (int)item["count"];
-        }
-
-        /// <summary>Adds count (less when negative) of an item; returns the item as updatedItems lists it.</summary>
-        static JsonNode AddItem(JsonObject player, string itemKey, int count)
-        {
-            JsonArray items = player["playerItems"].AsArray();
-            JsonObject item = items.OfType<JsonObject>().FirstOrDefault(i => (string)i["itemKey"] == itemKey);
-            if (item == null)
-            {
-                item = new JsonObject { ["id"] = "i" + Guid.NewGuid().ToString("N").Substring(0, 8), ["itemKey"] = itemKey, ["count"] = 0,
-                    ["totalBuy"] = 0, ["dailyBuy"] = 0, ["nextDailyBuyResetTime"] = 0 };
-                items.Add(item);
-            }
-            item["count"] = (int)item["count"] + count;
-            return item.DeepClone();
         }
     }
 }

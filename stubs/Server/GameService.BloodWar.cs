@@ -27,7 +27,7 @@ namespace Server
         Reply StartBloodWar(Caller caller, JsonObject command)
         {
             JsonObject state = BloodWarState(caller.Player);
-            if ((int)state["type"] != 0) return Answer(ErrorBadRequest, null);
+            if ((int)state["type"] != 0) return BadRequest();
             state["type"] = Math.Clamp((int)caller.Player["playerInfo"]["lineupSlotCount"], 5, 8);
             state["battleLevelCurrent"] = 1;
             state["upgrade"] = 1;
@@ -51,7 +51,7 @@ namespace Server
         Reply BloodWarUpgrade(Caller caller, int index, int offered)
         {
             JsonObject state = BloodWarState(caller.Player);
-            if ((int)state["upgrade"] != offered || index < 0 || index > 3) return Answer(ErrorBadRequest, null);
+            if ((int)state["upgrade"] != offered || index < 0 || index > 3) return BadRequest();
             state["buffs"][index] = (int)state["buffs"][index] + BloodWarUpgradePercent;
             state["upgrade"] = 0;
             return Ok(BloodWarAnswer(caller.Player));
@@ -64,17 +64,17 @@ namespace Server
             JsonObject state = BloodWarState(caller.Player);
             JsonObject enemy = TableRow("blood_war_enemy_data", (enemyIndex + 1).ToString());
             int type = (int)state["type"];
-            if (type == 0 || (int)state["ended"] != 0 || enemy == null) return Answer(ErrorBadRequest, null);
+            if (type == 0 || (int)state["ended"] != 0 || enemy == null) return BadRequest();
             int level = (int)state["battleLevelCurrent"];
 
             JsonObject[] levels = Table("blood_war_enemy_level_data");
             JsonObject levelRow = levels[Math.Min(level - 1, levels.Length - 1)];
-            int fighterLevel = int.Parse(((string)levelRow["enemy_level"]).Split(',')[type - 5]) - 1;
+            int fighterLevel = IntList(levelRow["enemy_level"])[type - 5] - 1;
             long enemyPower = 0, enemyHp = 0;
             foreach (string key in ((string)enemy["enemy_list"]).Split(',').Take(type))
             {
                 JsonObject fighter = TableRow("fighter_type", key);
-                foreach (string stat in new[] { "attack", "defence", "hp", "energy" })
+                foreach (string stat in s_stats)
                 {
                     long value = ((int)fighter["base_" + stat] + (int)fighter["growth_" + stat] * fighterLevel / 10) * (int)enemy["buff_" + stat] / 10;
                     enemyPower += value;
@@ -105,7 +105,7 @@ namespace Server
         Reply GetBloodWarReward(Caller caller, JsonObject command)
         {
             JsonObject state = BloodWarState(caller.Player);
-            if ((int)state["ended"] == 0 || (int)state["rewarded"] != 0) return Answer(ErrorBadRequest, null);
+            if ((int)state["ended"] == 0 || (int)state["rewarded"] != 0) return BadRequest();
             int cleared = (int)state["battleLevelCurrent"] - 1;
             int cash = Table("blood_war_level_bonus").Where(r => (int)r["level"] <= cleared).Sum(r => (int)r["cash"]);
             JsonObject info = caller.Player["playerInfo"].AsObject();

@@ -18,13 +18,6 @@ namespace Server
         // How long after a sweep the next one waits, unless its cooldown is bought off.
         const long MultiAttackCooldown = 10 * 60 * 1000;
 
-        static JsonObject ById(JsonNode list, string key, string id)
-        {
-            return list.AsArray().OfType<JsonObject>().FirstOrDefault(o => (string)o[key] == id);
-        }
-
-        JsonObject Config() { return Table("game_server_config")[0]; }
-
         /// <summary>
         /// multi 0: one fight, won or lost; 1: the sweep of a level already won, as many fights as
         /// the energy and the attacks left allow, up to ten, then its cooldown. A fight takes its
@@ -38,14 +31,14 @@ namespace Server
             bool multi = (int)command["multi"] == 1;
             JsonObject player = caller.Player, info = player["playerInfo"].AsObject(), config = Config();
             JsonObject level = TableRow("level_data", levelKey);
-            JsonObject levelData = ById(player["playerLevelDatas"], "levelKey", levelKey);
-            if (level == null || levelData == null) return Answer(ErrorBadRequest, null);
+            JsonObject levelData = Find(player["playerLevelDatas"], "levelKey", levelKey);
+            if (level == null || levelData == null) return BadRequest();
             int attacksLeft = (int)level["fight_daily_limit_num"] - (int)levelData["dailyAttackCount"];
-            if (attacksLeft <= 0) return Answer(ErrorBadRequest, null);
+            if (attacksLeft <= 0) return BadRequest();
             if ((int)info["pveEnergy"] < PveEnergyCost) return Answer(ErrorNoEnoughPveEnergy, null);
             if (multi && ((int)levelData["starCount"] == 0 || (long)info["nextMultiAttackTime"] > Now
                 || ((int)info["level"] < (int)config["attack_multi_player_level_limit"] && (int)info["vip"] < (int)config["attack_multi_vip_limit"])))
-                return Answer(ErrorBadRequest, null);
+                return BadRequest();
 
             int fights = multi ? Math.Min(MultiAttackCount, Math.Min(attacksLeft, (int)info["pveEnergy"] / PveEnergyCost)) : 1;
             var answer = new JsonObject();
@@ -66,15 +59,14 @@ namespace Server
 
                 result["playerExp"] = (int)level["player_exp"];
                 result["cash"] = (int)level["cash"];
-                info["exp"] = (long)info["exp"] + (int)level["player_exp"];
+                AddPlayerExp(player, (int)level["player_exp"]);
                 info["cash"] = (long)info["cash"] + (int)level["cash"];
-                info["level"] = Math.Max((int)info["level"], Table("player_level_exp").Count(r => (long)r["exp"] <= (long)info["exp"]));
                 if ((string)level["item_drop"] != "-1")
                 {
                     foreach (string drop in ((string)level["item_drop"]).Split(','))
                     {
                         string[] keyCount = drop.Split(':');
-                        AddDrop(player, keyCount[0], int.Parse(keyCount[1]), answer);
+                        Give(player, keyCount[0], int.Parse(keyCount[1]), answer);
                         result["lstDropResult"].AsArray().Add(new JsonObject { ["key"] = keyCount[0], ["value"] = int.Parse(keyCount[1]) });
                     }
                 }
@@ -100,21 +92,17 @@ namespace Server
         int Decide(JsonObject player, JsonObject level, out int damage)
         {
             long myHp = 0, myAttack = 0, myDefence = 0, hp = 0, attack = 0, defence = 0;
-            foreach (JsonObject slot in player["playerLineupSlots"].AsArray().OfType<JsonObject>())
+            foreach (JsonObject fighter in LineupFighters(player))
             {
-                JsonObject fighter = ById(player["playerFighters"], "id", (string)slot["fighterId"]);
-                if (fighter == null) continue;
                 myHp += (int)fighter["hp"];
                 myAttack += (int)fighter["attack"];
                 myDefence += (int)fighter["defence"];
             }
-            for (int i = 1; i <= 8; i++)
+            foreach (long[] enemy in Enemies(level))
             {
-                string[] enemy = ((string)level["enemy" + i]).Split(',');
-                if (enemy[0] == "-1") continue;
-                hp += int.Parse(enemy[1]);
-                attack += int.Parse(enemy[2]);
-                defence += int.Parse(enemy[3]);
+                hp += enemy[0];
+                attack += enemy[1];
+                defence += enemy[2];
             }
             long myVolley = Math.Max(1, myAttack - defence), volley = Math.Max(1, attack - myDefence);
             long myRounds = (hp + myVolley - 1) / myVolley, rounds = myHp == 0 ? 0 : (myHp + volley - 1) / volley;
@@ -144,7 +132,7 @@ namespace Server
                 ["dailyBuyCount"] = 0, ["starCount"] = 0, ["updatedAt"] = Now };
             player["playerLevelDatas"].AsArray().Add(levelData);
             levelDatas.Add(levelData.DeepClone());
-            if (ById(player["playerChapterDatas"], "chapterKey", chapterKey) != null) return;
+            if (Find(player["playerChapterDatas"], "chapterKey", chapterKey) != null) return;
             var chapterData = new JsonObject { ["id"] = NewId("cd"), ["chapterKey"] = chapterKey, ["currentChapterStarCount"] = 0,
                 ["chapterStarCountMax"] = 3 * levels.Count(l => (string)l["id_chapter"] == chapterKey), ["energyRewardState"] = 0 };
             player["playerChapterDatas"].AsArray().Add(chapterData);
@@ -155,57 +143,10 @@ namespace Server
         JsonObject CountChapterStars(JsonObject player, string chapterKey)
         {
             var levelKeys = new HashSet<string>(Table("level_data").Where(l => (string)l["id_chapter"] == chapterKey).Select(l => (string)l["id"]));
-            JsonObject chapterData = ById(player["playerChapterDatas"], "chapterKey", chapterKey);
+            JsonObject chapterData = Find(player["playerChapterDatas"], "chapterKey", chapterKey);
             chapterData["currentChapterStarCount"] = player["playerLevelDatas"].AsArray().OfType<JsonObject>()
                 .Where(l => levelKeys.Contains((string)l["levelKey"])).Sum(l => (int)l["starCount"]);
             return chapterData;
-        }
-
-
-        /// <summary>
-        /// Adds count of typeKey to the player, by its type (type_data): items and packs count up,
-        /// fighter materials count up, each missile or piece of equipment is a new one; the entry is
-        /// put in the answer's updated list of its kind.
-        /// </summary>
-        void AddDrop(JsonObject player, string typeKey, int count, JsonObject answer)
-        {
-            int type = int.Parse(typeKey.Substring(0, typeKey.Length - 4));
-            JsonObject types = Table("type_data")[0];
-            string list, updated;
-            JsonObject entry;
-            if (type == (int)types["item"] || type == (int)types["gift_package"] || type == (int)types["fighter_material"])
-            {
-                bool isItem = type != (int)types["fighter_material"];
-                list = isItem ? "playerItems" : "playerFighterMaterials";
-                updated = isItem ? "updatedItems" : "updatedFighterMaterials";
-                string keyName = isItem ? "itemKey" : "fighterMaterialKey";
-                entry = ById(player[list], keyName, typeKey);
-                if (entry == null)
-                {
-                    entry = isItem
-                        ? new JsonObject { ["id"] = NewId("i"), ["itemKey"] = typeKey, ["count"] = 0, ["totalBuy"] = 0, ["dailyBuy"] = 0, ["nextDailyBuyResetTime"] = 0 }
-                        : new JsonObject { ["id"] = NewId("fm"), ["fighterMaterialKey"] = typeKey, ["count"] = 0 };
-                    player[list].AsArray().Add(entry);
-                }
-                entry["count"] = (int)entry["count"] + count;
-                AddUpdated(answer, updated, entry);
-                return;
-            }
-            bool isMissile = type == (int)types["missile"];
-            for (int i = 0; i < count; i++)
-            {
-                entry = isMissile
-                    ? new JsonObject { ["id"] = NewId("m"), ["missileKey"] = typeKey, ["lineupSlotId"] = "", ["isInnateMissile"] = 0, ["level"] = 1, ["exp"] = 0, ["expInCurrentLevel"] = 0 }
-                    : new JsonObject { ["id"] = NewId("e"), ["equipmentKey"] = typeKey, ["lineupSlotId"] = "", ["level"] = 1, ["alIncreasePercent"] = 0, ["mgIncreasePercent"] = 0, ["tiIncreasePercent"] = 0 };
-                player[isMissile ? "playerMissiles" : "playerEquipments"].AsArray().Add(entry);
-                AddUpdated(answer, isMissile ? "updatedMissiles" : "updatedEquipments", entry);
-            }
-        }
-
-        static void AddUpdated(JsonObject answer, string updated, JsonObject entry)
-        {
-            if (answer[updated] == null) answer[updated] = new JsonArray();
-            answer[updated].AsArray().Add(entry.DeepClone());
         }
 
         /// <summary>A chapter with all its stars gives its energy reward (chapter_data), once.</summary>
@@ -214,10 +155,10 @@ namespace Server
         {
             string chapterKey = (string)command["chapterKey"];
             JsonObject info = caller.Player["playerInfo"].AsObject();
-            JsonObject chapterData = ById(caller.Player["playerChapterDatas"], "chapterKey", chapterKey);
+            JsonObject chapterData = Find(caller.Player["playerChapterDatas"], "chapterKey", chapterKey);
             if (chapterData == null || (int)chapterData["energyRewardState"] == 1
                 || (int)chapterData["currentChapterStarCount"] < (int)chapterData["chapterStarCountMax"])
-                return Answer(ErrorBadRequest, null);
+                return BadRequest();
             info["pveEnergy"] = (int)info["pveEnergy"] + (int)TableRow("chapter_data", chapterKey)["energy_reward"];
             chapterData["energyRewardState"] = 1;
             return Ok(new JsonObject { ["playerInfo"] = info.DeepClone(), ["updatedChapterDatas"] = new JsonArray(chapterData.DeepClone()) });
@@ -234,14 +175,12 @@ namespace Server
             string levelKey = (string)command["levelKey"];
             JsonObject info = caller.Player["playerInfo"].AsObject(), config = Config();
             JsonObject level = TableRow("level_data", levelKey);
-            JsonObject levelData = ById(caller.Player["playerLevelDatas"], "levelKey", levelKey);
-            if (level == null || levelData == null || (int)level["type"] == 0) return Answer(ErrorBadRequest, null);
+            JsonObject levelData = Find(caller.Player["playerLevelDatas"], "levelKey", levelKey);
+            if (level == null || levelData == null || (int)level["type"] == 0) return BadRequest();
             string[] prices = ((string)config[(int)level["type"] == 1 ? "elite_level_fight_limit_reset_gold" : "boss_level_fight_limit_reset_gold"]).Split(',');
             int bought = (int)levelData["dailyBuyCount"];
-            if (bought >= prices.Length || (int)info["vip"] < (int)config["level_fight_limit_reset_vip_limit"]) return Answer(ErrorBadRequest, null);
-            int price = int.Parse(prices[bought]);
-            if ((int)info["coins"] < price) return Answer(ErrorNoEnoughCoins, null);
-            info["coins"] = (int)info["coins"] - price;
+            if (bought >= prices.Length || (int)info["vip"] < (int)config["level_fight_limit_reset_vip_limit"]) return BadRequest();
+            if (!Pay(caller.Player, int.Parse(prices[bought]))) return Answer(ErrorNoEnoughCoins, null);
             levelData["dailyAttackCount"] = 0;
             levelData["dailyBuyCount"] = bought + 1;
             levelData["updatedAt"] = Now;
@@ -254,10 +193,8 @@ namespace Server
         {
             JsonObject info = caller.Player["playerInfo"].AsObject();
             long left = (long)info["nextMultiAttackTime"] - Now;
-            if (left <= 0) return Answer(ErrorBadRequest, null);
-            int price = (int)(left / 300000 + 1) * (int)Config()["attack_multi_reset_gold"];
-            if ((int)info["coins"] < price) return Answer(ErrorNoEnoughCoins, null);
-            info["coins"] = (int)info["coins"] - price;
+            if (left <= 0) return BadRequest();
+            if (!Pay(caller.Player, (left / 300000 + 1) * (int)Config()["attack_multi_reset_gold"])) return Answer(ErrorNoEnoughCoins, null);
             info["nextMultiAttackTime"] = 0L;
             return RefreshPlayerInfo(caller, command);
         }
@@ -275,14 +212,8 @@ namespace Server
             var list = new JsonArray();
             foreach (JsonObject p in ranked.Take(10))
             {
-                var fighters = new JsonArray();
-                foreach (JsonObject slot in p["playerLineupSlots"].AsArray().OfType<JsonObject>())
-                {
-                    JsonObject fighter = ById(p["playerFighters"], "id", (string)slot["fighterId"]);
-                    if (fighter != null) fighters.Add((string)fighter["fighterKey"]);
-                }
                 list.Add(new JsonObject { ["playerId"] = (string)p["playerInfo"]["id"], ["score"] = score(p), ["nickName"] = (string)p["playerInfo"]["nickName"],
-                    ["level"] = (int)p["playerInfo"]["level"], ["fighters"] = fighters });
+                    ["level"] = (int)p["playerInfo"]["level"], ["fighters"] = LineupFighterKeys(p) });
             }
             var mine = new JsonObject { ["myRank"] = Array.IndexOf(ranked, caller.Player) + 1, ["score"] = score(caller.Player), ["nextUpdateTime"] = Now };
             caller.Player["playerPveRanking"] = mine;

@@ -11,49 +11,13 @@ namespace Server
 {
     public partial class GameService
     {
-
-        static readonly string[] s_stats = { "attack", "defence", "hp", "energy" };
-        static readonly string[] s_statNames = { "Attack", "Defence", "Hp", "Energy" };
         readonly Random m_refitRandom = new Random();
 
-        static JsonObject Find(JsonNode list, string field, string value)
-        {
-            return list.AsArray().OfType<JsonObject>().FirstOrDefault(o => (string)o[field] == value);
-        }
-
-
-        static int[] Needs(JsonObject ratingRow, string column)
-        {
-            return ((string)ratingRow[column]).Split(',').Select(int.Parse).ToArray();
-        }
-
-        /// <summary>The player's item of the type, made (count 0) when there is none.</summary>
-        static JsonObject ItemOf(JsonObject player, string itemKey)
-        {
-            JsonObject item = Find(player["playerItems"], "itemKey", itemKey);
-            if (item == null)
-            {
-                item = new JsonObject { ["id"] = NewId("i"), ["itemKey"] = itemKey, ["count"] = 0,
-                    ["totalBuy"] = 0, ["dailyBuy"] = 0, ["nextDailyBuyResetTime"] = 0 };
-                player["playerItems"].AsArray().Add(item);
-            }
-            return item;
-        }
-
         /// <summary>The player's material of the fighter type, made (count 0) when there is none.</summary>
-        JsonObject MaterialOf(JsonObject player, string fighterKey)
+        JsonObject FighterMaterialOf(JsonObject player, string fighterKey)
         {
-            string materialKey = (string)Table("fighter_material_type").First(r => (string)r["id_fighter"] == fighterKey)["id"];
-            JsonObject material = Find(player["playerFighterMaterials"], "fighterMaterialKey", materialKey);
-            if (material == null)
-            {
-                material = new JsonObject { ["id"] = NewId("fm"), ["fighterMaterialKey"] = materialKey, ["count"] = 0 };
-                player["playerFighterMaterials"].AsArray().Add(material);
-            }
-            return material;
+            return MaterialOf(player, (string)Table("fighter_material_type").First(r => (string)r["id_fighter"] == fighterKey)["id"]);
         }
-
-        static void Add(JsonObject o, string field, int value) { o[field] = (int)o[field] + value; }
 
         void SetStats(JsonObject fighter)
         {
@@ -117,7 +81,7 @@ namespace Server
             JsonObject fighter = Find(caller.Player["playerFighters"], "id", (string)command["fighterId"]);
             JsonObject item = Find(caller.Player["playerItems"], "id", (string)command["expItemId"]);
             int count = (int)command["count"];
-            if (fighter == null || item == null || count <= 0 || (int)item["count"] < count) return Answer(ErrorBadRequest, null);
+            if (fighter == null || item == null || count <= 0 || (int)item["count"] < count) return BadRequest();
             Add(item, "count", -count);
             AddExp(caller.Player, fighter, (long)(int)TableRow("item_type", (string)item["itemKey"])["param"] * count);
             return Ok(new JsonObject { ["updatedFighters"] = Clones(fighter), ["updatedItems"] = Clones(item) });
@@ -135,15 +99,15 @@ namespace Server
             JsonObject fused = Find(player["playerFighters"], "id", (string)command["destroyedFighterId"]);
             JsonObject spar = Find(player["playerItems"], "itemKey", (int)command["fuseType"] == 1 ? "210013" : "210014");
             if (fighter == null || fused == null || fighter == fused || (string)fused["lineupSlotId"] != "" || (int)fused["wingPositionIndex"] >= 0
-                || spar == null || (int)spar["count"] < 1) return Answer(ErrorBadRequest, null);
+                || spar == null || (int)spar["count"] < 1) return BadRequest();
 
             Add(spar, "count", -1);
             AddExp(player, fighter, (long)fused["exp"]);
             int advanceTime = (int)fused["advanceTime"];
-            JsonObject ratingRow = TableRow("fighter_rating_data", ((int)TableRow("fighter_type", (string)fused["fighterKey"])["rating"]).ToString());
-            JsonObject material = MaterialOf(player, (string)fused["fighterKey"]);
-            Add(material, "count", (int)ratingRow["material_mul"] + Needs(ratingRow, "meterials_advance_need").Take(advanceTime).Sum());
-            Add(player["playerInfo"].AsObject(), "cash", Needs(ratingRow, "money_advance_need").Take(advanceTime).Sum());
+            JsonObject ratingRow = RatingRow((string)fused["fighterKey"]);
+            JsonObject material = FighterMaterialOf(player, (string)fused["fighterKey"]);
+            Add(material, "count", (int)ratingRow["material_mul"] + IntList(ratingRow["meterials_advance_need"]).Take(advanceTime).Sum());
+            Add(player["playerInfo"].AsObject(), "cash", IntList(ratingRow["money_advance_need"]).Take(advanceTime).Sum());
             JsonObject metal = ItemOf(player, "210012");
             Add(metal, "count", (int)Math.Round((int)fused["refitTime"] * 5 * (int)TableRow("item_type", (string)spar["itemKey"])["param"] / 100.0));
 
@@ -172,11 +136,10 @@ namespace Server
             int times = (int)command["refitCountType"] == 1 ? 10 : 1;
             int step = (int)command["refitType"] == 1 ? 2 : 1;
             JsonObject metal = Find(player["playerItems"], "itemKey", "210012");
-            if (fighter == null || metal == null || (int)metal["count"] < 5 * times) return Answer(ErrorBadRequest, null);
-            if (step == 2 && (int)player["playerInfo"]["coins"] < times) return Answer(ErrorNoEnoughCoins, null);
+            if (fighter == null || metal == null || (int)metal["count"] < 5 * times) return BadRequest();
+            if (step == 2 && !Pay(player, times)) return Answer(ErrorNoEnoughCoins, null);
 
             Add(metal, "count", -5 * times);
-            if (step == 2) Add(player["playerInfo"].AsObject(), "coins", -times);
             Add(fighter, "refitTime", times);
             int[] deltas = new int[4];
             for (int t = 0; t < times; t++)
@@ -194,7 +157,7 @@ namespace Server
         Reply RefitFighterConfirm(Caller caller, JsonObject command)
         {
             JsonObject fighter = Find(caller.Player["playerFighters"], "id", (string)command["refitFighterId"]);
-            if (fighter == null || (int)fighter["previewHp"] == 0) return Answer(ErrorBadRequest, null);
+            if (fighter == null || (int)fighter["previewHp"] == 0) return BadRequest();
             for (int s = 0; s < 4; s++)
             {
                 int delta = (int)fighter["preview" + s_statNames[s]] - (int)fighter[s_stats[s]];
@@ -213,17 +176,17 @@ namespace Server
         {
             JsonObject player = caller.Player;
             JsonObject fighter = Find(player["playerFighters"], "id", (string)command["fighterId"]);
-            if (fighter == null) return Answer(ErrorBadRequest, null);
+            if (fighter == null) return BadRequest();
             int advanceTime = (int)fighter["advanceTime"];
-            JsonObject ratingRow = TableRow("fighter_rating_data", ((int)TableRow("fighter_type", (string)fighter["fighterKey"])["rating"]).ToString());
-            JsonObject material = MaterialOf(player, (string)fighter["fighterKey"]);
-            if (advanceTime >= (int)Table("game_server_config")[0]["max_advance_level"]
-                || (int)material["count"] < Needs(ratingRow, "meterials_advance_need")[advanceTime]) return Answer(ErrorBadRequest, null);
-            int cash = Needs(ratingRow, "money_advance_need")[advanceTime];
+            JsonObject ratingRow = RatingRow((string)fighter["fighterKey"]);
+            JsonObject material = FighterMaterialOf(player, (string)fighter["fighterKey"]);
+            if (advanceTime >= (int)Config()["max_advance_level"]
+                || (int)material["count"] < IntList(ratingRow["meterials_advance_need"])[advanceTime]) return BadRequest();
+            int cash = IntList(ratingRow["money_advance_need"])[advanceTime];
             if ((int)player["playerInfo"]["cash"] < cash) return Answer(ErrorNoEnoughCash, null);
-            if ((int)fighter["level"] < Needs(ratingRow, "level_advance_need")[advanceTime]) return Answer(ErrorNotMeetLevelCondition, null);
+            if ((int)fighter["level"] < IntList(ratingRow["level_advance_need"])[advanceTime]) return Answer(ErrorNotMeetLevelCondition, null);
 
-            Add(material, "count", -Needs(ratingRow, "meterials_advance_need")[advanceTime]);
+            Add(material, "count", -IntList(ratingRow["meterials_advance_need"])[advanceTime]);
             Add(player["playerInfo"].AsObject(), "cash", -cash);
             fighter["advanceTime"] = advanceTime + 1;
             SetStats(fighter);
@@ -237,35 +200,15 @@ namespace Server
         {
             JsonObject player = caller.Player;
             JsonObject material = Find(player["playerFighterMaterials"], "id", (string)command["combineFighterMaterialId"]);
-            if (material == null) return Answer(ErrorBadRequest, null);
-            JsonObject type = TableRow("fighter_type", (string)TableRow("fighter_material_type", (string)material["fighterMaterialKey"])["id_fighter"]);
-            int need = (int)TableRow("fighter_rating_data", ((int)type["rating"]).ToString())["material_mul"];
-            if ((int)material["count"] < need) return Answer(ErrorBadRequest, null);
+            if (material == null) return BadRequest();
+            string fighterKey = (string)TableRow("fighter_material_type", (string)material["fighterMaterialKey"])["id_fighter"];
+            int need = (int)RatingRow(fighterKey)["material_mul"];
+            if ((int)material["count"] < need) return BadRequest();
 
-            Add(material, "count", -need);
-            var missile = new JsonObject { ["id"] = NewId("m"), ["missileKey"] = (string)type["id_innate_missile"], ["lineupSlotId"] = "",
-                ["isInnateMissile"] = 1, ["level"] = 1, ["exp"] = 0L, ["expInCurrentLevel"] = 0L };
-            var fighter = new JsonObject { ["id"] = NewId("f"), ["fighterKey"] = (string)type["id"], ["lineupSlotId"] = "", ["wingPositionIndex"] = -1,
-                ["innateMissileId"] = (string)missile["id"], ["level"] = 1, ["exp"] = 0L, ["expInCurrentLevel"] = 0L, ["potentialCount"] = 0,
-                ["advanceTime"] = 0, ["refitTime"] = 0,
-                ["partnershipList"] = new JsonArray(((string)type["id_partnership_list"]).Split(',').Select(p => (JsonNode)0).ToArray()) };
-            foreach (string stat in s_statNames)
-            {
-                fighter["preview" + stat] = 0;
-                fighter["refit" + stat] = 0;
-            }
-            SetStats(fighter);
-            player["playerFighters"].AsArray().Add(fighter);
-            player["playerMissiles"].AsArray().Add(missile);
-            JsonArray galleryKeys = player["playerGallery"]["fighterKeys"].AsArray();
-            if (!galleryKeys.Any(k => (string)k == (string)type["id"])) galleryKeys.Add((string)type["id"]);
-            return Ok(new JsonObject
-            {
-                ["updatedFighters"] = Clones(fighter),
-                ["updatedMissiles"] = Clones(missile),
-                ["updatedFighterMaterials"] = Clones(material),
-                ["playerGallery"] = player["playerGallery"].DeepClone(),
-            });
+            var answer = new JsonObject { ["updatedFighterMaterials"] = Clones(Add(material, "count", -need)) };
+            NewFighter(player, fighterKey, answer);
+            AddToGallery(player, "fighterKeys", fighterKey, answer);
+            return Ok(answer);
         }
     }
 }

@@ -43,22 +43,10 @@ namespace Server
             if (!used.Add(code)) return Ok(new JsonObject { ["cmd"] = 2 });
 
             string award = (string)codes[code];
-            JsonArray items = caller.Player["playerItems"].AsArray();
-            var updated = new JsonArray();
-            foreach (string part in award.Split(','))
-            {
-                string[] kv = part.Split(':');
-                JsonObject item = items.OfType<JsonObject>().FirstOrDefault(i => (string)i["itemKey"] == kv[0]);
-                if (item == null)
-                {
-                    item = new JsonObject { ["id"] = "i" + Guid.NewGuid().ToString("N").Substring(0, 8), ["itemKey"] = kv[0], ["count"] = 0,
-                        ["totalBuy"] = 0, ["dailyBuy"] = 0, ["nextDailyBuyResetTime"] = 0 };
-                    items.Add(item);
-                }
-                item["count"] = (int)item["count"] + int.Parse(kv[1]);
-                updated.Add(item.DeepClone());
-            }
-            return Ok(new JsonObject { ["cmd"] = 0, ["awardStr"] = award, ["updatedItems"] = updated });
+            var answer = new JsonObject { ["cmd"] = 0, ["awardStr"] = award };
+            foreach (string[] kv in award.Split(',').Select(p => p.Split(':')))
+                Updated(answer, "updatedItems", AddItem(caller.Player, kv[0], int.Parse(kv[1])));
+            return Ok(answer);
         }
 
         /// <summary>The world boss part of a refresh (HttpClient.RefreshPlayerInfo asks for both):
@@ -86,7 +74,7 @@ namespace Server
         Reply SetMailStates(Caller caller, string[] ids, int state)
         {
             var mails = caller.Player["playerMails"].AsArray().OfType<JsonObject>().Where(m => ids.Contains((string)m["id"])).ToArray();
-            if (mails.Length != ids.Length) return Answer(ErrorBadRequest, null);
+            if (mails.Length != ids.Length) return BadRequest();
             var updated = new JsonArray();
             foreach (JsonObject mail in mails)
             {

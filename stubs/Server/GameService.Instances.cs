@@ -27,7 +27,7 @@ namespace Server
         {
             JsonObject boss = Table("world_boss_enemy_data")[row];
             if (hp == 0)
-                hp = Enumerable.Range(1, 8).Select(k => (string)boss["enemy" + k]).Where(e => e != "-1").Sum(e => long.Parse(e.Split(',')[1]));
+                hp = Enemies(boss).Sum(e => e[0]);
             return Fight(player, hp, (int)Num(boss["limit_round"]));
         }
 
@@ -40,9 +40,8 @@ namespace Server
             string[] prices = ((string)Table("vip_data")[(int)Num(player["playerInfo"]["vip"])][priceColumn]).Split(',');
             int bought = (int)Num(activity[buyKey]);
             int coins = (int)Num(command["coins"]);
-            if (bought >= prices.Length || coins != int.Parse(prices[bought])) return Answer(ErrorBadRequest, null);
-            if (Num(player["playerInfo"]["coins"]) < coins) return Answer(2006, null);
-            player["playerInfo"]["coins"] = N(Num(player["playerInfo"]["coins"]) - coins);
+            if (bought >= prices.Length || coins != int.Parse(prices[bought])) return BadRequest();
+            if (!Pay(player, coins)) return Answer(ErrorNoEnoughCoins, null);
             activity[buyKey] = N(bought + 1);
             return Ok(new JsonObject { ["playerInfo"] = player["playerInfo"].DeepClone(), ["activity"] = activity.DeepClone() });
         }
@@ -59,7 +58,7 @@ namespace Server
             JsonObject player = caller.Player;
             JsonObject activity = DailyActivity(player);
             JsonNode boss = player["playerCashBoss"];
-            if (Num(boss["limit"]) + Num(activity["cashBossBuyTimes"]) <= Num(activity["cashBossChallengedTimes"])) return Answer(ErrorBadRequest, null);
+            if (Num(boss["limit"]) + Num(activity["cashBossBuyTimes"]) <= Num(activity["cashBossChallengedTimes"])) return BadRequest();
             activity["cashBossChallengedTimes"] = N(Num(activity["cashBossChallengedTimes"]) + 1);
 
             JsonObject[] levels = Table("cash_boss_level");
@@ -124,7 +123,7 @@ namespace Server
             JsonObject player = caller.Player;
             JsonObject activity = DailyActivity(player);
             long limit = Num(player["expBoss"][limitKey]) + (buyKey == null ? 0 : Num(activity[buyKey]));
-            if (Num(activity[countKey]) >= limit) return Answer(ErrorBadRequest, null);
+            if (Num(activity[countKey]) >= limit) return BadRequest();
             activity[countKey] = N(Num(activity[countKey]) + 1);
 
             JsonObject result = BossFight(player, row);
@@ -132,24 +131,7 @@ namespace Server
             if ((int)result["result"] > 0)
             {
                 data["lstDropResult"].AsArray().Add(new JsonObject { ["key"] = drop, ["value"] = 1 });
-                if (TableRow("missile_type", drop) != null)
-                {
-                    var missile = new JsonObject { ["id"] = NewId("m"), ["missileKey"] = drop, ["lineupSlotId"] = "", ["isInnateMissile"] = 0, ["level"] = 1, ["exp"] = 0, ["expInCurrentLevel"] = 0 };
-                    player["playerMissiles"].AsArray().Add(missile);
-                    data["updatedMissiles"] = new JsonArray(missile.DeepClone());
-                }
-                else
-                {
-                    JsonArray items = player["playerItems"].AsArray();
-                    JsonObject item = items.OfType<JsonObject>().FirstOrDefault(i => (string)i["itemKey"] == drop);
-                    if (item == null)
-                    {
-                        item = new JsonObject { ["id"] = NewId("i"), ["itemKey"] = drop, ["count"] = 0, ["totalBuy"] = 0, ["dailyBuy"] = 0, ["nextDailyBuyResetTime"] = 0 };
-                        items.Add(item);
-                    }
-                    item["count"] = N(Num(item["count"]) + 1);
-                    data["updatedItems"] = new JsonArray(item.DeepClone());
-                }
+                Give(player, drop, 1, data);
             }
             return Ok(data);
         }

@@ -24,14 +24,7 @@ namespace Server
         static readonly string[] s_metalKeys = { "210031", "210030", "210029" };
         static readonly string[] s_metals = { "al", "mg", "ti" };
 
-        static JsonObject ById(Caller caller, string list, string id)
-        {
-            return caller.Player[list].AsArray().OfType<JsonObject>().FirstOrDefault(o => (string)o["id"] == id && id != "");
-        }
-
-        static Reply BadRequest() { return Answer(ErrorBadRequest, null); }
-
-        static int[] IntList(JsonNode csv) { return ((string)csv).Split(',').Select(int.Parse).ToArray(); }
+        static JsonObject ById(Caller caller, string list, string id) { return id == "" ? null : Find(caller.Player[list], "id", id); }
 
         /// <summary>What the slots named before lose and what they name now point back at them; the
         /// answer holds the slots and every fighter, missile and equipment touched.</summary>
@@ -281,7 +274,7 @@ namespace Server
                 || (int)TableRow("equipment_type", (string)equipment["equipmentKey"])["rating"] < 4) return BadRequest();
             int type;
             int need = IntList(EquipmentRating(equipment, out type)["reforge_" + s_metals[reforgeType] + "_needed"])[type];
-            JsonObject metal = caller.Player["playerItems"].AsArray().OfType<JsonObject>().FirstOrDefault(i => (string)i["itemKey"] == s_metalKeys[reforgeType]);
+            JsonObject metal = Find(caller.Player["playerItems"], "itemKey", s_metalKeys[reforgeType]);
             if (metal == null || (int)metal["count"] < need) return BadRequest();
             metal["count"] = (int)metal["count"] - need;
             string percent = s_metals[reforgeType] + "IncreasePercent";

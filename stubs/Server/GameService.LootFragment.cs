@@ -3,7 +3,6 @@
 // its level), and combining a full set into its missile or engine. Also the fights the loot modes
 // share: the stand-in does not fight (the client plays the fight from the seed); see Fight.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -17,21 +16,6 @@ namespace Server
         const int LootExpPerLevel = 10;
         const int LootCashPerLevel = 100;
 
-
-        // A number of the documents as read (parsed) or as set by an action (int or long alike),
-        // and a number to set that reads back either way.
-        static long Num(JsonNode n) { return long.Parse(n.ToJsonString()); }
-        static JsonNode N(long v) { return JsonNode.Parse(v.ToString()); }
-
-        /// <summary>The fighters in the player's lineup.</summary>
-        static IEnumerable<JsonObject> LineupFighters(JsonObject player)
-        {
-            var ids = new HashSet<string>(player["playerLineupSlots"].AsArray().Select(s => (string)s["fighterId"]).Where(id => !string.IsNullOrEmpty(id)));
-            return player["playerFighters"].AsArray().OfType<JsonObject>().Where(f => ids.Contains((string)f["id"]));
-        }
-
-        static long LineupHp(JsonObject player) { return LineupFighters(player).Sum(f => Num(f["hp"])); }
-
         /// <summary>The fight's result as the client plays it: result (1 won, 0 lost), battleDamage,
         /// battleSeed. The attacker's lineup deals its whole attack every round up to the round limit
         /// and wins when that reaches the enemy's hp.</summary>
@@ -41,29 +25,7 @@ namespace Server
             return new JsonObject { ["result"] = damage >= enemyHp ? 1 : 0, ["battleDamage"] = (int)damage, ["battleSeed"] = (long)Random.Shared.Next(1, int.MaxValue) };
         }
 
-        /// <summary>What a fight's other side sees of a player: enough to build its lineup.</summary>
-        static JsonObject Defender(JsonObject player)
-        {
-            var defender = new JsonObject();
-            foreach (string key in new[] { "playerInfo", "playerFighters", "playerMissiles", "playerEquipments", "playerLineupSlots", "playerWingPosition", "playerResearchs" })
-                defender[key] = player[key].DeepClone();
-            return defender;
-        }
-
-        /// <summary>Adds exp; the level rises to the last row of player_level_exp (the exp each
-        /// level starts at) the total has reached.</summary>
-        void AddPlayerExp(JsonObject player, int exp)
-        {
-            JsonNode info = player["playerInfo"];
-            long total = Num(info["exp"]) + exp;
-            info["exp"] = N(total);
-            info["level"] = N(Math.Max(Num(info["level"]), Table("player_level_exp").Count(r => Num(r["exp"]) <= total)));
-        }
-
-        static JsonObject Fragment(JsonObject player, string typeId)
-        {
-            return player["fragmentSelfList"].AsArray().OfType<JsonObject>().FirstOrDefault(f => (string)f["typeId"] == typeId);
-        }
+        static JsonObject Fragment(JsonObject player, string typeId) { return Find(player["fragmentSelfList"], "typeId", typeId); }
 
         /// <summary>Adds delta of a fragment (a new entry when the player has none); one that goes to
         /// 0 leaves the list. Gives the entry as it is now.</summary>
@@ -101,7 +63,7 @@ namespace Server
                 {
                     ["id"] = (string)fragment["id"], ["playerId"] = other["playerInfo"]["id"].DeepClone(), ["typeId"] = typeId,
                     ["nickName"] = other["playerInfo"]["nickName"].DeepClone(), ["level"] = other["playerInfo"]["level"].DeepClone(),
-                    ["fighterKeys"] = new JsonArray(LineupFighters(other).Select(f => (JsonNode)(string)f["fighterKey"]).ToArray()),
+                    ["fighterKeys"] = LineupFighterKeys(other),
                 });
             }
             return Ok(new JsonObject { ["fragmentOwners"] = owners });
@@ -114,7 +76,7 @@ namespace Server
             string typeId = (string)command["typeId"];
             JsonObject defender;
             if (!m_playersById.TryGetValue((string)command["lootPlayerId"] ?? "", out defender) || defender == caller.Player || Fragment(defender, typeId) == null)
-                return Answer(ErrorBadRequest, null);
+                return BadRequest();
             JsonObject result = Fight(caller.Player, LineupHp(defender), BattleRounds);
             if ((int)result["result"] > 0) ChangeFragment(defender, typeId, -1);
             JsonObject data = LootAnswer(caller.Player, typeId, result, (int)Num(defender["playerInfo"]["level"]));
@@ -130,7 +92,7 @@ namespace Server
             string typeId = (string)command["typeId"];
             JsonObject npc = TableRow("npc_data", (string)command["npcId"]);
             int npcLevel = (int)Num(command["npcLevel"]);
-            if (npc == null || npcLevel != Num(npc["level"]) || TableRow("fragment_type", typeId) == null) return Answer(ErrorBadRequest, null);
+            if (npc == null || npcLevel != Num(npc["level"]) || TableRow("fragment_type", typeId) == null) return BadRequest();
             string enemies = (string)Table("loot_fragment_enemy_data")[(int)Num(npc["enemy_index"])]["enemy_list"];
             long buff = Num(Table("loot_fragment_enemy_level_data")[npcLevel - 1]["buff"]);
             long hp = enemies.Split(',').Sum(key => Num(TableRow("fighter_type", key)["base_hp"]) * buff / 10);
@@ -165,7 +127,7 @@ namespace Server
             string key = (string)command["combineTarType"];
             JsonObject player = caller.Player;
             string[] parts = Table("fragment_type").Where(r => (string)r["id_missile"] == key).Select(r => (string)r["id"]).ToArray();
-            if (parts.Length == 0 || parts.Any(p => Fragment(player, p) == null)) return Answer(ErrorBadRequest, null);
+            if (parts.Length == 0 || parts.Any(p => Fragment(player, p) == null)) return BadRequest();
             var updated = new JsonArray();
             var deleted = new JsonArray();
             foreach (string part in parts)
@@ -175,18 +137,7 @@ namespace Server
                 else deleted.Add(new JsonObject { ["id"] = (string)fragment["id"] });
             }
             var data = new JsonObject { ["updateFragmentSelfList"] = updated, ["delFragmentSelfList"] = deleted };
-            if (TableRow("missile_type", key) != null)
-            {
-                var missile = new JsonObject { ["id"] = NewId("m"), ["missileKey"] = key, ["lineupSlotId"] = "", ["isInnateMissile"] = 0, ["level"] = 1, ["exp"] = 0, ["expInCurrentLevel"] = 0 };
-                player["playerMissiles"].AsArray().Add(missile);
-                data["updatedMissiles"] = new JsonArray(missile.DeepClone());
-            }
-            else
-            {
-                var engine = new JsonObject { ["id"] = NewId("e"), ["equipmentKey"] = key, ["lineupSlotId"] = "", ["level"] = 1, ["alIncreasePercent"] = 0, ["mgIncreasePercent"] = 0, ["tiIncreasePercent"] = 0 };
-                player["playerEquipments"].AsArray().Add(engine);
-                data["updatedEquipments"] = new JsonArray(engine.DeepClone());
-            }
+            Give(player, key, 1, data);
             return Ok(data);
         }
     }

@@ -93,9 +93,8 @@ namespace Server
             JsonObject field = OilField((string)command["oilFieldId"]);
             int costCoin = (int)Num(command["costCoin"]);
             string me = (string)player["playerInfo"]["id"];
-            if (field == null || (string)field["playerId"] == me || (string)field["playerId"] != (string)command["ownerId"] || costCoin < 0) return Answer(ErrorBadRequest, null);
-            if (Num(player["playerInfo"]["coins"]) < costCoin) return Answer(2006, null);
-            player["playerInfo"]["coins"] = N(Num(player["playerInfo"]["coins"]) - costCoin);
+            if (field == null || (string)field["playerId"] == me || (string)field["playerId"] != (string)command["ownerId"] || costCoin < 0) return BadRequest();
+            if (!Pay(player, costCoin)) return Answer(ErrorNoEnoughCoins, null);
 
             var data = new JsonObject();
             bool won = true;
@@ -130,13 +129,12 @@ namespace Server
         {
             JsonObject player = caller.Player;
             JsonObject field = OilField((string)command["oilFieldId"]);
-            if (field == null || (string)field["playerId"] != (string)player["playerInfo"]["id"]) return Answer(ErrorBadRequest, null);
-            string[] prices = ((string)Table("game_server_config")[0]["oil_field_extend_gold"]).Split(',');
+            if (field == null || (string)field["playerId"] != (string)player["playerInfo"]["id"]) return BadRequest();
+            string[] prices = ((string)Config()["oil_field_extend_gold"]).Split(',');
             int buyTimes = (int)Num(field["buyTimes"]);
             int costCoin = (int)Num(command["costCoin"]);
-            if (buyTimes >= prices.Length || costCoin != int.Parse(prices[buyTimes])) return Answer(ErrorBadRequest, null);
-            if (Num(player["playerInfo"]["coins"]) < costCoin) return Answer(2006, null);
-            player["playerInfo"]["coins"] = N(Num(player["playerInfo"]["coins"]) - costCoin);
+            if (buyTimes >= prices.Length || costCoin != int.Parse(prices[buyTimes])) return BadRequest();
+            if (!Pay(player, costCoin)) return Answer(ErrorNoEnoughCoins, null);
             field["endTime"] = N(Num(field["endTime"]) + HoldHours * HourMs);
             field["buyTimes"] = N(buyTimes + 1);
             return Ok(new JsonObject { ["updateOilField"] = field.DeepClone(), ["playerInfo"] = player["playerInfo"].DeepClone() });
@@ -147,7 +145,7 @@ namespace Server
         Reply CancelOilField(Caller caller, JsonObject command)
         {
             JsonObject field = OilField((string)command["oilFieldId"]);
-            if (field == null || (string)field["playerId"] != (string)caller.Player["playerInfo"]["id"]) return Answer(ErrorBadRequest, null);
+            if (field == null || (string)field["playerId"] != (string)caller.Player["playerInfo"]["id"]) return BadRequest();
             EndHold(field, Now);
             return Ok(new JsonObject { ["updateOilField"] = field.DeepClone(), ["oil"] = caller.Player["oil"].DeepClone() });
         }
@@ -175,7 +173,7 @@ namespace Server
         {
             JsonObject player = caller.Player;
             long oil = Num(player["oil"]);
-            if (Num(command["cliPrice"]) != OilPrice(Now / HourMs * HourMs) || oil <= 0) return Answer(ErrorBadRequest, null);
+            if (Num(command["cliPrice"]) != OilPrice(Now / HourMs * HourMs) || oil <= 0) return BadRequest();
             player["playerInfo"]["cash"] = N(Num(player["playerInfo"]["cash"]) + oil * OilPrice(Now / HourMs * HourMs));
             AddOil(player, -oil);
             return Ok(new JsonObject { ["playerInfo"] = player["playerInfo"].DeepClone(), ["oil"] = player["oil"].DeepClone() });

@@ -12,18 +12,18 @@ namespace Server
         Reply UpgradeResearch(Caller caller, JsonObject command)
         {
             JsonObject player = caller.Player;
-            JsonObject research = player["playerResearchs"].AsArray().OfType<JsonObject>().FirstOrDefault(r => (string)r["id"] == (string)command["updatedResearchId"]);
+            JsonObject research = Find(player["playerResearchs"], "id", (string)command["updatedResearchId"]);
             JsonArray fighters = player["playerFighters"].AsArray();
             JsonArray materials = player["playerFighterMaterials"].AsArray();
-            if (research == null) return Answer(ErrorBadRequest, null);
+            if (research == null) return BadRequest();
 
             // Checked first, so a wrong request changes nothing.
-            var usedFighters = command["destroyedFighterIdList"].AsArray().Select(id => fighters.OfType<JsonObject>().FirstOrDefault(f => (string)f["id"] == (string)id)).ToArray();
+            var usedFighters = command["destroyedFighterIdList"].AsArray().Select(id => Find(fighters, "id", (string)id)).ToArray();
             var usedMaterials = command["destroyedFighterMaterialIdList"].AsArray().OfType<JsonObject>()
-                .Select(m => new { Stack = materials.OfType<JsonObject>().FirstOrDefault(s => (string)s["id"] == (string)m["id"]), Count = (int)m["count"] }).ToArray();
+                .Select(m => new { Stack = Find(materials, "id", (string)m["id"]), Count = (int)m["count"] }).ToArray();
             if (usedFighters.Any(f => f == null || (string)f["lineupSlotId"] != "" || (int)f["wingPositionIndex"] != -1)
                 || usedMaterials.Any(m => m.Stack == null || m.Count < 1 || m.Count > (int)m.Stack["count"]))
-                return Answer(ErrorBadRequest, null);
+                return BadRequest();
 
             long exp = (long)research["exp"];
             var deleted = new JsonArray();
@@ -56,12 +56,6 @@ namespace Server
                 ["deletedFighters"] = deleted,
                 ["updatedFighterMaterials"] = updatedMaterials,
             });
-        }
-
-        /// <summary>The fighter_rating_data row of a fighter type's rating.</summary>
-        JsonObject RatingRow(string fighterKey)
-        {
-            return TableRow("fighter_rating_data", ((int)TableRow("fighter_type", fighterKey)["rating"]).ToString());
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Server
             answer = WorldBossInfo(caller.Player);
             answer["result"] = new JsonObject { ["result"] = m_worldBossHp == 0 ? 1 : 0, ["battleSeed"] = (long)m_battleRandom.Next(), ["battleDamage"] = (int)damage };
             answer["pvpAdded"] = pvpAdded;
-            answer["updatedItems"] = new JsonArray(AddItem(caller.Player, PvpPointsItem, pvpAdded));
+            answer["updatedItems"] = new JsonArray(AddItem(caller.Player, PvpPointsItem, pvpAdded).DeepClone());
             return Ok(answer);
         }
 
@@ -82,16 +82,7 @@ namespace Server
         long[] WorldBossStats()
         {
             JsonObject row = Table("world_boss_enemy_data")[0];
-            long hp = 0, power = 0;
-            for (int i = 1; i <= 8; i++)
-            {
-                string enemy = (string)row["enemy" + i];
-                if (enemy == "-1") continue;
-                long[] values = enemy.Split(',').Skip(1).Take(4).Select(long.Parse).ToArray();
-                hp += values[0];
-                power += values.Sum();
-            }
-            return new[] { hp, power };
+            return new[] { Enemies(row).Sum(e => e[0]), Enemies(row).Sum(e => e.Sum()) };
         }
     }
 }
