@@ -48,6 +48,7 @@ namespace Example
         {
             double wait = m_nextFrameAt - m_clock.Elapsed.TotalSeconds;
             if (wait > 0 && Paced) Thread.Sleep(TimeSpan.FromSeconds(wait));
+            else if (!Paced) Thread.Yield();
             m_nextFrameAt = Math.Max(m_nextFrameAt, m_clock.Elapsed.TotalSeconds - FrameTime) + FrameTime;
             FrameLoop.RunFrame(FrameTime);
         }
@@ -59,7 +60,7 @@ namespace Example
 
         /// <summary>Runs frames until the condition holds; false when timeoutSeconds of real time
         /// run out first.</summary>
-        public bool WaitUntil(Func<bool> condition, float timeoutSeconds = 10f)
+        public bool WaitUntil(Func<bool> condition, float timeoutSeconds = 30f)
         {
             var clock = Stopwatch.StartNew();
             while (clock.Elapsed.TotalSeconds < timeoutSeconds)

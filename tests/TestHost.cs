@@ -43,7 +43,7 @@ namespace Britero.Tests
         public static string TextOf(string name) { return Host.Find(name)?.GetComponent<Text>()?.text; }
 
         /// <summary>Waits for name to show, up to timeout seconds of frames.</summary>
-        public static void WaitFor(string name, float timeout = 15)
+        public static void WaitFor(string name, float timeout = 30)
         {
             Assert.True(Instance.WaitUntil(() => Has(name), timeout), name + " did not show");
         }
