@@ -59,16 +59,7 @@ public class LineupEquipmentSelectScene : Scene
 		equipments.Sort(Equipment.SortByQualityLevelFunc);
 
 		m_contentList.CreateCellUIFunc = CreateEquipmentCell;
-		m_contentList.ClearList();
-		Rect cellRect = ((GameObject)PrefabManager.Instance.GetPrefab("UI/Equipment/equipment_cell")).GetComponent<RectTransform>().rect;
-		float margin = 10f;
-		for (int i = 0; i < equipments.Count; i++) {
-			float x = margin + (i / 2) * (cellRect.width + margin) + cellRect.width / 2;
-			float y = -(margin + (i % 2) * (cellRect.height + margin) + cellRect.height / 2);
-			m_contentList.AddCell(equipments[i], x, y, cellRect.width, cellRect.height, 0.5f, 0.5f);
-		}
-		int columns = (equipments.Count + 1) / 2;
-		m_contentList.EndFillList(new Vector2(columns * (cellRect.width + margin) + margin, m_scrollRect.content.sizeDelta.y), -1);
+		UIUtils.FillTwoRowList(m_contentList, m_scrollRect, equipments, "UI/Equipment/equipment_cell");
 	}
 
 	public override void Exit()

@@ -65,17 +65,7 @@ public class MissileSelectScene : Scene
 		missiles.Reverse();
 
 		m_contentList.CreateCellUIFunc = CreateMissileCell;
-		m_contentList.ClearList();
-		Rect cellRect = ((GameObject)PrefabManager.Instance.GetPrefab("UI/Missile/missile_cell")).GetComponent<RectTransform>().rect;
-		float margin = 10f;
-		for (int i = 0; i < missiles.Count; i++) {
-			// Two rows filled column by column, scrolling sideways.
-			float x = margin + (i / 2) * (cellRect.width + margin) + cellRect.width / 2;
-			float y = -(margin + (i % 2) * (cellRect.height + margin) + cellRect.height / 2);
-			m_contentList.AddCell(missiles[i], x, y, cellRect.width, cellRect.height, 0.5f, 0.5f);
-		}
-		int columns = (missiles.Count + 1) / 2;
-		m_contentList.EndFillList(new Vector2(columns * (cellRect.width + margin) + margin, m_scrollRect.content.sizeDelta.y), -1);
+		UIUtils.FillTwoRowList(m_contentList, m_scrollRect, missiles, "UI/Missile/missile_cell");
 	}
 
 	public override void Exit()

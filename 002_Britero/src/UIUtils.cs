@@ -1174,4 +1174,22 @@ public static class UIUtils
                 return string.Empty;
         }
     }
+
+    /// <summary>
+    /// Fills a list with one cell of cellPrefab's size for each item, in two rows filled column by
+    /// column (the list scrolls sideways), and ends it.
+    /// </summary>
+    public static void FillTwoRowList(DynamicList list, ScrollRect scrollRect, IList items, string cellPrefab)
+    {
+        list.ClearList();
+        Rect cellRect = ((GameObject)PrefabManager.Instance.GetPrefab(cellPrefab)).GetComponent<RectTransform>().rect;
+        float margin = 10f;
+        for (int i = 0; i < items.Count; i++) {
+            float x = margin + (i / 2) * (cellRect.width + margin) + cellRect.width / 2;
+            float y = -(margin + (i % 2) * (cellRect.height + margin) + cellRect.height / 2);
+            list.AddCell(items[i], x, y, cellRect.width, cellRect.height, 0.5f, 0.5f);
+        }
+        int columns = (items.Count + 1) / 2;
+        list.EndFillList(new Vector2(columns * (cellRect.width + margin) + margin, scrollRect.content.sizeDelta.y), -1);
+    }
 }
