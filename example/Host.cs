@@ -84,47 +84,82 @@ namespace Example
                 .SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject);
         }
 
-        /// <summary>The newest active object under the canvases whose path ends with name.</summary>
+        /// <summary>The newest active object under the canvases whose path ends with name; with
+        /// "#N" after the name, the N-th (from 1, in the order Show lists them) of the objects that
+        /// share that object's path.</summary>
         public static GameObject Find(string name)
         {
-            return UnderCanvases().Where(g => { string p = PathOf(g); return p == name || p.EndsWith("/" + name); })
-                .OrderByDescending(g => g.GetInstanceID()).FirstOrDefault();
+            int hash = name.LastIndexOf('#'), n = 0;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
+            var found = UnderCanvases().Select(g => new { g, p = PathOf(g) }).Where(x => x.p == name || x.p.EndsWith("/" + name)).ToArray();
+            var newest = found.OrderByDescending(x => x.g.GetInstanceID()).FirstOrDefault();
+            if (n == 0 || newest == null) return newest?.g;
+            return found.Where(x => x.p == newest.p).Select(x => x.g).ElementAtOrDefault(n - 1);
         }
 
-        /// <summary>Every active Text, InputField and Button under the canvases, by path, with its text.</summary>
+        /// <summary>Every active Text, InputField and Button under the canvases, by path (with
+        /// "#N" where objects share it), with its text.</summary>
         public static List<string> Show()
         {
             var lines = new List<string>();
-            foreach (GameObject go in UnderCanvases())
+            GameObject[] all = UnderCanvases().ToArray();
+            var counts = all.GroupBy(PathOf).ToDictionary(g => g.Key, g => g.Count());
+            var seen = new Dictionary<string, int>();
+            foreach (GameObject go in all)
             {
+                string path = PathOf(go);
+                seen[path] = seen.TryGetValue(path, out int i) ? i + 1 : 1;
+                if (counts[path] > 1) path += "#" + seen[path];
                 foreach (Text text in go.GetComponents<Text>())
-                    if (text.isActiveAndEnabled) lines.Add(PathOf(go) + " = " + text.text);
+                    if (text.isActiveAndEnabled) lines.Add(path + " = " + text.text);
                 foreach (InputField field in go.GetComponents<InputField>())
-                    if (field.isActiveAndEnabled) lines.Add(PathOf(go) + " [input] " + field.text);
+                    if (field.isActiveAndEnabled) lines.Add(path + " [input] " + field.text);
                 foreach (Button button in go.GetComponents<Button>())
                     if (button.isActiveAndEnabled)
-                        lines.Add(PathOf(go) + " [button" + (button.IsInteractable() ? "" : ", disabled") + "] "
+                        lines.Add(path + " [button" + (button.IsInteractable() ? "" : ", disabled") + "] "
                             + string.Join(" ", go.GetComponentsInChildren<Text>().Select(t => t.text)));
             }
             return lines;
         }
 
-        /// <summary>A tap: pointer down, up and click on the object's handlers, or on its nearest
-        /// parent that has any, as Unity's event system does.</summary>
-        public static bool Click(string name)
+        /// <summary>The active pointer handlers of the object, or of its nearest parent that has
+        /// any, as Unity's event system finds them; null when there are none.</summary>
+        static IEventSystemHandler[] Handlers(GameObject go)
         {
-            GameObject go = Find(name);
             for (Transform t = go?.transform; t != null; t = t.parent)
             {
                 var handlers = t.gameObject.GetComponents<IEventSystemHandler>().Where(h => ((Behaviour)h).isActiveAndEnabled).ToArray();
-                if (handlers.Length == 0) continue;
-                var data = new PointerEventData { pointerPress = t.gameObject };
-                foreach (var h in handlers.OfType<IPointerDownHandler>()) h.OnPointerDown(data);
-                foreach (var h in handlers.OfType<IPointerUpHandler>()) h.OnPointerUp(data);
-                foreach (var h in handlers.OfType<IPointerClickHandler>()) h.OnPointerClick(data);
-                return true;
+                if (handlers.Length > 0) return handlers;
             }
-            return false;
+            return null;
+        }
+
+        /// <summary>A tap: pointer down, up and click on the object's handlers.</summary>
+        public static bool Click(string name)
+        {
+            var handlers = Handlers(Find(name));
+            if (handlers == null) return false;
+            var data = new PointerEventData { pointerPress = ((Component)handlers[0]).gameObject };
+            foreach (var h in handlers.OfType<IPointerDownHandler>()) h.OnPointerDown(data);
+            foreach (var h in handlers.OfType<IPointerUpHandler>()) h.OnPointerUp(data);
+            foreach (var h in handlers.OfType<IPointerClickHandler>()) h.OnPointerClick(data);
+            return true;
+        }
+
+        /// <summary>A drag and drop: pointer down, begin drag and drag on from's handlers, pointer
+        /// up, drop on to's, end drag on from's.</summary>
+        public static bool Drag(GameObject from, GameObject to)
+        {
+            IEventSystemHandler[] source = Handlers(from), target = Handlers(to);
+            if (source == null || target == null) return false;
+            var data = new PointerEventData { pointerPress = ((Component)source[0]).gameObject, pointerDrag = ((Component)source[0]).gameObject };
+            foreach (var h in source.OfType<IPointerDownHandler>()) h.OnPointerDown(data);
+            foreach (var h in source.OfType<IBeginDragHandler>()) h.OnBeginDrag(data);
+            foreach (var h in source.OfType<IDragHandler>()) h.OnDrag(data);
+            foreach (var h in source.OfType<IPointerUpHandler>()) h.OnPointerUp(data);
+            foreach (var h in target.OfType<IDropHandler>()) h.OnDrop(data);
+            foreach (var h in source.OfType<IEndDragHandler>()) h.OnEndDrag(data);
+            return true;
         }
 
         /// <summary>Carries out one typed command and returns what it prints.</summary>
@@ -149,6 +184,21 @@ namespace Example
                     field.Type(parts.Length > 2 ? parts[2] : "");
                     Frame();
                     return "";
+                case "drag":
+                    if (parts.Length < 3) return "usage: drag FROM TO";
+                    bool dragged = Drag(Find(arg), Find(parts[2]));
+                    Frame();
+                    return dragged ? "" : "nothing to drag from " + arg + " to " + parts[2];
+                case "scroll":
+                    string[] xy = parts.Length > 2 ? parts[2].Split(' ') : new string[0];
+                    float x, y;
+                    if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+                        || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) return "usage: scroll NAME X Y";
+                    ScrollRect scroll = Find(arg)?.GetComponent<ScrollRect>();
+                    if (scroll == null) return "no scroll view: " + arg;
+                    scroll.normalizedPosition = new Vector2(x, y);
+                    Frame();
+                    return "";
                 case "wait":
                     float seconds;
                     if (arg == null || !float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return "usage: wait SECONDS";
@@ -167,7 +217,7 @@ namespace Example
                     Application.Quit();
                     return "";
                 default:
-                    return "commands: show, click NAME, type NAME TEXT, wait SECONDS, back, pause, resume, quit";
+                    return "commands: show, click NAME, type NAME TEXT, drag FROM TO, scroll NAME X Y, wait SECONDS, back, pause, resume, quit";
             }
         }
 

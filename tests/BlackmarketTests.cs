@@ -299,7 +299,7 @@ namespace Britero.Tests
             Home();
             int pve = Player.mPlayerInfo.pveEnergy, pvp = Player.mPlayerInfo.pvpEnergy;
             OpenBag();
-            Tap(BagRow("210015"), "btn_use");
+            Do("click bag_item_infor_cell/btn_use#" + Numbered("txt_item_name", GameUtils.GetNameByTypeId("210015")));
             WaitForPrompt(Text("pve_item_use_success") + 60);
             Assert.Equal(pve + 60, Player.mPlayerInfo.pveEnergy);
 

@@ -4,7 +4,6 @@ using System.Text.Json.Nodes;
 using Britero.Core;
 using Example;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static Britero.Tests.TestHost;
@@ -107,14 +106,7 @@ namespace Britero.Tests
         /// <summary>Drags the fighter of one swap cell onto another cell, as the pointer does.</summary>
         static void Drag(GameObject from, GameObject to)
         {
-            var data = new PointerEventData();
-            EventTrigger fighter = Scene.FindChildObject(from, "img_fighter").GetComponent<EventTrigger>();
-            fighter.OnPointerDown(data);
-            fighter.OnBeginDrag(data);
-            fighter.OnDrag(data);
-            fighter.OnPointerUp(data);
-            to.GetComponent<EventTrigger>().OnDrop(data);
-            fighter.OnEndDrag(data);
+            Assert.True(Host.Drag(Scene.FindChildObject(from, "img_fighter"), to), "nothing to drag");
             Do("wait 0.2");
         }
 
@@ -141,12 +133,32 @@ namespace Britero.Tests
                 Assert.True(Instance.WaitUntil(() => Player.mPlayerLineupSlots.LineupSlots[0].FighterId == id), "the slots were not swapped");
                 Assert.Equal(id, (string)ServerSlot(0)["fighterId"]);
                 Assert.Equal(first, (string)ServerSlot(index)["fighterId"]);
+                Do("click lineup_base/btn_back");
+                OpenLineup();
+                Do("click lineup_base/toggle_swap");
+                if (!Has("lineup_fighter_swap_cell/txt_index")) Do("click lineup_base/toggle_swap");
                 Assert.Equal(Player.mPlayerFighters.GetFighterByObjId(id).GetName(), Scene.FindChildObject(SwapCell(0), "txt_fighter_name").GetComponent<Text>().text);
             }
             finally
             {
                 SetPlayerInfo("lineupSlotCount", count);
             }
+        }
+
+        [Fact]
+        public void FighterChoiceBuildsTheCellsPastItsFirstViewWhenScrolled()
+        {
+            Home();
+            while (Player.mPlayerFighters.Fighters.Count(f => f.LineupSlotId == "" && f.WingPositionIndex == -1) < 4) Give("12001");
+            OpenLineup();
+            Do("click pan_information_buttons/btn_replace");
+            WaitFor("lineup_fighter_select/btn_back");
+            GameObject[] firstView = All("lineup_fighter_select", "pan_btn_fighter");
+            Do("scroll lineup_fighter_select/scroll_rect 1 0");
+            GameObject[] lastView = All("lineup_fighter_select", "pan_btn_fighter");
+            Assert.NotEmpty(lastView);
+            Assert.Empty(lastView.Intersect(firstView));
+            Do("click lineup_fighter_select/btn_back");
         }
 
         [Fact]

@@ -42,6 +42,15 @@ namespace Britero.Tests
 
         public static string TextOf(string name) { return Host.Find(name)?.GetComponent<Text>()?.text; }
 
+        /// <summary>The number that `show` gives the object named child that reads text, among
+        /// the objects that share its path.</summary>
+        public static string Numbered(string child, string text)
+        {
+            string line = Host.Show().First(l => l.Contains("/" + child + "#") && l.EndsWith(" = " + text));
+            int end = line.IndexOf(" = "), hash = line.LastIndexOf('#', end);
+            return line.Substring(hash + 1, end - hash - 1);
+        }
+
         /// <summary>Waits for name to show, up to timeout seconds of frames.</summary>
         public static void WaitFor(string name, float timeout = 30)
         {
