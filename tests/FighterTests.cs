@@ -154,6 +154,33 @@ namespace Britero.Tests
             Assert.Equal("+" + (hp - oldHp), TextOf("fighter_level_up/txt_hp_add"));
         }
 
+        /// <summary>Of two fighters of one type, the screen stays on the one levelled.</summary>
+        [Fact]
+        public void LevelUpOfTheSecondOfOneTypeShowsThatFighter()
+        {
+            Arrange(p =>
+            {
+                SetItem(p, "210032", 1);
+                JsonObject second = (JsonObject)p["playerFighters"][0].DeepClone();
+                second["id"] = "second13001";
+                second["lineupSlotId"] = "";
+                second["level"] = 2;
+                second["exp"] = 100L;
+                p["playerFighters"].AsArray().Add(second);
+            });
+            Do("click home/btn_fighters");
+            Func<Text> cell = () => Host.Find("fighter_list").GetComponentsInChildren<Text>().FirstOrDefault(t => t.name == "txt_level" && t.text == Text("level_sign") + 2);
+            Assert.True(Instance.WaitUntil(() => cell() != null), "no cell of the second fighter");
+            cell().transform.parent.GetComponent<Button>().onClick.Invoke();
+            WaitFor("fighter_info/btn_level_up");
+            Do("click fighter_info/btn_level_up");
+            WaitFor("fighter_level_up/btn_level_up");
+            Do("click fighter_level_up/btn_level_up");
+            Assert.True(Instance.WaitUntil(() => (int)ServerPlayer()["playerFighters"][1]["level"] > 2), "the second fighter did not level up");
+            Assert.True(Instance.WaitUntil(() => TextOf("fighter_level_up/txt_level_new") == ServerPlayer()["playerFighters"][1]["level"].ToString()), "the screen shows another fighter");
+            Assert.Equal("2", TextOf("fighter_level_up/txt_level"));
+        }
+
         /// <summary>Past the player's level a level-up is refused; exp beyond it is lost, after a
         /// warning.</summary>
         [Fact]

@@ -188,6 +188,39 @@ namespace Britero.Tests
             }
         }
 
+        /// <summary>A level-10 player raises a research from 5 to its highest level, 10.</summary>
+        [Fact]
+        public void ResearchRisesToItsHighestLevel()
+        {
+            int level = Prepare(10);
+            try
+            {
+                JsonObject player = ServerPlayer();
+                player["playerResearchs"][0]["level"] = 5;
+                player["playerResearchs"][0]["exp"] = 1500L;
+                player["playerFighterMaterials"] = new JsonArray(new JsonObject { ["id"] = "research116001", ["fighterMaterialKey"] = "116001", ["count"] = 67 });
+                EnterGame();
+                Home();
+                Do("click home/btn_research");
+                WaitFor("research_list/btn_back");
+                Tap(Cell("research_mode_button", "txt_attribute", Text("name_80001")));
+                WaitFor("research_detail/btn_confirm");
+                GameObject material = Cell("research_material_button", "txt_fighter_name", Text("name_16001"));
+                for (int i = 0; i < 67; i++) Tap(material, "btn_fighter");
+                Assert.Equal("10", Shown("txt_level"));
+                Do("click research_detail/btn_confirm");
+                Assert.True(Instance.WaitUntil(() => GameData.Instance.MyPlayerData.mPlayerResearches.Researches[0].Level == 10), "the research was not upgraded");
+                Assert.Equal(10, (int)ServerPlayer()["playerResearchs"][0]["level"]);
+                Do("click research_detail/btn_back");
+                WaitFor("research_list/btn_back");
+                Assert.Equal("10", Scene.FindChildObject(Cell("research_mode_button", "txt_attribute", Text("name_80001")), "txt_level").GetComponent<Text>().text);
+            }
+            finally
+            {
+                RestoreLevel(level);
+            }
+        }
+
         /// <summary>A fighter counts its rating's research exp times its material multiplier, a
         /// material its rating's exp; the level is the highest the total reaches, and the bar shows
         /// the exp within it. Nothing is added once the research reaches the player's level.</summary>

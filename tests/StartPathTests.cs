@@ -50,6 +50,8 @@ namespace Britero.Tests
             Directory.CreateDirectory(Path.Combine(folder, "text"));
             string shipped = File.ReadAllText(Path.Combine(Resources.Folder, "text", "zhHans.json"));
             File.WriteAllText(Path.Combine(folder, "text", "zhHans.json"), shipped.Replace("\"click_here_login\": \"", "\"click_here_login\": \"Updated: "));
+            Directory.CreateDirectory(Path.Combine(folder, "data"));
+            File.Copy(Path.Combine(Resources.Folder, "data", "vip_data.json"), Path.Combine(folder, "data", "vip_data.json"));
             string saved = Path.Combine(Application.persistentDataPath, "zhHans.json");
             try
             {
@@ -61,11 +63,17 @@ namespace Britero.Tests
                 WaitFor("startPage/btn_enter");
                 Assert.True(File.Exists(saved));
                 Assert.StartsWith("Updated: ", Text("click_here_login"));
+
+                // The installed list holds both files: the next start finds nothing to update.
+                Game.Instance.ExitToSplash();
+                WaitFor("startPage/btn_enter");
+                Assert.False(Has("resource_update_message_box/btn_confirm"));
             }
             finally
             {
                 StandIn.App.Update = null;
                 File.Delete(saved);
+                File.Delete(Path.Combine(Application.persistentDataPath, "vip_data.json"));
                 Restart();
             }
             Assert.DoesNotContain("Updated", Text("click_here_login"));

@@ -321,7 +321,7 @@ public class FighterLevelUp : Scene
             UIUtils.ShowPromptMessage(this, TextData.Instance["level_up_success"]);
 
             GameData.Instance.CurrentPlayerData.UpdateAll(data);
-            m_fighter = GameData.Instance.CurrentPlayerData.mPlayerFighters.GetFighterByTypeKey(m_oldFighter.FighterKey);
+            m_fighter = GameData.Instance.CurrentPlayerData.mPlayerFighters.GetFighterByObjId(m_oldFighter.Id);
 
             RefreshData();
         };

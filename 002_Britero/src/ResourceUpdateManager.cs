@@ -238,6 +238,7 @@ public class ResourceUpdateManager {
             contentJsonData.Add(temp);
         }
 
+        persistentRcJson["content"] = contentJsonData;
         SaveFile.Delete(m_persistentRcFileName);
         SaveFile.Save(m_persistentRcFileName, Encoding.Default.GetBytes(persistentRcJson.ToJson()));
     }

@@ -1,6 +1,7 @@
 // Game-server action of the research screen: the chosen fighters and material units are used up
 // and their research exp (fighter_rating_data, as ResearchButtonPan.GetUpdatedLevel counts it)
-// raises the research's level (research_center_level_exp: the highest row the total exp reaches).
+// raises the research's level (research_center_level_exp: the highest row the total exp reaches,
+// short of the last).
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -47,7 +48,8 @@ namespace Server
 
             JsonObject[] levels = Table("research_center_level_exp");
             int level = (int)research["level"];
-            for (int i = 0; i < levels.Length && exp >= (long)levels[i]["exp"]; i++) level = i;
+            // The last row is only the next level's exp that the screens read at the highest level.
+            for (int i = 0; i < levels.Length - 1 && exp >= (long)levels[i]["exp"]; i++) level = i;
             research["exp"] = exp;
             research["level"] = level;
             return Ok(new JsonObject
