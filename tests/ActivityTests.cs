@@ -159,6 +159,17 @@ namespace Britero.Tests
             });
         }
 
+        /// <summary>Before the supplies' hours a new player's page counts down to them.</summary>
+        [Fact]
+        public void SuppliesPageCountsDownToTheirHours()
+        {
+            At(0, 10, 0, () =>
+            {
+                NewPlayerOnPage("get_supplies");
+                Assert.True(Instance.WaitUntil(() => TextOf("activity_get_supplies/txt_has_get")?.StartsWith("01:5") == true), "no countdown to 12:00");
+            });
+        }
+
         [Fact]
         public void SuppliesAreRefusedOnceTheirHoursEnd()
         {

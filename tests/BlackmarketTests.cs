@@ -263,7 +263,7 @@ namespace Britero.Tests
             Tap(BagRow("220001"), "btn_use");
             PackShows(Text("congratulate_get"), "880001", "210015", "20001");
             Assert.Equal(0, ItemCount("220001"));
-            Assert.Contains(Player.mPlayerMissiles.Missiles, m => m.MissileKey == "20001" && m.IsInnateMissile == 0);
+            Assert.Contains(Player.mPlayerMissiles.Missiles, m => m.MissileKey == "20001" && m.IsInnateMissile == 0 && m.Exp == 200);
 
             Tap(BagRow("210022"), "btn_use");
             PackShows(Text("congratulate_get"), "880001", "210016");
@@ -292,7 +292,7 @@ namespace Britero.Tests
             Assert.Equal(0, ItemCount("210033"));
         }
 
-        /// <summary>Energy items add their energy; the pvp badge only refills an empty day.</summary>
+        /// <summary>Energy items add their energy; the pvp badge only refills an empty day, to its max.</summary>
         [Fact]
         public void BagEnergyItemsAddEnergy()
         {
@@ -310,6 +310,11 @@ namespace Britero.Tests
             Tap(BagRow("210028"), "btn_use");
             Assert.Equal(Text("pvp_badge_has_enough"), CloseMessageBox());
             Assert.Equal(1, ItemCount("210028"));
+            ServerPlayer()["playerInfo"]["pvpEnergy"] = 0;
+            ServerPlayer()["playerInfo"]["pvpEnergyFullTime"] = DateTimeOffset.UtcNow.AddMinutes(100).ToUnixTimeMilliseconds();
+            Tap(BagRow("210028"), "btn_use");
+            Assert.True(Instance.WaitUntil(() => ItemCount("210028") == 0), "the badge was not used");
+            Assert.Equal(10, Player.mPlayerInfo.pvpEnergy);
         }
 
         /// <summary>The fighter exp item leads to the fighter list, the equipment metals to the

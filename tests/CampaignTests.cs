@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Britero.Core;
+using Server;
 using UnityEngine;
 using Xunit;
 using static Britero.Tests.TestHost;
@@ -23,7 +24,7 @@ namespace Britero.Tests
         static PlayerInfo Info { get { return GameData.Instance.MyPlayerData.mPlayerInfo; } }
 
         /// <summary>The server's player set up by change (after the campaign is opened up to
-        /// lastLevelKey, the levels before it won with `stars` stars, 60 energy, no sweep
+        /// lastLevelKey, the levels before it won with `stars` stars, full energy (60), no sweep
         /// cooldown, VIP 0) and loaded by entering the game again; then on the home screen.</summary>
         static void Campaign(string lastLevelKey, int stars, Action<JsonObject> change = null)
         {
@@ -46,6 +47,7 @@ namespace Britero.Tests
             JsonObject info = player["playerInfo"].AsObject();
             info["lastLevelDataKey"] = lastLevelKey;
             info["pveEnergy"] = 60;
+            info["pveEnergyFullTime"] = 0L;
             info["nextMultiAttackTime"] = 0L;
             info["vip"] = 0;
             change?.Invoke(player);
@@ -103,6 +105,11 @@ namespace Britero.Tests
             Assert.Equal("20", TextOf("campaign_fight_win/txt_player_exp"));
             Assert.Equal("010102", (string)ServerPlayer()["playerInfo"]["lastLevelDataKey"]);
             Assert.Equal(55, Info.pveEnergy);
+            // The top bar counts to the next point of thew, which comes back energy_restore_time (300 s) after it went.
+            Assert.True(Instance.WaitUntil(() => TimeSpan.Parse(TextOf("topInfoBar/txt_time_1_thew")) is var t && t > TimeSpan.Zero && t <= TimeSpan.FromSeconds(300)), "no countdown");
+            GameService.ClockShift = 300000;
+            try { ChangeInfo(i => { }, () => (int)ServerPlayer()["playerInfo"]["pveEnergy"] == 56); }
+            finally { GameService.ClockShift = 0; }
             Do("click campaign_fight_win/btn_continue");
             Assert.True(Instance.WaitUntil(() => !Has("level_2/img_lock") && TextOf("campaign_choose_level/txt_level_name") == BattleDataMgr.Instance.GetLevelName("010102")),
                 "the next level was not opened and selected");
@@ -161,6 +168,7 @@ namespace Britero.Tests
             Campaign("010102", 3, p =>
             {
                 p["playerInfo"]["pveEnergy"] = 0;
+                p["playerInfo"]["pveEnergyFullTime"] = DateTimeOffset.UtcNow.AddHours(5).ToUnixTimeMilliseconds();
                 p["playerItems"].AsArray().OfType<JsonObject>().First(i => (string)i["itemKey"] == "210015")["count"] = 1;
             });
             OpenChapter1();
@@ -218,7 +226,7 @@ namespace Britero.Tests
             WaitForPrompt("no_enough_attack_count");
             Do("click message_box_two_button/btn_cancel");
 
-            ChangeInfo(i => i["pveEnergy"] = 0, () => Info.pveEnergy == 0);
+            ChangeInfo(i => { i["pveEnergy"] = 0; i["pveEnergyFullTime"] = DateTimeOffset.UtcNow.AddHours(5).ToUnixTimeMilliseconds(); }, () => Info.pveEnergy == 0);
             SelectLevel(2);
             Do("click campaign_base/btn_fight");
             WaitFor("message_box_two_button/btn_confirm");

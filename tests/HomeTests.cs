@@ -79,8 +79,18 @@ namespace Britero.Tests
             Do("click rename/btn_confirm");
             Assert.True(Instance.WaitUntil(() => !Has("rename/btn_confirm")), "the rename dialog stayed");
             Assert.Equal(name, (string)ServerPlayer()["playerInfo"]["nickName"]);
+            Assert.Equal(0, ItemCount("210027"));
             Home();
             Assert.Equal(name, TextOf("home/txt_player_name"));
+
+            // The card is used up: another rename is refused.
+            SceneManager.Instance.PushScene("RenameScene", null, null, true, false);
+            WaitFor("rename/btn_confirm");
+            Do("type rename/input_name Other");
+            Do("click rename/btn_confirm");
+            Assert.Equal(Text("server_exception_error"), CloseMessageBox());
+            Do("click rename/btn_cancel");
+            Assert.Equal(name, (string)ServerPlayer()["playerInfo"]["nickName"]);
         }
 
         [Fact]
@@ -144,12 +154,13 @@ namespace Britero.Tests
             Assert.True(Instance.WaitUntil(() => !Has("notice/btn_confirm")), "the notice stayed");
         }
 
-        /// <summary>A good code adds its award once; a wrong or used one shows its error.</summary>
+        /// <summary>A good code gives its award once (items and gold; the next log-in reads them);
+        /// a wrong or used one shows its error.</summary>
         [Fact]
         public void GiftCodeAddsItsAwardOnce()
         {
             Home();
-            int energy = ItemCount("210015"), smallEnergy = ItemCount("210016");
+            int energy = ItemCount("210015"), smallEnergy = ItemCount("210016"), coins = GameData.Instance.MyPlayerData.mPlayerInfo.coins;
             Do("click home/btn_setting");
             WaitFor("system_set/btn_exchange");
             Do("click system_set/btn_exchange");
@@ -163,6 +174,7 @@ namespace Britero.Tests
             WaitFor("blackmarket_gift_info/btn_confirm");
             Assert.Equal(energy + 1, ItemCount("210015"));
             Assert.Equal(smallEnergy + 2, ItemCount("210016"));
+            Assert.Equal((coins + 50).ToString(), TextOf("topInfoBar/txt_gold"));
             Do("click blackmarket_gift_info/btn_confirm");
 
             Do("click system_set/btn_exchange");
@@ -171,6 +183,8 @@ namespace Britero.Tests
             Do("click system_exchange_gift/btn_exchange");
             Assert.True(Instance.WaitUntil(() => TextOf("system_exchange_gift/prompt/txt_prompt") == Text("exchange_error_code1")), "no error for a used code");
             Assert.Equal(energy + 1, ItemCount("210015"));
+            EnterGame();
+            Assert.Equal(coins + 50, GameData.Instance.MyPlayerData.mPlayerInfo.coins);
         }
 
         [Fact]

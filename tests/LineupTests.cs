@@ -231,6 +231,10 @@ namespace Britero.Tests
                 Do("click missile_select/btn_confirm");
                 WaitFor("missile_upgrade/btn_confirm");
                 Assert.Equal("400", TextOf("missile_upgrade/txt_expend_cash"));
+                // The new player's missile starts level 1 (300 exp of rating 3); the 200 more go on to level 2's 600.
+                Assert.Equal("1", TextOf("missile_information_pan/txt_level"));
+                Assert.Equal("1", TextOf("missile_information_pan/txt_level_change"));
+                Assert.Equal("200/600", TextOf("missile_information_pan/txt_exp_change"));
 
                 int cash = (int)ServerPlayer()["playerInfo"]["cash"];
                 int count = Player.mPlayerMissiles.Missiles.Count;

@@ -150,7 +150,7 @@ namespace Server
             if (window < 0 || (int)activity["getSupplyValue"] >= window + 1) return Answer(ErrorActNotNow, null);
             activity["getSupplyValue"] = window + 1;
             JsonObject info = caller.Player["playerInfo"].AsObject();
-            info["pveEnergy"] = (int)info["pveEnergy"] + (int)Config()["daily_energy_bonus"];
+            AddEnergy(info, "pveEnergy", (int)Config()["daily_energy_bonus"]);
             var answer = new JsonObject { ["playerInfo"] = info.DeepClone() };
             ActCountTask(caller.Player, TaskSupplies, answer);
             return Ok(answer);

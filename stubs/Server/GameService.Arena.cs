@@ -27,7 +27,6 @@ namespace Server
         [Action("getPvpInfo")]
         Reply GetPvpInfo(Caller caller, JsonObject command)
         {
-            RestorePvpEnergy(caller.Player);
             return Ok(PvpAnswer(caller));
         }
 
@@ -39,12 +38,8 @@ namespace Server
             int rank = LadderRank(caller.Player);
             if (!Opponents(rank).Contains(defenderRank)) return BadRequest();
             JsonObject info = caller.Player["playerInfo"].AsObject();
-            RestorePvpEnergy(caller.Player);
-            int energy = (int)info["pvpEnergy"];
-            if (energy < 1) return Answer(ErrorNoEnoughPvpEnergy, null);
-            info["pvpEnergy"] = energy - 1;
-            if (energy - 1 < (int)info["maxPvpEnergy"])
-                info["pvpEnergyFullTime"] = Math.Max((long)info["pvpEnergyFullTime"], Now) + PvpEnergyRestoreTime();
+            if ((int)info["pvpEnergy"] < 1) return Answer(ErrorNoEnoughPvpEnergy, null);
+            AddEnergy(info, "pvpEnergy", -1);
 
             JsonObject defender = m_ladder[defenderRank - 1];
             JsonObject defenderData = Defender(defender);
@@ -195,22 +190,6 @@ namespace Server
                 store["dailyBuyCount"] = string.Join(",", new int[rows]);
             }
             return store;
-        }
-
-        long PvpEnergyRestoreTime()
-        {
-            return (long)Config()["stamina_restore_time"] * 1000;
-        }
-
-        /// <summary>The challenges that came back since they were spent: the most less one for each
-        /// restore time still to go before pvpEnergyFullTime.</summary>
-        void RestorePvpEnergy(JsonObject player)
-        {
-            JsonObject info = player["playerInfo"].AsObject();
-            long restore = PvpEnergyRestoreTime();
-            long left = (long)info["pvpEnergyFullTime"] - Now;
-            int back = (int)info["maxPvpEnergy"] - (left <= 0 ? 0 : (int)((left + restore - 1) / restore));
-            if ((int)info["pvpEnergy"] < back) info["pvpEnergy"] = back;
         }
 
         static string Today { get { return DateTime.UtcNow.ToString("yyyy-MM-dd"); } }

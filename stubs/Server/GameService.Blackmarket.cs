@@ -164,12 +164,12 @@ namespace Server
             return Ok(StoreAnswer(caller.Player, answer));
         }
 
-        /// <summary>One energy item of that type: its param added to the energy.</summary>
-        Reply UseEnergyItem(Caller caller, string itemTypeId, string energy)
+        /// <summary>One energy item of that type: its param (or count, when given) added to the energy.</summary>
+        Reply UseEnergyItem(Caller caller, string itemTypeId, string energy, int count = 0)
         {
             var answer = new JsonObject();
             TakeItem(caller.Player, itemTypeId, 1, answer, true);
-            Add(caller.Player["playerInfo"].AsObject(), energy, (int)TableRow("item_type", itemTypeId)["param"]);
+            AddEnergy(caller.Player["playerInfo"].AsObject(), energy, count > 0 ? count : (int)TableRow("item_type", itemTypeId)["param"]);
             return Ok(StoreAnswer(caller.Player, answer));
         }
 
@@ -185,12 +185,12 @@ namespace Server
             return UseEnergyItem(caller, (string)command["itemTypeId"], "pvpEnergy");
         }
 
-        /// <summary>The pvp badge (210028) refills the day's challenges only when none are left.</summary>
+        /// <summary>The pvp badge (210028) refills the day's challenges, up to their max, only when none are left.</summary>
         [Action("usePvpBadge")]
         Reply UsePvpBadge(Caller caller, JsonObject command)
         {
             if ((int)caller.Player["playerInfo"]["pvpEnergy"] > 0) return Answer(ErrorPvpDailyCountNotZero, null);
-            return UseEnergyItem(caller, "210028", "pvpEnergy");
+            return UseEnergyItem(caller, "210028", "pvpEnergy", (int)caller.Player["playerInfo"]["maxPvpEnergy"]);
         }
     }
 }

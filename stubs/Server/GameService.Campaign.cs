@@ -49,7 +49,7 @@ namespace Server
             {
                 int damage;
                 int star = Decide(player, level, out damage);
-                info["pveEnergy"] = (int)info["pveEnergy"] - PveEnergyCost;
+                AddEnergy(info, "pveEnergy", -PveEnergyCost);
                 levelData["dailyAttackCount"] = (int)levelData["dailyAttackCount"] + 1;
                 levelData["updatedAt"] = Now;
                 var result = new JsonObject { ["result"] = star, ["battleSeed"] = Random.Shared.Next(1, int.MaxValue), ["battleDamage"] = damage,
@@ -159,7 +159,7 @@ namespace Server
             if (chapterData == null || (int)chapterData["energyRewardState"] == 1
                 || (int)chapterData["currentChapterStarCount"] < (int)chapterData["chapterStarCountMax"])
                 return BadRequest();
-            info["pveEnergy"] = (int)info["pveEnergy"] + (int)TableRow("chapter_data", chapterKey)["energy_reward"];
+            AddEnergy(info, "pveEnergy", (int)TableRow("chapter_data", chapterKey)["energy_reward"]);
             chapterData["energyRewardState"] = 1;
             return Ok(new JsonObject { ["playerInfo"] = info.DeepClone(), ["updatedChapterDatas"] = new JsonArray(chapterData.DeepClone()) });
         }

@@ -1,5 +1,5 @@
 // Game-server actions of the account-level screens: the tutorial's progress, renaming, gift codes
-// (GiftCodes.json: each code's award, "itemKey:count,..."; one use per player), the mails, and the
+// (GiftCodes.json: each code's award, "typeKey:count,..."; one use per player), the mails, and the
 // debug and last-battle calls no screen makes.
 using System;
 using System.Collections.Generic;
@@ -26,11 +26,14 @@ namespace Server
             string nickName = ((string)command["nickName"] ?? "").Trim();
             if (nickName.Length == 0) return Answer(ErrorInvalidNickname, null);
             if (m_playersById.Values.Any(p => p != caller.Player && (string)p["playerInfo"]["nickName"] == nickName)) return Answer(ErrorDuplicateNickname, null);
+            var answer = new JsonObject();
+            TakeItem(caller.Player, "210027", 1, answer, true); // the rename card: none, a bad request
             caller.Player["playerInfo"]["nickName"] = nickName;
-            return RefreshPlayerInfo(caller, command);
+            answer["playerInfo"] = caller.Player["playerInfo"].DeepClone();
+            return Ok(answer);
         }
 
-        /// <summary>cmd 0 with the award added to the items; 1 for a code not in the table, 2 for
+        /// <summary>cmd 0 with the award given (see Give); 1 for a code not in the table, 2 for
         /// one the player has used.</summary>
         [Action("getAwardWithCode")]
         Reply GetAwardWithCode(Caller caller, JsonObject command)
@@ -44,8 +47,8 @@ namespace Server
 
             string award = (string)codes[code];
             var answer = new JsonObject { ["cmd"] = 0, ["awardStr"] = award };
-            foreach (string[] kv in award.Split(',').Select(p => p.Split(':')))
-                Updated(answer, "updatedItems", AddItem(caller.Player, kv[0], int.Parse(kv[1])));
+            GiveAll(caller.Player, award, 1, answer);
+            answer["playerInfo"] = caller.Player["playerInfo"].DeepClone();
             return Ok(answer);
         }
 

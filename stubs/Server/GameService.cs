@@ -91,6 +91,8 @@ namespace Server
             int? uid = m_users.UidOfSessionKey((string)request["header"]?["sk"]);
             if (uid == null) return Answer(ErrorSessionEnded, null);
             var caller = new Caller { Uid = uid.ToString(), Player = Reparsed(PlayerByUid(uid.ToString())) };
+            // The energies that came back since the player's last action.
+            if (caller.Player != null) foreach (string energy in new[] { "pveEnergy", "pvpEnergy" }) RestoreEnergy(caller.Player["playerInfo"].AsObject(), energy);
             // Every action but the ones that make or look up a player needs the caller's player.
             if (caller.Player == null && method.GetParameters()[0].Name != "anyCaller") return BadRequest();
             try
@@ -200,10 +202,12 @@ namespace Server
                 fighter[stat] = (int)fighterType["base_" + stat];
             string missileKey = (string)fighterType["id_innate_missile"];
             doc["playerMissiles"][0]["missileKey"] = missileKey;
+            doc["playerMissiles"][0]["exp"] = MissileStartExp(missileKey);
             doc["playerGallery"]["fighterKeys"] = new JsonArray(fighterKey);
             doc["playerGallery"]["missileKeys"] = new JsonArray(missileKey);
             m_playersByUid[anyCaller.Uid] = doc;
             m_playersById[playerId] = doc;
+            ActNewDay(doc);
             return Ok((JsonObject)doc.DeepClone());
         }
 
@@ -315,10 +319,10 @@ namespace Server
         static int TypeOfKey(string key) { return int.Parse(key.Substring(0, key.Length - 4)); }
 
         /// <summary>A new missile at level 1, out of any lineup (isInnate 1: a fighter's own).</summary>
-        static JsonObject NewMissile(JsonObject player, string missileKey, int isInnate, JsonObject answer)
+        JsonObject NewMissile(JsonObject player, string missileKey, int isInnate, JsonObject answer)
         {
             var missile = new JsonObject { ["id"] = NewId("m"), ["missileKey"] = missileKey, ["lineupSlotId"] = "", ["isInnateMissile"] = isInnate,
-                ["level"] = 1, ["exp"] = 0, ["expInCurrentLevel"] = 0 };
+                ["level"] = 1, ["exp"] = MissileStartExp(missileKey), ["expInCurrentLevel"] = 0 };
             player["playerMissiles"].AsArray().Add(missile);
             Updated(answer, "updatedMissiles", missile);
             return missile;
@@ -425,6 +429,42 @@ namespace Server
         {
             return Enumerable.Range(1, 8).Select(i => ((string)row["enemy" + i]).Split(',')).Where(e => e[0] != "-1")
                 .Select(e => e.Skip(1).Take(4).Select(long.Parse).ToArray());
+        }
+
+        // The energies of playerInfo (pveEnergy: thew, pvpEnergy: the arena's challenges): each
+        // comes back one a restore time (energy_restore_time, stamina_restore_time seconds) up to
+        // its max, which it reaches at its full time (pveEnergyFullTime, pvpEnergyFullTime).
+        long EnergyRestoreTime(string energy)
+        {
+            return (long)Config()[energy == "pveEnergy" ? "energy_restore_time" : "stamina_restore_time"] * 1000;
+        }
+
+        static string MaxOf(string energy) { return "max" + char.ToUpper(energy[0]) + energy.Substring(1); }
+
+        /// <summary>The energy that came back since it was spent: the most less one for each
+        /// restore time still to go before its full time.</summary>
+        void RestoreEnergy(JsonObject info, string energy)
+        {
+            long restore = EnergyRestoreTime(energy);
+            long left = (long)info[energy + "FullTime"] - Now;
+            int back = (int)info[MaxOf(energy)] - (left <= 0 ? 0 : (int)((left + restore - 1) / restore));
+            if ((int)info[energy] < back) info[energy] = back;
+        }
+
+        /// <summary>Adds count (less when negative) to the energy; its full time moves a restore
+        /// time later for each point it goes below its max, earlier for each point it comes back.</summary>
+        void AddEnergy(JsonObject info, string energy, int count)
+        {
+            int max = (int)info[MaxOf(energy)], before = (int)info[energy];
+            info[energy] = before + count;
+            int below = Math.Max(0, max - before - count) - Math.Max(0, max - before);
+            if (below != 0) info[energy + "FullTime"] = Math.Max((long)info[energy + "FullTime"], Now) + below * EnergyRestoreTime(energy);
+        }
+
+        /// <summary>The exp a missile starts level 1 at: its rating's in missile_level_exp's first row.</summary>
+        int MissileStartExp(string missileKey)
+        {
+            return (int)Table("missile_level_exp")[0]["rating_" + (int)TableRow("missile_type", missileKey)["rating"] + "_exp"];
         }
     }
 }
