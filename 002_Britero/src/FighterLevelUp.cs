@@ -307,7 +307,7 @@ public class FighterLevelUp : Scene
 
     /// <summary>
     /// Sends the item-use request. The fighter is reloaded from the refreshed player data, keyed by
-    /// FighterKey, so the server's result is shown.
+    /// its id, so the server's result is shown.
     /// </summary>
     void DoLevelUp(int itemNeed)
     {
