@@ -60,6 +60,7 @@ namespace Britero.Tests
                 Assert.EndsWith("BattleResultAction", first.Split(';')[0]);
                 Assert.Contains("NewRoundAction", first);
                 Assert.IsType<BattleScene>(SceneManager.Instance.CurrentScene);
+                Assert.Matches(@"^[^?]+$", TextOf("txt_round")); // the round counter's text, not "?battle_round"
 
                 FirstBattleGroups();
                 Assert.Equal(first, Fight(5, BattleManager.BattleType.FirstBattle, false, out frames));
