@@ -155,11 +155,27 @@ namespace Britero.Tests
             Do("click blackmarket_base/btn_buy");
             WaitForPrompt(Text("can_not_buy_anymore_today"));
             Assert.Equal(150, (int)ServerPlayer()["playerInfo"]["coins"]);
+
+            // The server holds to the day's limit and to its own price, whatever the request says.
+            int refused = 0;
+            HttpClient.BuyStoreItem("210015", 1, 0, data => { }, code => refused = code);
+            Assert.True(Instance.WaitUntil(() => refused == (int)HttpError.ErrorNotMeetBuyCondition), "the buy past the limit was not refused");
+            HttpClient.BuyStoreItem("210017", 1, 0, data => Player.UpdateAll(data));
+            Assert.True(Instance.WaitUntil(() => Player.mPlayerInfo.coins == 130), "the row's price was not charged");
         }
 
-        /// <summary>The gift pack needs VIP 1 to buy from the list; its information page buys it.</summary>
+        static void SetVip(int vip)
+        {
+            ServerPlayer()["playerInfo"]["vip"] = vip;
+            Do("pause");
+            Do("resume");
+            Assert.True(Instance.WaitUntil(() => Player.mPlayerInfo.vip == vip), "the VIP level was not read back");
+        }
+
+        /// <summary>The gift pack needs VIP 1, from the list and from its information page (which
+        /// checks nothing itself: the server refuses); at VIP 1 the information page buys it.</summary>
         [Fact]
-        public void GiftPackIsBoughtFromItsInformation()
+        public void GiftPackNeedsVip1FromEitherPage()
         {
             HomeWithCoins(200);
             int packs = ItemCount("220001");
@@ -167,16 +183,28 @@ namespace Britero.Tests
             Row("blackmarket_base/blackmarket_scroll_rect", "blackmarket_gift_cell", "txt_name", Text("name_220001")).GetComponent<Button>().onClick.Invoke();
             Do("click blackmarket_base/btn_buy");
             WaitForPrompt(Text("no_enough_vip_level"));
-            Assert.Equal(packs, ItemCount("220001"));
 
             Do("click blackmarket_base/btn_information");
             WaitFor("blackmarket_gift_info/btn_buy");
             Assert.Equal(Text("gift_information"), TextOf("blackmarket_gift_info_pan/txt_gift_information"));
             Do("click blackmarket_gift_info/btn_buy");
-            WaitForPrompt(Text("buy_success"));
-            Assert.True(Instance.WaitUntil(() => !Has("blackmarket_gift_info/btn_buy")), "the gift information stayed");
-            Assert.Equal(packs + 1, ItemCount("220001"));
-            Assert.Equal(140, Player.mPlayerInfo.coins);
+            Assert.True(Instance.WaitUntil(() => !Has("waiting")), "no answer");
+            Assert.Equal(packs, ItemCount("220001"));
+            Assert.Equal(200, (int)ServerPlayer()["playerInfo"]["coins"]);
+
+            SetVip(1);
+            try
+            {
+                Do("click blackmarket_gift_info/btn_buy");
+                WaitForPrompt(Text("buy_success"));
+                Assert.True(Instance.WaitUntil(() => !Has("blackmarket_gift_info/btn_buy")), "the gift information stayed");
+                Assert.Equal(packs + 1, ItemCount("220001"));
+                Assert.Equal(140, Player.mPlayerInfo.coins);
+            }
+            finally
+            {
+                SetVip(0);
+            }
         }
 
         /// <summary>The first-recharge popup of the home screen leads to the recharge tab. Its pay
@@ -257,12 +285,12 @@ namespace Britero.Tests
         {
             Home();
             int coins = (int)ServerPlayer()["playerInfo"]["coins"];
-            int smallEnergy = ItemCount("210016"), material = MaterialCount("113001");
+            int smallEnergy = ItemCount("210016"), material = MaterialCount("113001"), packs = ItemCount("220001");
             OpenBag();
 
             Tap(BagRow("220001"), "btn_use");
             PackShows(Text("congratulate_get"), "880001", "210015", "20001");
-            Assert.Equal(0, ItemCount("220001"));
+            Assert.Equal(packs - 1, ItemCount("220001"));
             Assert.Contains(Player.mPlayerMissiles.Missiles, m => m.MissileKey == "20001" && m.IsInnateMissile == 0);
 
             Tap(BagRow("210022"), "btn_use");

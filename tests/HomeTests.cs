@@ -226,5 +226,27 @@ namespace Britero.Tests
                 FrameLoop.QuitRequested = false;
             }
         }
+
+        /// <summary>getMailAward (no screen calls it): the new player's award mail gives its award
+        /// once; a claimed mail or a system mail is refused.</summary>
+        [Fact]
+        public void AnAwardMailGivesItsAwardOnce()
+        {
+            Home();
+            PlayerData me = GameData.Instance.MyPlayerData;
+            int coins = me.mPlayerInfo.coins, smallEnergy = ItemCount("210016");
+            HttpClient.GetMailAward("ml1", data => me.UpdateAll(data));
+            Assert.True(Instance.WaitUntil(() => me.mPlayerMails.GetMailByObjId("ml1").State == 2), "the award was not given");
+            Assert.Equal(coins + 50, me.mPlayerInfo.coins);
+            Assert.Equal(smallEnergy + 1, ItemCount("210016"));
+            foreach (string mail in new[] { "ml1", "ml2" })
+            {
+                int refused = 0;
+                HttpClient.GetMailAward(mail, data => { }, code => refused = code);
+                Assert.True(Instance.WaitUntil(() => refused != 0), mail + " was not refused");
+                CloseMessageBox();
+            }
+            Assert.Equal(coins + 50, (int)ServerPlayer()["playerInfo"]["coins"]);
+        }
     }
 }

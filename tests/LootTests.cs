@@ -161,17 +161,28 @@ namespace Britero.Tests
             });
         }
 
+        /// <summary>The win gives the fragment, and exp to each lineup fighter for the enemy's
+        /// level (10 for each of the NPC's 10); getLastBattleInfo (no screen calls it) answers
+        /// that fight.</summary>
         [Fact]
-        public void LootingAnNpcGivesTheFragment()
+        public void LootingAnNpcGivesTheFragmentAndFighterExp()
         {
-            AtLevel(2, () =>
+            AtLevel(10, () =>
             {
                 SetFragment(ServerPlayer(), "125110", 0);
+                Fighter[] lineup = Me.mPlayerFighters.Fighters.Where(f => f.LineupSlotId != "").ToArray();
+                long exp = lineup.Sum(f => f.Exp);
                 Do("click challenge_home/btn_loot_fragment");
                 ClickBeside("loot_fragment_homepage", string.Format(Text("fragment_part"), 1), "btn_loot", "txt_part");
                 ClickBeside("loot_fragment_enemy_list", Text("npc_name_1"), "btn_loot");
                 FightPlaysThen("loot_fragment_win/btn_continue");
                 Assert.Equal(1, FragmentNum("125110"));
+                Assert.Contains(Host.Find("loot_fragment_win").GetComponentsInChildren<Text>(), t => t.name == "txt_exp" && t.text == "+100");
+                Assert.Equal(exp + 100 * lineup.Length, lineup.Sum(f => Me.mPlayerFighters.GetFighterByObjId(f.Id).Exp));
+                LitJson.JsonData last = null;
+                HttpClient.GetLastBattleInfo(data => last = data);
+                Assert.True(Instance.WaitUntil(() => last != null), "no last fight");
+                Assert.Equal(100, (int)last["result"]["fighterExp"]);
                 Do("click loot_fragment_win/btn_continue");
                 Do("click loot_fragment_enemy_list/btn_back");
                 Assert.True(Instance.WaitUntil(() => SceneManager.Instance.CurrentScene.GetType().Name == "LootFragmentBaseScene"), "not back on the fragment page");
@@ -249,12 +260,27 @@ namespace Britero.Tests
             });
         }
 
-        /// <summary>Another player's field is taken by beating its holder; the report tells of
-        /// the fight.</summary>
+        /// <summary>The texts of the oil field's reports, from its page.</summary>
+        static string[] Reports()
+        {
+            Click("loot_oil_field_home_page/btn_report");
+            WaitFor("loot_oil_field_battle_progress/btn_confirm");
+            string[] texts = Host.Find("loot_oil_field_battle_progress").GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
+            Do("click loot_oil_field_battle_progress/btn_confirm");
+            return texts;
+        }
+
+        static string Report(string key, string name)
+        {
+            return string.Format(Text(key), Text("oil_filed_name_no_num0"), name, 0, 1, Text("oil_field1"));
+        }
+
+        /// <summary>Another player's field is taken by beating its holder; the taker's report
+        /// tells of its occupation, the holder's of the attack by the taker.</summary>
         [Fact]
         public void TakingAHeldFieldFightsItsHolder()
         {
-            string name = (string)OtherPlayer()["playerInfo"]["nickName"];
+            string name = (string)OtherPlayer()["playerInfo"]["nickName"], me = null;
             AtLevel(3, () =>
             {
                 Do("click challenge_home/btn_loot_oil_field");
@@ -270,17 +296,20 @@ namespace Britero.Tests
                 Assert.True(Instance.WaitUntil(() => SceneManager.Instance.CurrentScene is BattleScene), "no fight");
                 WaitForPrompt("loot_oil_field_home_page", Text("occupy_oil_field_success"));
                 Assert.Equal(Me.mPlayerInfo.id, Me.mOilFieldInfos.GetOilFieldInfoByTypeKey("1").PlayerId);
-
-                Click("loot_oil_field_home_page/btn_report");
-                WaitFor("loot_oil_field_battle_progress/btn_confirm");
-                string fought = string.Format(Text("oil_report_desc21"), Text("oil_filed_name_no_num0"), name, 0, 1, Text("oil_field1"));
-                Assert.Contains(Host.Find("loot_oil_field_battle_progress").GetComponentsInChildren<Text>(), t => t.text == fought);
-                Do("click loot_oil_field_battle_progress/btn_confirm");
+                me = Me.mPlayerInfo.nickName;
+                string[] reports = Reports();
+                Assert.Contains(Report("oil_report_desc3", me), reports);
+                Assert.DoesNotContain(Report("oil_report_desc21", name), reports);
 
                 ClickBeside("loot_oil_field_home_page", Me.mPlayerInfo.nickName, "loot_oil_field_button", "txt_player_name");
                 Click("loot_oil_field_information/btn_cancel");
                 Assert.True(Instance.WaitUntil(() => Me.mOilFieldInfos.GetOilFieldInfoByTypeKey("1").PlayerId == "-1"), "not given up");
             });
+            AtLevel(3, () =>
+            {
+                Do("click challenge_home/btn_loot_oil_field");
+                Assert.Contains(Report("oil_report_desc21", me), Reports());
+            }, true);
         }
 
         /// <summary>The market shows the price now and buys all the oil at it.</summary>

@@ -30,8 +30,8 @@ namespace Server
         static long LocalMs(DateTime local) { return (long)(local - s_localEpoch).TotalMilliseconds; }
 
         /// <summary>Starts the day over once its reset time has passed: today's counts are 0 (the
-        /// month's sign-ins too in a new month), and the daily missions start again; the next
-        /// supply hour is set. The document given at log-in goes through it too.</summary>
+        /// month's sign-ins too in a new month, and the store's buys), and the daily missions start
+        /// again; the next supply hour is set. The document given at log-in goes through it too.</summary>
         void ActNewDay(JsonObject player)
         {
             DateTime today = LocalTime(Now).Date;
@@ -44,6 +44,7 @@ namespace Server
                 foreach (string count in new[] { "getSupplyValue", "fighterExpInstanceChallengedTimes", "missileExpInstanceChallengedTimes",
                     "missileExpInstanceBuyTimes", "cashBossChallengedTimes", "cashBossBuyTimes" })
                     activity[count] = 0;
+                foreach (JsonNode row in player["storeItemBuys"].AsArray().Concat(player["storeGiftPackageBuys"].AsArray())) row["dailyBuy"] = 0;
                 activity["nextResetTime"] = LocalMs(today.AddDays(1));
             }
             // The next supply hour to come

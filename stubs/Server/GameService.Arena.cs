@@ -22,7 +22,6 @@ namespace Server
 
         // The ladder: rank - 1 to its holder's document (a player's, or an NPC's).
         readonly List<JsonObject> m_ladder = new List<JsonObject>();
-        readonly Random m_battleRandom = new Random();
 
         [Action("getPvpInfo")]
         Reply GetPvpInfo(Caller caller, JsonObject command)
@@ -48,7 +47,7 @@ namespace Server
 
             JsonObject defender = m_ladder[defenderRank - 1];
             JsonObject defenderData = Defender(defender);
-            JsonObject result = BattleResult(Power(caller.Player, 0, null), Power(defender, 0, null), LineupHp(defender));
+            JsonObject result = BattleResult(caller.Player, Power(caller.Player, 0, null), Power(defender, 0, null), LineupHp(defender));
             var updatedItems = new JsonArray();
             if ((int)result["result"] > 0)
             {
@@ -225,11 +224,11 @@ namespace Server
         /// <summary>A fight's result as the screens read it: result 0 for a loss, else a star for
         /// each whole time the attacker's power holds the defender's (at most 3); the damage is
         /// all the defender's hp on a win, else its share matching the two powers.</summary>
-        JsonObject BattleResult(long power, long enemyPower, long enemyHp)
+        JsonObject BattleResult(JsonObject player, long power, long enemyPower, long enemyHp)
         {
             int stars = power > enemyPower ? (int)Math.Min(3, power / Math.Max(1, enemyPower)) : 0;
             long damage = stars > 0 ? enemyHp : enemyHp * power / Math.Max(1, enemyPower);
-            return new JsonObject { ["result"] = stars, ["battleSeed"] = (long)m_battleRandom.Next(), ["battleDamage"] = (int)damage };
+            return Battle(player, stars, damage);
         }
     }
 }

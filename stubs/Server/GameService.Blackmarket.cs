@@ -1,10 +1,11 @@
 // Game-server actions of the black market and the bag. Fighter searches read store_fighter_data:
 // per tier (draftType 0-2) the price "gold", the junior tier's "daily_free_num_limit", the free
 // search's interval "free_interval" (seconds) and the "pool" a search draws from (fighter keys and
-// "materialKey:count" entries). Store items and gift packs are bought for the coins the request
-// names. The first-recharge gift (game_server_config first_pay_gift) is given only when the player
-// has recharged (firstPayState 1), which no payment here ever sets. The bag's items give what
-// their item_type row says ("content", "param"). Recharges stay unpaid (checkPlayerCoins).
+// "materialKey:count" entries). Store items and gift packs are sold within their item_type limits
+// for the player's VIP level, at the row's price raised for each one bought today. The
+// first-recharge gift (game_server_config first_pay_gift) is given only when the player has
+// recharged (firstPayState 1), which no payment here ever sets. The bag's items give what their
+// item_type row says ("content", "param"). Recharges stay unpaid (checkPlayerCoins).
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -78,16 +79,24 @@ namespace Server
             return Ok(StoreAnswer(caller.Player, answer));
         }
 
-        /// <summary>count of a store item or gift pack (storeItemBuys, storeGiftPackageBuys) for
-        /// the coins the request names; its daily and total buy counts grow by count.</summary>
+        /// <summary>count of a store item or gift pack (storeItemBuys, storeGiftPackageBuys),
+        /// refused past its daily or total limit for the player's VIP level (item_type's
+        /// vip_buy_num_*_limit, one a VIP level, -1 last for none); each one costs the row's coins
+        /// and gold_increase for each bought today before it, at most gold_max. Its daily and total
+        /// buy counts grow by count.</summary>
         [Action("buyStoreItem")]
         Reply BuyStoreItem(Caller caller, JsonObject command)
         {
             string itemKey = (string)command["itemKey"];
             int count = (int)command["count"];
-            int coins = (int)command["coins"];
+            ActNewDay(caller.Player);
             string list = caller.Player["storeItemBuys"].AsArray().Any(r => (string)r["typeKey"] == itemKey) ? "storeItemBuys" : "storeGiftPackageBuys";
             JsonObject row = caller.Player[list].AsArray().OfType<JsonObject>().First(r => (string)r["typeKey"] == itemKey);
+            JsonObject type = TableRow("item_type", itemKey);
+            int vip = (int)caller.Player["playerInfo"]["vip"], dailyBuy = (int)row["dailyBuy"];
+            Func<string, int, bool> over = (limits, bought) => { int[] l = IntList(type[limits]); return l[l.Length - 1] != -1 && bought + count > l[vip]; };
+            if (count < 1 || over("vip_buy_num_daily_limit", dailyBuy) || over("vip_buy_num_total_limit", (int)row["totalBuy"])) return Answer(ErrorNotMeetBuyCondition, null);
+            int coins = Enumerable.Range(dailyBuy, count).Sum(n => Math.Min((int)row["coins"] + n * (int)type["gold_increase"], (int)type["gold_max"]));
             if (!Pay(caller.Player, coins)) return Answer(ErrorNoEnoughCoins, null);
             Add(row, "dailyBuy", count);
             Add(row, "totalBuy", count);

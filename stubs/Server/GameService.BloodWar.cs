@@ -82,7 +82,7 @@ namespace Server
                 }
             }
             int[] buffs = state["buffs"].AsArray().Select(b => (int)b).ToArray();
-            JsonObject result = BattleResult(Power(caller.Player, type, buffs), enemyPower, enemyHp);
+            JsonObject result = BattleResult(caller.Player, Power(caller.Player, type, buffs), enemyPower, enemyHp);
             int stars = (int)result["result"];
             if (stars > 0)
             {

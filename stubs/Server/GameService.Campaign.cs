@@ -52,8 +52,10 @@ namespace Server
                 info["pveEnergy"] = (int)info["pveEnergy"] - PveEnergyCost;
                 levelData["dailyAttackCount"] = (int)levelData["dailyAttackCount"] + 1;
                 levelData["updatedAt"] = Now;
-                var result = new JsonObject { ["result"] = star, ["battleSeed"] = Random.Shared.Next(1, int.MaxValue), ["battleDamage"] = damage,
-                    ["playerExp"] = 0, ["cash"] = 0, ["lstDropResult"] = new JsonArray() };
+                JsonObject result = Battle(player, star, damage);
+                result["playerExp"] = 0;
+                result["cash"] = 0;
+                result["lstDropResult"] = new JsonArray();
                 results.Add(result);
                 if (star == 0) continue;
 

@@ -57,11 +57,18 @@ namespace Server
             return Ok(WorldBossInfo(caller.Player));
         }
 
-        /// <summary>The mail's award is taken: state 2.</summary>
+        /// <summary>An award mail (type 1) gives its award ("itemKey:count,...") once and goes to
+        /// state 2; a system mail or a claimed one is refused.</summary>
         [Action("getMailAward")]
         Reply GetMailAward(Caller caller, JsonObject command)
         {
-            return SetMailStates(caller, new[] { (string)command["mailId"] }, 2);
+            JsonObject mail = Find(caller.Player["playerMails"], "id", (string)command["mailId"]);
+            if (mail == null || (int)mail["type"] != 1 || (int)mail["state"] == 2) return BadRequest();
+            mail["state"] = 2;
+            var answer = new JsonObject { ["updatedMails"] = new JsonArray(mail.DeepClone()) };
+            GiveAll(caller.Player, (string)mail["award"], 1, answer);
+            answer["playerInfo"] = caller.Player["playerInfo"].DeepClone();
+            return Ok(answer);
         }
 
         /// <summary>mailIdList: the mails' ids, comma-separated; unread ones become read (state 1).</summary>
@@ -91,11 +98,14 @@ namespace Server
             return Ok(new JsonObject());
         }
 
-        /// <summary>The stand-in keeps no battle records, so there is no last battle to tell of.</summary>
+        /// <summary>The player's last fight as its action answered it (see Battle); nothing before
+        /// the first.</summary>
         [Action("getLastBattleInfo")]
         Reply GetLastBattleInfo(Caller caller, JsonObject command)
         {
-            return Ok(new JsonObject());
+            JsonObject battle;
+            if (!m_lastBattles.TryGetValue((string)caller.Player["playerInfo"]["id"], out battle)) return Ok(new JsonObject());
+            return Ok(new JsonObject { ["result"] = battle.DeepClone() });
         }
     }
 }

@@ -12,17 +12,18 @@ namespace Server
     {
         // Fights without a round limit of their own last BattleComputer's 30 rounds.
         const int BattleRounds = 30;
-        // A won raid gives this much player exp and cash for each level of the enemy.
+        // A won raid gives this much player exp (and exp to each lineup fighter) and cash for each
+        // level of the enemy.
         const int LootExpPerLevel = 10;
         const int LootCashPerLevel = 100;
 
         /// <summary>The fight's result as the client plays it: result (1 won, 0 lost), battleDamage,
         /// battleSeed. The attacker's lineup deals its whole attack every round up to the round limit
         /// and wins when that reaches the enemy's hp.</summary>
-        static JsonObject Fight(JsonObject attacker, long enemyHp, int rounds)
+        JsonObject Fight(JsonObject attacker, long enemyHp, int rounds)
         {
             long damage = Math.Min(LineupFighters(attacker).Sum(f => Num(f["attack"])) * rounds, enemyHp);
-            return new JsonObject { ["result"] = damage >= enemyHp ? 1 : 0, ["battleDamage"] = (int)damage, ["battleSeed"] = (long)Random.Shared.Next(1, int.MaxValue) };
+            return Battle(attacker, damage >= enemyHp ? 1 : 0, damage);
         }
 
         static JsonObject Fragment(JsonObject player, string typeId) { return Find(player["fragmentSelfList"], "typeId", typeId); }
@@ -107,12 +108,17 @@ namespace Server
             int exp = won ? LootExpPerLevel * enemyLevel : 0, cash = won ? LootCashPerLevel * enemyLevel : 0;
             result["playerExp"] = exp;
             result["cash"] = cash;
-            result["fighterExp"] = 0;
+            result["fighterExp"] = exp;
             var data = new JsonObject { ["result"] = result, ["lootSuccess"] = won };
             if (won)
             {
                 data["updateFragmentSelfList"] = new JsonArray(ChangeFragment(player, typeId, 1).DeepClone());
                 AddPlayerExp(player, exp);
+                foreach (JsonObject fighter in LineupFighters(player))
+                {
+                    AddExp(player, fighter, exp);
+                    Updated(data, "updatedFighters", fighter);
+                }
                 player["playerInfo"]["cash"] = N(Num(player["playerInfo"]["cash"]) + cash);
             }
             data["playerInfo"] = player["playerInfo"].DeepClone();

@@ -63,8 +63,8 @@ namespace Server
             player["playerInfo"]["oil"] = N(total);
         }
 
-        /// <summary>rtype 1 a hold's oil, 2 a fight (occupyName "-1" for one the player held
-        /// against), 3 an occupation.</summary>
+        /// <summary>rtype 1 a hold's oil, 2 a fight for the player's field (occupyName: the
+        /// attacker who took it, "-1" for one the player held against), 3 an occupation.</summary>
         static void AddOilReport(JsonObject player, int rtype, JsonObject field, string occupyName, long oilNum)
         {
             if (player["oilFieldReports"] == null) player["oilFieldReports"] = new JsonArray();
@@ -105,9 +105,8 @@ namespace Server
                 won = (int)result["result"] > 0;
                 data["result"] = result;
                 data["defender"] = Defender(holder);
-                AddOilReport(player, 2, field, (string)holder["playerInfo"]["nickName"], 0);
+                AddOilReport(holder, 2, field, won ? (string)player["playerInfo"]["nickName"] : "-1", 0);
                 if (won) EndHold(field, Now);
-                else AddOilReport(holder, 2, field, "-1", 0);
             }
             if (won)
             {

@@ -41,7 +41,7 @@ namespace Server
             int pvpAdded = (int)(damage / (int)Table("world_boss_enemy_data")[0]["pvp_score_damage"]);
 
             answer = WorldBossInfo(caller.Player);
-            answer["result"] = new JsonObject { ["result"] = m_worldBossHp == 0 ? 1 : 0, ["battleSeed"] = (long)m_battleRandom.Next(), ["battleDamage"] = (int)damage };
+            answer["result"] = Battle(caller.Player, m_worldBossHp == 0 ? 1 : 0, damage);
             answer["pvpAdded"] = pvpAdded;
             answer["updatedItems"] = new JsonArray(AddItem(caller.Player, PvpPointsItem, pvpAdded).DeepClone());
             return Ok(answer);

@@ -414,6 +414,18 @@ namespace Server
 
         static long LineupHp(JsonObject doc) { return LineupFighters(doc).Sum(f => Num(f["hp"])); }
 
+        readonly Dictionary<string, JsonObject> m_lastBattles = new Dictionary<string, JsonObject>();
+
+        /// <summary>A fight's result as the screens read it (result: 0 lost, else won or its stars;
+        /// battleDamage; battleSeed, which the client plays it from), kept as the player's last
+        /// fight together with what the action adds to it.</summary>
+        JsonObject Battle(JsonObject player, int result, long damage)
+        {
+            var battle = new JsonObject { ["result"] = result, ["battleDamage"] = (int)damage, ["battleSeed"] = (long)Random.Shared.Next(1, int.MaxValue) };
+            m_lastBattles[(string)player["playerInfo"]["id"]] = battle;
+            return battle;
+        }
+
         static JsonArray LineupFighterKeys(JsonObject doc)
         {
             return new JsonArray(LineupFighters(doc).Select(f => (JsonNode)(string)f["fighterKey"]).ToArray());
