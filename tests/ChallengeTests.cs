@@ -62,8 +62,9 @@ namespace Britero.Tests
         /// <summary>The cell under a list whose text `name` is `text`.</summary>
         static GameObject Cell(string list, string name, string text)
         {
-            Text found = Host.Find(list).GetComponentsInChildren<Text>().FirstOrDefault(t => t.name == name && t.text == text);
-            Assert.True(found != null, "no cell with " + name + " " + text + " in " + list);
+            Text found = null;
+            Assert.True(Instance.WaitUntil(() => (found = Host.Find(list)?.GetComponentsInChildren<Text>().FirstOrDefault(t => t.name == name && t.text == text)) != null),
+                "no cell with " + name + " " + text + " in " + list);
             return found.transform.parent.gameObject;
         }
 
