@@ -78,17 +78,13 @@ namespace Server
         [Action("setMailReadStatus")]
         Reply SetMailReadStatus(Caller caller, JsonObject command)
         {
-            return SetMailStates(caller, ((string)command["mailIdList"]).Split(','), 1);
-        }
-
-        Reply SetMailStates(Caller caller, string[] ids, int state)
-        {
+            string[] ids = ((string)command["mailIdList"]).Split(',');
             var mails = caller.Player["playerMails"].AsArray().OfType<JsonObject>().Where(m => ids.Contains((string)m["id"])).ToArray();
             if (mails.Length != ids.Length) return BadRequest();
             var updated = new JsonArray();
             foreach (JsonObject mail in mails)
             {
-                if ((int)mail["state"] < state) mail["state"] = state;
+                if ((int)mail["state"] < 1) mail["state"] = 1;
                 updated.Add(mail.DeepClone());
             }
             return Ok(new JsonObject { ["updatedMails"] = updated });
