@@ -121,11 +121,13 @@ public class ActivityItem
 		if (amount < 1000) // 3位
 		{
 			m_txtAmount.text = string.Empty + amount;
+			m_imgNumberBg.gameObject.SetActive (true);
 			m_txtValue.gameObject.SetActive (false);
 		}
 		else 
 		{
 			m_txtValue.text = string.Empty + amount;
+			m_txtValue.gameObject.SetActive (true);
 			m_imgNumberBg.gameObject.SetActive (false);
 		}
 
