@@ -211,6 +211,15 @@ namespace Britero.Tests
                 Assert.Equal("won 3 3 campaign_hold_n_round_success stayed", Outcome(7, 2, 0));
                 Assert.Matches("^won \\d+ [1-3] campaign_enemy_hp_below fled$", Outcome(8, 50, 0));
                 Assert.Matches("^won \\d+ 2 campaign_kill_n_enemy fled$", Outcome(9, 1, 0));
+
+                // My front-row missile kills the named second slot in round 2 before it hits the
+                // third and fourth: their damage checks keep the campaign's end.
+                level["enemy2"] = "12001,100,200,50,100,20001,1";
+                level["enemy4"] = "12001,2000,200,50,100,20001,1";
+                enemy.Init(1);
+                enemy.SetFromLevelData(level, "1-1");
+                Group(0, "12001,6000,400,100,300,25001,1");
+                Assert.Equal("won 2 2 campaign_centain_enemy_killed stayed", Outcome(5, 2, 0));
             }
             finally
             {

@@ -927,10 +927,11 @@ public class BattleComputer
 				defender.Hp -= move.Damages[ i ];
 				attacker.FighterGroup.TotalDamage += move.Damages[ i ];
 
-				if ( m_isCampaign )
+				if ( m_isCampaign && m_campaignResult == null )
 				{
-					// Each damage event overwrites m_campaignResult. A death check only runs when
-					// the damage check did not already end the campaign.
+					// A damage check only runs while no earlier check in this move has ended the
+					// campaign. A death check only runs when the damage check did not already end
+					// the campaign.
 					m_campaignResult = m_campaignChecker.CheckOnDamage();
 				}
 
