@@ -146,20 +146,20 @@ public class BattleDataMgr
 	public int GetLastUnlockedChapterIndex()
 	{
         JsonData recentLevel = GetLevelDataById(GameData.Instance.CurrentPlayerData.mPlayerInfo.lastLevelDataKey);
-        // The chapter lookup is indexed with the level's id_chapter as an int here, while
-        // GetChapterDataById uses a string key.
-        return (int)ChapterDataLookup[(int)recentLevel["id_chapter"]];
+        // The chapter lookup is indexed with the level's id_chapter as a string key, as
+        // GetChapterDataById does.
+        return (int)ChapterDataLookup[recentLevel["id_chapter"].ToString()];
 	}
 
     public JsonData LoadChapterLevels(int chapterIndex)
     {
         JsonData data = new JsonData();
         int chapterId = (int)ChapterData[chapterIndex]["id"]; // 1, 2, 3, 4
-        for (int i = 0; i < ChapterData.Count; ++i)
+        for (int i = 0; i < LevelData.Count; ++i)
         {
-            if ((int)ChapterData[i]["id_chapter"] == chapterId)
+            if ((int)LevelData[i]["id_chapter"] == chapterId)
             {
-                data.Add(ChapterData[i]);
+                data.Add(LevelData[i]);
             }
         }
         //关卡
