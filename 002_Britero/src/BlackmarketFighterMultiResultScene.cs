@@ -23,6 +23,7 @@ public class BlackmarketFighterMultiResultScene : Scene
 	/// so one prefab instance is reused per slot.
 	/// </summary>
 	private List<FighterButton> m_fighterButtonList;
+	private List<GameObject> m_fighterButtonObjectList;
 	
 	public override GameObject Create ()
 	{
@@ -36,6 +37,7 @@ public class BlackmarketFighterMultiResultScene : Scene
 		});
 		
 		m_fighterButtonList = new List<FighterButton> ();
+		m_fighterButtonObjectList = new List<GameObject> ();
 		
 		return RootObject;
 	}
@@ -46,11 +48,12 @@ public class BlackmarketFighterMultiResultScene : Scene
 		
 		JsonData draftResultList = (JsonData)data ["draftResultList"];
 		int count = draftResultList.Count;
-		// Buttons beyond the current count still show the last result.
+		// Buttons beyond the current count are hidden.
 		for (int i= 0; i < count; i++) {
 			FighterButton fighterButton = null;
 			if (i < m_fighterButtonList.Count) {
 				fighterButton = m_fighterButtonList [i];
+				m_fighterButtonObjectList [i].SetActive (true);
 			} else {
 				GameObject instance = InstantiatePrefab (m_holderBtnFighter.transform.parent.gameObject, "UI/Fighter/pan_btn_fighter", true);
 				int holderPosY = 0;
@@ -76,6 +79,7 @@ public class BlackmarketFighterMultiResultScene : Scene
 				fighterButton = new FighterButton ();
 				fighterButton.Create (instance);
 				m_fighterButtonList.Add (fighterButton);
+				m_fighterButtonObjectList.Add (instance);
 			}
 			
 			string objId = (string)draftResultList [i] ["key"];
@@ -103,6 +107,9 @@ public class BlackmarketFighterMultiResultScene : Scene
 				fighterButton.ShowAsMaterial();
 				fighterButton.SetMaterialCount(materialCount,-1);
 			}
+		}
+		for (int i = count; i < m_fighterButtonObjectList.Count; i++) {
+			m_fighterButtonObjectList [i].SetActive (false);
 		}
 	}
 	
