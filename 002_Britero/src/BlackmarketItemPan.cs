@@ -437,8 +437,8 @@ public class BlackmarketItemPan
             string total_buy_num_total_limit = (string)DataMgr.Instance.ItemType[type_key]["vip_buy_num_total_limit"];
             string[] vip_buy_num_total_limit_res = total_buy_num_total_limit.Split(',');
             int limitCount = int.Parse(vip_buy_num_total_limit_res[vip_buy_num_total_limit_res.Length - 1]);
-            // Indexed by VIP level, so the table needs at least vip + 1 entries or this throws.
-            int limitCountOfVip = int.Parse(vip_buy_num_total_limit_res[vip]);
+            // Indexed by VIP level; a VIP level past the end of the table uses the last entry.
+            int limitCountOfVip = vip < vip_buy_num_total_limit_res.Length ? int.Parse(vip_buy_num_total_limit_res[vip]) : limitCount;
 
             if (limitCount == -1)
             {
