@@ -17,8 +17,8 @@ namespace Britero.Tests
             Assert.NotNull(Engine.Instance);
             Watch.Instance.Reinit(3600000);
             host.Wait(1.1f);
-            // 33 frames of 1/30 s, each cut to whole milliseconds.
-            Assert.Equal(3600000 + 33 * 33, Watch.Instance.TimeStamp);
+            // 33 frames of 1/30 s, the fractions of a millisecond carried from frame to frame.
+            Assert.Equal(3600000 + 1100, Watch.Instance.TimeStamp);
             Assert.Equal("01:00:01", Watch.Instance.GetFormattedTime(Watch.Instance.TimeStamp));
             Assert.Equal(0, Watch.Instance.GetRemainingTime(Watch.Instance.TimeStamp - 5));
         }

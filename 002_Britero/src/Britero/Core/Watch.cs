@@ -26,12 +26,15 @@ namespace Britero.Core
 
         public long TimeStamp { get; private set; }
 
+        private double pendingMilliseconds;
+
         /// <summary>
         /// serverTime is in milliseconds since 1970-01-01; Now becomes that moment in local time.
         /// </summary>
         public void Reinit(long serverTime)
         {
             TimeStamp = serverTime;
+            pendingMilliseconds = 0;
 
             Now = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
             Now = Now.AddMilliseconds(serverTime);
@@ -39,9 +42,11 @@ namespace Britero.Core
 
         public void Update(float deltaTime)
         {
-            // Fractions below one millisecond are truncated on every frame, so TimeStamp can
-            // slowly fall behind Now.
-            TimeStamp += (long)(deltaTime * 1000);
+            // Fractions below one millisecond are carried over to the next frame.
+            pendingMilliseconds += deltaTime * 1000.0;
+            long wholeMilliseconds = (long)pendingMilliseconds;
+            pendingMilliseconds -= wholeMilliseconds;
+            TimeStamp += wholeMilliseconds;
             Now = Now.AddSeconds(deltaTime);
         }
 
