@@ -94,10 +94,15 @@ namespace Britero
             }
 
             // Count is read on every pass, so a handler added during dispatch is also called in
-            // the same trigger. Removing a handler during dispatch can skip the next one.
+            // the same trigger. Removing a handler during dispatch does not skip the next one.
             for (int iListener = 0; iListener < eventHandlerList.Count; iListener++)
             {
-                eventHandlerList[iListener](param);
+                EventHandler handler = eventHandlerList[iListener];
+                handler(param);
+                if (iListener < eventHandlerList.Count && eventHandlerList[iListener] != handler)
+                {
+                    iListener--;
+                }
             }
         }
 
