@@ -252,6 +252,7 @@ namespace Britero
 			
 			if (CurrentScene != null) 
 			{
+                ClearAllPushedScenes();
                 // Kept so the free methods do not destroy the scene while its exit is still
                 // running.
                 ExitingScene = CurrentScene;
