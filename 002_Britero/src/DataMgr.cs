@@ -596,9 +596,9 @@ public class DataMgr
         v["_vip_buy_num_total_limits"] = GameUtils.GetArrayJsonData<int>( v["vip_buy_num_total_limit"] );
 
         v["_vip_min_can_buy"] = 0;
-        // Scans from the top VIP level down, so _vip_min_can_buy ends as the highest index with a
+        // Scans from the lowest VIP level up, so _vip_min_can_buy ends as the lowest index with a
         // positive total limit, or 0 when none is positive.
-        for ( int k = v["_vip_buy_num_total_limits"].Count - 1; k >= 0; k-- )
+        for ( int k = 0; k < v["_vip_buy_num_total_limits"].Count; k++ )
         {
             if ( (int)v["_vip_buy_num_total_limits"][k] > 0 )
             {
@@ -675,9 +675,9 @@ public class DataMgr
         int l = curLevel;
         int r = ResearchLevelExpData.Count - 1;
         int retLevel = l;
-        // The bound r - 1 stops one level short of the last row, so the returned level is at most
-        // Count - 2.
-        for ( int i = l; i < r - 1; i++ )
+        // The bound r lets the loop reach the last row, so the returned level is at most
+        // Count - 1.
+        for ( int i = l; i < r; i++ )
         {
             int needExp = (int)ResearchLevelExpData[i + 1]["exp"] - (int)ResearchLevelExpData[i]["exp"];
             if( expAdd >= needExp )
