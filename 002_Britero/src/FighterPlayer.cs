@@ -134,10 +134,10 @@ public class FighterPlayer
     {
         // Hurt effects only show in these four animator states; in any other state the hit gets no
         // effect.
-        if (m_fighterAnimator.GetCurrentAnimatorStateInfo(0).IsName("fighter_flying")
+        if (m_fighterAnimator != null && (m_fighterAnimator.GetCurrentAnimatorStateInfo(0).IsName("fighter_flying")
             || m_fighterAnimator.GetCurrentAnimatorStateInfo(0).IsName("fighter_hurt")
             || m_fighterAnimator.GetCurrentAnimatorStateInfo(0).IsName("fighter_missile_hurt")
-            || m_fighterAnimator.GetCurrentAnimatorStateInfo(0).IsName("fighter_evade"))
+            || m_fighterAnimator.GetCurrentAnimatorStateInfo(0).IsName("fighter_evade")))
         {
             PlayEffect("node_d", effectPrefabName, duration, placeOnWorld);
         }
