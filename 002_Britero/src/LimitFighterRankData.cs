@@ -21,7 +21,8 @@ public class LimitFighterRankInfo
 
     public void Parse(JsonData data)
     {
-        PlayerRank = (int)data["playerRank"];
+        if (data.ContainsKey("playerRank"))
+            PlayerRank = (int)data["playerRank"];
         // Cleared first so re-parsing replaces the list instead of appending to it.
         PlayerLimitFighterRankList.Clear();
         for (int i = 0; i < data["rankList"].Count; i++)
