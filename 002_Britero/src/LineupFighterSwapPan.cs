@@ -66,9 +66,8 @@ public class LineupFighterSwapPan
 				for (int i = 0; i < MAX_FIGHTER_SLOT_NUMBER; i++) {
 						LineupFighterSwapCellPan cellPan = m_fighterSwapCellPanList [i];
 						LineupFighterSwapEmptyCellPan emptyCellPan = m_fighterSwapCellEmptyPanList [i];
-						// A slot past the end of LineupSlots also falls to the empty branch, but
-						// that branch still indexes lineupSlots[i], so fewer than eight slots
-						// would throw there.
+						// A slot past the end of LineupSlots also falls to the empty branch, which
+						// only refreshes the placeholder when lineupSlots[i] exists.
 						if (i < lineupSlotsCount && lineupSlots [i].FighterId != string.Empty) {
 								// The callback rebuilds all eight cells, so a change in one slot
 								// redraws the whole grid.
@@ -78,9 +77,11 @@ public class LineupFighterSwapPan
 								cellPan.SetActive (true);
 								emptyCellPan.SetActive (false);
 						} else {
-								emptyCellPan.RefreshData (lineupSlots [i], delegate() {
-										RefreshData ();
-								});
+								if (i < lineupSlotsCount) {
+										emptyCellPan.RefreshData (lineupSlots [i], delegate() {
+												RefreshData ();
+										});
+								}
 								emptyCellPan.SetActive (true);
 								cellPan.SetActive (false);
 						}
