@@ -312,7 +312,8 @@ namespace Britero.Tests
             }, true);
         }
 
-        /// <summary>The market shows the price now and buys all the oil at it.</summary>
+        /// <summary>The market shows the price now, buys all the oil at it and moves on at the next
+        /// price time.</summary>
         [Fact]
         public void OilSellsAtThePriceNow()
         {
@@ -331,6 +332,13 @@ namespace Britero.Tests
                 Assert.Equal(cash + 300 * price, Me.mPlayerInfo.cash);
                 Do("click loot_oil_field_oil_information/btn_sell");
                 WaitForPrompt("loot_oil_field_oil_information", Text("no_oil_to_sell"));
+
+                // At the next hour's price time (and its few seconds) the market moves on to it.
+                const string history = "loot_oil_field_oil_information/txt_price_history";
+                int shown = TextOf(history).Split(' ').Length;
+                Britero.Core.Watch.Instance.Reinit((Britero.Core.Watch.Instance.TimeStamp / 3600000 + 1) * 3600000 + 4000);
+                Assert.True(Instance.WaitUntil(() => TextOf(history).Split(' ').Length == shown + 1), "the price did not move on");
+                Assert.Equal(TextOf(history).Split(' ').Last(), TextOf("loot_oil_field_oil_information/txt_price"));
             });
         }
 

@@ -24,8 +24,8 @@ public class LootOilFieldOilInformationUpdate : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		//シーンが設定済みか
-		if (m_lootOilFieldOilInformationScene != null && m_nextUpdateIndex == -1) {
-			if ((Britero.Core.Watch.Instance.Now - m_nextUpdateTime).Seconds == 0) {
+		if (m_lootOilFieldOilInformationScene != null && m_nextUpdateIndex != -1) {
+			if (Britero.Core.Watch.Instance.Now >= m_nextUpdateTime) {
 				//次のデータ時間だったら
 				m_lootOilFieldOilInformationScene.RefreshData (m_oilHistoryPriceList, m_nextUpdateIndex);
 				//範囲外の場合はサーバのデータを更に取得
