@@ -48,7 +48,7 @@ public class LootOilFieldProgressBarPan {
 		//報告タイプ
 		m_txtProgressTitle.text = string.Format (TextData.Instance ["oil_report" + type]);
 		//時間
-		if (ts.Days > 1) {
+		if (ts.Days >= 1) {
 			m_txtProgressTime.text = string.Format (TextData.Instance ["progress_time_day"], ts.Days);
 		} else {
 			m_txtProgressTime.text = string.Format (TextData.Instance ["progress_time_hour"], ts.Hours);
