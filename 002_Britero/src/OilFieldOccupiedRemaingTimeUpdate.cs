@@ -21,7 +21,9 @@ public class OilFieldOccupiedRemaingTimeUpdate : MonoBehaviour {
 			m_txtRemainingTime.text = string.Format (TextData.Instance["oil_field_remain_time"], 
 				ts.Hours, ts.Minutes, ts.Seconds, m_oilFieldInfo.BuyTimes);
 		} else if (m_timeUpCallback != null) {
-			m_timeUpCallback ();
+			UnityAction callback = m_timeUpCallback;
+			m_timeUpCallback = null;
+			callback ();
 		}
 	}
 
