@@ -200,7 +200,7 @@ public class PageScrollRect : ScrollRect
         {
             this.m_targetPage = m_currentPage + 1;
             // The +1 tolerance stops a fling past the last whole page.
-            if (m_targetPage * pageWidth + 1 > content.rect.width)
+            if ((m_targetPage + 1) * pageWidth > content.rect.width + 1)
             {
                 this.m_targetPage = m_currentPage;
             }
