@@ -83,8 +83,8 @@ public class ResearchButtonPan
 			long exp = info[0];
 			int level = (int) info[1];
 			long levelExp = (long) researchLevelExpData[level]["exp"];
-			// level + 1 is read, so the level must not be the last row of the experience table.
-			long levelNextExp = (long) researchLevelExpData[level + 1]["exp"];
+			// level + 1 is read only when the level is not the last row of the experience table.
+			long levelNextExp = level + 1 < researchLevelExpData.Count ? (long) researchLevelExpData[level + 1]["exp"] : levelExp;
 			
 			long tmpExp = exp - levelExp;
 			long nextExp = levelNextExp - levelExp;
@@ -92,7 +92,7 @@ public class ResearchButtonPan
 			m_txtLevel.text = level.ToString();
 			// Progress is measured inside the current level. For example, exp 150 with thresholds
 			// 100 and 300 shows 50/200, and the slider is at 0.25.
-			m_sliderExp.value = tmpExp / (float) nextExp;
+			m_sliderExp.value = nextExp > 0 ? tmpExp / (float) nextExp : 1f;
 			m_txtExp.text = tmpExp + "/" + nextExp;
 
 			m_txtAttribute.text = research.GetName();
