@@ -53,6 +53,11 @@ public class ResearchMaterialButtonPan
 			Scene.AddButtonAction(m_btnMinus, minusAction);
 		}
 
+		m_btnFighter.onPointerDown.RemoveAllListeners ();
+		m_btnFighter.onPointerUp.RemoveAllListeners ();
+		m_btnMinus.onPointerDown.RemoveAllListeners ();
+		m_btnMinus.onPointerUp.RemoveAllListeners ();
+
 		// Holding past 0.5 s repeats the action every 0.1 s until release or the button is
 		// deactivated.
 		m_btnFighter.onPointerDown.AddListener (delegate {
