@@ -220,6 +220,9 @@ namespace Britero.Tests
         public void LimitedFighterDraftAddsTheFighterAndRanksThePlayer()
         {
             string name = NewPlayerOnPage("time_limit_fighter");
+            // The prices of one draw and of ten, as OnSearch charges them.
+            Assert.Equal("300", TextOf("time_limit_fighter/txt_gold1"));
+            Assert.Equal("3000", TextOf("time_limit_fighter/txt_gold2"));
             int fighters = GameData.Instance.MyPlayerData.mPlayerFighters.Fighters.Count;
             Do("click activity_list_base/btn_free_search_once");
             WaitFor("blackmarket_fighter_result/btn_confirm");

@@ -359,9 +359,9 @@ public class TimeLimitFighterPan : IGameActivityPage
 		m_panSearchCondition.SetActive (UIUtils.CheckOpenActivity (DataMgr.ActivityType.TimeLimitFighter));
 		
 		JsonData data = DataMgr.Instance.StoreFighterData;
-		// Both price labels show the same store entry that OnSearch charges for a single draw.
+		// The first label shows the single-draw price OnSearch charges; the second shows ten times it.
 		m_txtGold1.text = ((int)data[2]["gold"]).ToString();
-		m_txtGold2.text = ((int)data[2]["gold"]).ToString();
+		m_txtGold2.text = ((int)data[2]["gold"] * 10).ToString();
 	}
 
     public void Enter()
