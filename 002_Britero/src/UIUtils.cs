@@ -291,9 +291,13 @@ public static class UIUtils
     
     public static string GetRatingColorHex(int rating)
     {
-        // No lower clamp here, unlike GetRatingColor: ratings below 2 give a negative index, and
-        // rating 2 already maps to white.
-        return s_ratingColorsHex[rating - 2];
+        // Ratings of 2 or less map to white, as in GetRatingColor.
+        if((rating - 2) > 0)
+        {
+        	return s_ratingColorsHex[rating - 2];
+        }
+        
+        return s_ratingColorsHex[0];
     }
 
     public static Sprite GetRatingListCellEdgeSprite(int rating)
