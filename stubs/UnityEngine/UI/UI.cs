@@ -68,6 +68,10 @@ namespace UnityEngine.UI
                 }
             return true;
         }
+
+        /// <summary>Press and release: the pressed look and the selection, which nothing here draws.</summary>
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler

@@ -43,6 +43,8 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerDown(UnityEngine.EventSystems.PointerEventData eventData)
         {
+            base.OnPointerDown(eventData);
+
             // Only the left button counts, matching Button's click handling.
             if (eventData.button != UnityEngine.EventSystems.PointerEventData.InputButton.Left)
                 return;
@@ -57,6 +59,7 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerUp(UnityEngine.EventSystems.PointerEventData eventData)
         {
+            base.OnPointerUp(eventData);
             if (eventData.button != UnityEngine.EventSystems.PointerEventData.InputButton.Left)
                 return;
 
