@@ -109,9 +109,11 @@ public class DynamicList
                     {
                         cell.isCreating = true;
                         // The closure captures the cell. If ClearList runs before it fires, the
-                        // cell is built into the cleared content.
+                        // cell is no longer in the list and is not built.
                         GameUtils.DelayCall(0.02f * loadingCount, (data) =>
                         {
+                            if (!m_cells.Contains(cell))
+                                return;
                             cell.cellUI = CreateCellUIFunc(m_scrollRect.content.gameObject, cell);
                             cell.isCreating = false;
                         });
@@ -160,6 +162,8 @@ public class DynamicList
                         cell.isCreating = true;
                         GameUtils.DelayCall(0.02f * loadingCount, (data) =>
                         {
+                            if (!m_cells.Contains(cell))
+                                return;
                             cell.cellUI = CreateCellUIFunc(m_scrollRect.content.gameObject, cell);
                             cell.isCreating = false;
                         });
