@@ -167,16 +167,16 @@ public class Item
     }
 
     /// <summary>
-    /// vip indexes the list directly and must lie within its length.
+    /// vip indexes the list directly; a vip past its end uses the last entry.
     /// </summary>
     public int GetDailyLimitValueByVip(int vip)
     {
-        return int.Parse(DailyBuyList[vip]);
+        return int.Parse(DailyBuyList[Math.Min(vip, DailyBuyList.Length - 1)]);
     }
 
     public int GetTotalLimitValueByVip(int vip)
     {
-        return int.Parse(TotalBuyList[vip]);
+        return int.Parse(TotalBuyList[Math.Min(vip, TotalBuyList.Length - 1)]);
     }
 	
 	public static bool IsKeyOrBox(string typeId)
