@@ -310,9 +310,9 @@ public class LineupInformationPan
 						LineupInformationFighterButtonPan fighterButtonPan = m_fighterButtonPanList [i];
 						LineupInformationUnlockButtonPan unlockButtonPan = m_unlockButtonPanList [i];
 
-						// A filled slot gets a selectable fighter button; an empty one gets the
-						// unlock or choose button.
-						if (lineupSlots [i].FighterId != string.Empty) {
+						// A filled slot gets a selectable fighter button; an empty one, or one
+						// past the end of LineupSlots, gets the unlock or choose button.
+						if (i < lineupSlots.Count && lineupSlots [i].FighterId != string.Empty) {
 								// The index is copied so each closure keeps its own slot rather
 								// than the loop variable.
 								int currentIndex = i;
