@@ -12,7 +12,7 @@ using static Britero.Tests.TestHost;
 
 namespace Britero.Tests
 {
-    /// <summary>The activity pages and the activity missions (issue 12). Each test plays a new
+    /// <summary>The activity pages and the activity missions. Each test plays a new
     /// player of its own, whose day's awards are still to be had.</summary>
     public class ActivityTests
     {

@@ -7,7 +7,7 @@ using static Britero.Tests.TestHost;
 
 namespace Britero.Tests
 {
-    /// <summary>The rules the fights rest on: target choice, burn/dizzy/antihurt, campaign results (issue 5).</summary>
+    /// <summary>The rules the fights rest on: target choice, burn/dizzy/antihurt, campaign results.</summary>
     public class BattleRuleTests
     {
         /// <summary>A group built as the tutorial builds its own, from a row shaped as

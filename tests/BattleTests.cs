@@ -7,7 +7,7 @@ using static Britero.Tests.TestHost;
 
 namespace Britero.Tests
 {
-    /// <summary>Fights from EnterBattle to PlayEndCallback (issue 5).</summary>
+    /// <summary>Fights from EnterBattle to PlayEndCallback.</summary>
     public class BattleTests
     {
         /// <summary>The two groups of the tutorial's first fight, built as TutorialBlackScreen1Update builds them.</summary>

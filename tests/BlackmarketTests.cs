@@ -9,7 +9,7 @@ using static Britero.Tests.TestHost;
 
 namespace Britero.Tests
 {
-    /// <summary>The black market, the recharge and the bag (issue 11).</summary>
+    /// <summary>The black market, the recharge and the bag.</summary>
     public class BlackmarketTests
     {
         static JsonObject ServerPlayer() { return StandIn.Game.PlayerByUid(Game.Instance.ucUser.UIDString); }

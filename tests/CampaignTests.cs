@@ -9,7 +9,7 @@ using static Britero.Tests.TestHost;
 
 namespace Britero.Tests
 {
-    /// <summary>The campaign: chapters, levels, fights, the sweep and their rewards (issue 7).</summary>
+    /// <summary>The campaign: chapters, levels, fights, the sweep and their rewards.</summary>
     public class CampaignTests
     {
         static readonly string[] s_levelKeys = { "010101", "010102", "010103", "010201", "010202", "010203" };

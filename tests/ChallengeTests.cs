@@ -9,7 +9,7 @@ using static Britero.Tests.TestHost;
 
 namespace Britero.Tests
 {
-    /// <summary>The challenge modes: arena, blood war and world boss (issue 13).</summary>
+    /// <summary>The challenge modes: arena, blood war and world boss.</summary>
     public class ChallengeTests
     {
         static JsonObject ServerPlayer() { return StandIn.Game.PlayerByUid(Game.Instance.ucUser.UIDString); }

@@ -9,7 +9,7 @@ using static Britero.Tests.TestHost;
 
 namespace Britero.Tests
 {
-    /// <summary>The equipment list, enhance, reforge and melt (issue 9), from the home screen.</summary>
+    /// <summary>The equipment list, enhance, reforge and melt, from the home screen.</summary>
     public class EquipmentTests
     {
         static JsonObject ServerPlayer() { return StandIn.Game.PlayerByUid(Game.Instance.ucUser.UIDString); }

@@ -10,7 +10,7 @@ using static Britero.Tests.TestHost;
 
 namespace Britero.Tests
 {
-    /// <summary>The fighter list and details and the upgrades (issue 8). They play with their own
+    /// <summary>The fighter list and details and the upgrades. They play with their own
     /// player (first fighter: 13001, in the lineup), whose server state each test sets first.</summary>
     public class FighterTests
     {

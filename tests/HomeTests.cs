@@ -10,7 +10,7 @@ using static Britero.Tests.TestHost;
 
 namespace Britero.Tests
 {
-    /// <summary>The tutorial, the home screen and the account-level screens (issue 6).</summary>
+    /// <summary>The tutorial, the home screen and the account-level screens.</summary>
     public class HomeTests
     {
         static JsonObject ServerPlayer() { return StandIn.Game.PlayerByUid(Game.Instance.ucUser.UIDString); }

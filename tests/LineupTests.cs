@@ -11,7 +11,7 @@ using static Britero.Tests.TestHost;
 namespace Britero.Tests
 {
     /// <summary>The lineup, its missiles and equipment, the wing positions and the missile
-    /// upgrade (issue 9), from the home screen.</summary>
+    /// upgrade, from the home screen.</summary>
     public class LineupTests
     {
         static JsonObject ServerPlayer() { return StandIn.Game.PlayerByUid(Game.Instance.ucUser.UIDString); }

@@ -9,15 +9,13 @@ using static Britero.Tests.TestHost;
 
 namespace Britero.Tests
 {
-    /// <summary>The challenge list's loot modes and exp instances (issue 14): fragment raids, oil
+    /// <summary>The challenge list's loot modes and exp instances: fragment raids, oil
     /// fields, the cash boss and the two exp instances.</summary>
     public class LootTests
     {
         static JsonObject ServerPlayer() { return StandIn.Game.PlayerByUid(Game.Instance.ucUser.UIDString); }
 
         static PlayerData Me { get { return GameData.Instance.MyPlayerData; } }
-
-        // LootFragmentBaseScene is out of the build until EquipmentCellPan (issue 9) is in.
 
         static string s_otherAccount;
         static string s_otherPlayerId;

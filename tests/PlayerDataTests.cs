@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Britero.Tests
 {
-    /// <summary>The data tables and the player data every screen reads (issue 3).</summary>
+    /// <summary>The data tables and the player data every screen reads.</summary>
     public class PlayerDataTests
     {
         static JsonData Document()

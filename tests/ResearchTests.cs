@@ -10,7 +10,7 @@ using static Britero.Tests.TestHost;
 
 namespace Britero.Tests
 {
-    /// <summary>Research: opened from the home screen, fed fighters and materials, upgraded (issue 10).</summary>
+    /// <summary>Research: opened from the home screen, fed fighters and materials, upgraded.</summary>
     public class ResearchTests
     {
         static JsonObject ServerPlayer() { return StandIn.Game.PlayerByUid(Game.Instance.ucUser.UIDString); }

@@ -9,7 +9,7 @@ using static Britero.Tests.TestHost;
 
 namespace Britero.Tests
 {
-    /// <summary>From the program's start to entering the game (issue 4).</summary>
+    /// <summary>From the program's start to entering the game.</summary>
     public class StartPathTests
     {
         [Fact]
