@@ -351,7 +351,7 @@ public class ActivityBaseScene : Britero.Scene
     public void RefreshLevelUpAward(bool refreshList)
     {
         PlayerActivity pa = GameData.Instance.MyPlayerData.mPlayerActivity;
-        int level = (int)GameData.Instance.MyPlayerData.mPlayerInfo.level;
+        int level = GameData.Instance.MyPlayerData.mPlayerInfo.level;
         m_activitys[2].m_redPoint.SetActive(pa.CanGetLevelUpAward(level));
         if (refreshList) {
             m_activityLevelUpAward.RefreshData();

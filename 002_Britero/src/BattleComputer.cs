@@ -1129,21 +1129,21 @@ public class BattleComputer
 			case ( int )MissleAttakType.All:
 				return new AttackAll();
 			case ( int )MissleAttakType.Area:
-				AttackArea AN = ( AttackArea )( new AttackArea() );
+				AttackArea attackArea = new AttackArea();
 				// Only the first configured area is used. An empty but non-null Areas array throws
 				// here.
 				if ( missileData.Areas != null ) // 若是Area类攻击则选取配置的范围-认为一定有至少一个范围
-					AN.SetArea( missileData.Areas[ 0 ] );
+					attackArea.SetArea( missileData.Areas[ 0 ] );
 				else
-					AN.SetArea( "1" ); // 都不是则默认1范围
-				return AN;
+					attackArea.SetArea( "1" ); // 都不是则默认1范围
+				return attackArea;
 			case ( int )MissleAttakType.AreaRound:
-				AttackAreaRound AAR = ( AttackAreaRound )( new AttackAreaRound() );
+				AttackAreaRound attackAreaRound = new AttackAreaRound();
 				if ( missileData.Areas != null ) // 若是Area类攻击则选取配置的范围-认为一定有至少一个范围
-					AAR.SetAreas( missileData.Areas );
+					attackAreaRound.SetAreas( missileData.Areas );
 				else
-					AAR.SetAreas( new string[] { "1" } ); // 都不是则默认1范围
-				return AAR;
+					attackAreaRound.SetAreas( new string[] { "1" } ); // 都不是则默认1范围
+				return attackAreaRound;
 			default:
 				return new AttackFrontSingle();
 		}

@@ -176,12 +176,12 @@ public class LineupFighterSelectScene : Britero.Scene
 		int fighterNum = temp.Count;
 		// Number of columns; for example 7 fighters gives ceil(7/3) = 3 columns, and 0 fighters
 		// gives 0.
-		int cow = Mathf.CeilToInt ((float)fighterNum / (float)3);
+		int columnCount = Mathf.CeilToInt ((float)fighterNum / 3);
 		
 		float horizontalMargin = 10;
 		float verticalMargin = 15;
 		// With 3 columns of width 100 this is 3 * 110 + 10 = 340.
-		float fighterContentAnchorWidth = cow * (fighterButtonWidth + horizontalMargin) + horizontalMargin;
+		float fighterContentAnchorWidth = columnCount * (fighterButtonWidth + horizontalMargin) + horizontalMargin;
 		
 		float fighterContentPosX = 0f;
 		float fighterContentPosY = 0f;

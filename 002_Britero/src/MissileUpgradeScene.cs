@@ -163,7 +163,7 @@ public class MissileUpgradeScene : Britero.Scene
 			{
                 if (i < linkSize)
                 {
-					pan = (MissileCellPan) m_missileCellPanList[i];
+					pan = m_missileCellPanList[i];
 					pan.SetActive(true);
                 }
                 else
@@ -176,13 +176,13 @@ public class MissileUpgradeScene : Britero.Scene
 				obj = pan.ObjectInstance;
 
 				if (i < emptySize)
-					((MissileCellEmptyPan) m_missileCellEmptyPanList[i]).SetActive(false);
+					m_missileCellEmptyPanList[i].SetActive(false);
 			}
 			else
 			{
 				if (i < emptySize)
                 {
-					emptyPan = (MissileCellEmptyPan) m_missileCellEmptyPanList[i];
+					emptyPan = m_missileCellEmptyPanList[i];
 					emptyPan.SetActive(true);
                 }
                 else
@@ -195,7 +195,7 @@ public class MissileUpgradeScene : Britero.Scene
 				obj = emptyPan.ObjectInstance;
 
 				if (i < linkSize)
-					((MissileCellPan) m_missileCellPanList[i]).SetActive(false);
+					m_missileCellPanList[i].SetActive(false);
 			}
 			
 			// Slots 0-2 form the first column and 3-4 the second. Slot 4 is moved from row 1 to

@@ -101,15 +101,15 @@ public class TimeLimitFighterPan : IGameActivityPage
 		
 		m_scene = scene;
 		
-		m_btnArrow1 = Scene.FindChildObject (rootObj, "btn_arrow_1").GetComponent<Button> () as Button;
-		m_btnArrow2 = Scene.FindChildObject (rootObj, "btn_arrow_2").GetComponent<Button> () as Button;
+		m_btnArrow1 = Scene.FindChildObject (rootObj, "btn_arrow_1").GetComponent<Button> ();
+		m_btnArrow2 = Scene.FindChildObject (rootObj, "btn_arrow_2").GetComponent<Button> ();
 		
-		m_scrollRectFighter = Scene.FindChildObject (rootObj, "scroll_rect_fighter").GetComponent<PageScrollRect> () as PageScrollRect;
+		m_scrollRectFighter = Scene.FindChildObject (rootObj, "scroll_rect_fighter").GetComponent<PageScrollRect> ();
 	    m_txtActivityTimeStart = Scene.FindChildObject (rootObj, "txt_activity_time_start").GetComponent<Text>();
 		m_txtActivityTimeEnd = Scene.FindChildObject (rootObj, "txt_activity_time_end").GetComponent<Text>();
 
         // 活动规则
-		m_btnHelp = Scene.FindChildObject(rootObj, "btn_help").GetComponent<Button>() as Button;
+		m_btnHelp = Scene.FindChildObject(rootObj, "btn_help").GetComponent<Button>();
 		m_txtNowRank = Scene.FindChildObject(rootObj, "txt_now_rank").GetComponent<Text>();
 		m_txtNowScore = Scene.FindChildObject(rootObj, "txt_now_score").GetComponent<Text>();
 
@@ -128,7 +128,7 @@ public class TimeLimitFighterPan : IGameActivityPage
 		m_txtGold1 = Scene.FindChildObject (rootObj, "txt_gold1").GetComponent<Text>();
 		m_txtGold2 = Scene.FindChildObject (rootObj, "txt_gold2").GetComponent<Text>();
 		
-		m_btnFighterInfo = Scene.FindChildObject(rootObj, "btn_fighter_info").GetComponent<Button>() as Button;
+		m_btnFighterInfo = Scene.FindChildObject(rootObj, "btn_fighter_info").GetComponent<Button>();
 	}
     
     /// <summary>

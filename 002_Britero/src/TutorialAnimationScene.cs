@@ -41,7 +41,7 @@ public class TutorialAnimationScene : Britero.Scene
                 float totalTime = stateInfo.length;
                 // SKIP_TIMES are seconds into the current state; dividing by the clip length gives
                 // the normalized position for Play, e.g. 11 s of a 55 s clip is 0.2.
-                float normalizedTime = (float)SKIP_TIMES[m_nextSkipIndex++] / totalTime; ;
+                float normalizedTime = (float)SKIP_TIMES[m_nextSkipIndex++] / totalTime;
 
                 // Only jump forward; points already passed are skipped over.
                 if (normalizedTime > stateInfo.normalizedTime)

@@ -97,10 +97,10 @@ namespace Britero.Core
 
             //先读取原始输入流的5位压缩头
             byte[] propertiesBytes = new byte[5];
-            inputStream.Read(propertiesBytes, 0, (int)5);
+            inputStream.Read(propertiesBytes, 0, 5);
             //8字节的解压后数据长度
             byte[] blockSizeInfo = new byte[8];
-            inputStream.Read(blockSizeInfo, 0, (int)8);
+            inputStream.Read(blockSizeInfo, 0, 8);
             // The stored length tells the decoder exactly how many bytes to produce; for example,
             // a 1000-byte input is recorded as 1000.
             long fileSize = System.BitConverter.ToInt64(blockSizeInfo, 0);
