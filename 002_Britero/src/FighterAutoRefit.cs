@@ -214,7 +214,7 @@ public class FighterAutoRefit : Scene
 		// This text and the metal label just below are overwritten right away by
 		// OnRefitActionTimeUpdate.
 		m_txtRefitNum.text = "1";
-		int refitMetalNeed = 5;
+		int refitMetalNeed = Item.kRefitMetalNeedNum;
 		if(m_refitCountType == 1){
 			refitMetalNeed *= 10;
 		}

@@ -220,7 +220,7 @@ public class FighterRefit : Scene
     }
 
     /// <summary>
-    /// The toggle handlers hard-code 5 stones per reroll and 50 for ten. They must match
+    /// The toggle handlers show 5 stones (Item.kRefitMetalNeedNum) per reroll and 50 for ten. They must match
     /// CheckMetalGold and RefreshData.
     /// </summary>
     void OnToggleOnce(bool isOn)
@@ -229,7 +229,7 @@ public class FighterRefit : Scene
         {
             m_refitType = 0;
             m_refitCountType = 0;
-            m_txtRefitMetalNum.text = 5 + "/" + m_refitMetalNum;
+            m_txtRefitMetalNum.text = Item.kRefitMetalNeedNum + "/" + m_refitMetalNum;
         }
     }
 
@@ -249,7 +249,7 @@ public class FighterRefit : Scene
         {
             m_refitType = 1;
             m_refitCountType = 0;
-            m_txtRefitMetalNum.text = 5 + "/" + m_refitMetalNum;
+            m_txtRefitMetalNum.text = Item.kRefitMetalNeedNum + "/" + m_refitMetalNum;
         }
     }
 
@@ -285,7 +285,7 @@ public class FighterRefit : Scene
             m_panMetalNotEnough.SetActive(false);
             m_panRefitMetal.SetActive(true);
 
-            int metalUse = 5;
+            int metalUse = Item.kRefitMetalNeedNum;
             if (m_refitCountType == 1)
             {
                 // Ten rerolls cost ten times one, so 5 becomes 50.
@@ -363,7 +363,7 @@ public class FighterRefit : Scene
 
         int metalNum = playerItem.RefitMetalNum;
         // Uses the same counts as the toggles: 5 stones for one reroll, 50 for ten.
-        if ((m_refitCountType == 0 && metalNum < 5) ||
+        if ((m_refitCountType == 0 && metalNum < Item.kRefitMetalNeedNum) ||
             (m_refitCountType == 1 && metalNum < 50))
         {
             UIUtils.ShowMessageBox(TextData.Instance["refit_metal_not_enough"]);

@@ -12,8 +12,7 @@ using UnityEngine.UI;
 public class MissileUpgradeScene : Britero.Scene
 {
 	/// <summary>
-	/// This is the slot count for consumed missiles. UpdateButtonState hard-codes the same 5, so
-	/// change both together.
+	/// This is the slot count for consumed missiles.
 	/// </summary>
 	private const int MAX_EXPEND_MISSILE_NUMBER = 5;
 	
@@ -443,6 +442,6 @@ public class MissileUpgradeScene : Britero.Scene
 		int size = m_expendMissileList.Count;
 		// Disabling the component stops clicks but does not change the button's look.
 		m_btnConfirm.enabled = size > 0;
-		m_btnAutoChoose.enabled = size < 5;
+		m_btnAutoChoose.enabled = size < MAX_EXPEND_MISSILE_NUMBER;
 	}
 }
