@@ -75,7 +75,8 @@ namespace Britero.Tests
 
         static void WaitForPrompt(string text)
         {
-            Assert.True(Instance.WaitUntil(() => Host.Find("prompt/txt_prompt") != null && TextOf("prompt/txt_prompt") == text), "no prompt " + text);
+            // Not while a request is out: a prompt of the same text from the click before is not its answer.
+            Assert.True(Instance.WaitUntil(() => !Has("waiting") && Host.Find("prompt/txt_prompt") != null && TextOf("prompt/txt_prompt") == text), "no prompt " + text);
         }
 
         [Fact]
