@@ -1,13 +1,8 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Events;
 using DraroMex;
-using HttpUtils = DraroMex.HttpUtils;
-using melnoTia;
 using Britero;
-using Britero.Core;
 using LitJson;
 
 ///<summary>
