@@ -220,8 +220,8 @@ public class FighterRefit : Scene
     }
 
     /// <summary>
-    /// The toggle handlers show 5 stones (Item.kRefitMetalNeedNum) per reroll and 50 for ten. They must match
-    /// CheckMetalGold and RefreshData.
+    /// The toggle handlers show 5 stones (Item.kRefitMetalNeedNum) per reroll and 50 for ten. They
+    /// must match CheckMetalGold and RefreshData.
     /// </summary>
     void OnToggleOnce(bool isOn)
     {
