@@ -16,11 +16,20 @@ namespace Britero.Tests
             Host host = TestHost.Instance;
             Assert.NotNull(Engine.Instance);
             Watch.Instance.Reinit(3600000);
-            host.Wait(1.1f);
-            // 33 frames of 1/30 s, the fractions of a millisecond carried from frame to frame.
-            Assert.Equal(3600000 + 1100, Watch.Instance.TimeStamp);
-            Assert.Equal("01:00:01", Watch.Instance.GetFormattedTime(Watch.Instance.TimeStamp));
-            Assert.Equal(0, Watch.Instance.GetRemainingTime(Watch.Instance.TimeStamp - 5));
+            try
+            {
+                host.Wait(1.1f);
+                // 33 frames of 1/30 s, the fractions of a millisecond carried from frame to frame.
+                Assert.Equal(3600000 + 1100, Watch.Instance.TimeStamp);
+                Assert.Equal("01:00:01", Watch.Instance.GetFormattedTime(Watch.Instance.TimeStamp));
+                Assert.Equal(0, Watch.Instance.GetRemainingTime(Watch.Instance.TimeStamp - 5));
+            }
+            finally
+            {
+                // Back to the time of day, as the server's next answer sets it: a later test's
+                // pause must not read as hours long and restart the game.
+                Watch.Instance.Reinit(System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+            }
         }
 
         [Fact]
