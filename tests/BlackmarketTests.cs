@@ -108,6 +108,19 @@ namespace Britero.Tests
             Assert.True(Instance.WaitUntil(() => !Has("blackmarket_fighter_result/txt_fighter_name"), 30), "the results did not play through");
             if (typeof(HomeScene).Assembly.GetType("BlackmarketFighterMultiResultScene") != null)
                 Assert.True(Instance.WaitUntil(() => SceneManager.Instance.GetTopScene().GetType().Name == "BlackmarketFighterMultiResultScene"));
+
+            // A later list that shows a fighter where a material was drops the material's look and count.
+            string materialId = Player.mPlayerFighterMaterials.Materials[0].Id, fighterId = Player.mPlayerFighters.Fighters[0].Id;
+            foreach (string result in new[] { "{\"key\":\"" + materialId + "\",\"value\":5}", "{\"key\":\"" + fighterId + "\",\"value\":-1}" })
+            {
+                SceneManager.Instance.PopScene();
+                Assert.True(Instance.WaitUntil(() => SceneManager.Instance.GetTopScene().GetType().Name != "BlackmarketFighterMultiResultScene"));
+                SceneManager.Instance.PushScene("BlackmarketFighterMultiResultScene", null,
+                    new System.Collections.Generic.Dictionary<string, object> { ["draftResultList"] = LitJson.JsonMapper.ToObject("[" + result + "]") });
+                Instance.Frame();
+            }
+            Assert.False(Has("blackmarket_fighter_multi_result/pan_btn_fighter/pan_material/txt_material_count"));
+            Assert.False(Scene.FindChildObject(Host.Find("blackmarket_fighter_multi_result/pan_btn_fighter"), "img_material_icon").activeSelf);
         }
 
         /// <summary>A search the player cannot pay opens the need-more-coins box, whose recharge

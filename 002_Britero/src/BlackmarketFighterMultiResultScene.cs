@@ -101,8 +101,7 @@ public class BlackmarketFighterMultiResultScene : Scene
 				bundle ["op"] = GameOpType.Op_ShowDetail_Only;
 				SceneManager.Instance.PushScene ("FighterInfo", null, bundle, true, true);
 			});
-			// Buttons already marked as a material are not switched back when a slot is later
-			// reused for a fighter.
+			// RefreshData has shown the slot as a fighter; a material gets its look and count back.
 			if(materialCount >= 0) {
 				fighterButton.ShowAsMaterial();
 				fighterButton.SetMaterialCount(materialCount,-1);

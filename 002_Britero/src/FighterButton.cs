@@ -6,8 +6,8 @@ using Britero;
 /// <summary>
 /// The fighter cell the screens make from UI/Fighter/pan_btn_fighter: icon, rating edge, name,
 /// level, advance and the lineup mark, the material count when asked for, and the partnership count
-/// on the wing screen. A material keeps its look once ShowAsMaterial is called; in the gallery the
-/// level is hidden and a type the player never owned is dimmed.
+/// on the wing screen. RefreshData shows a fighter and drops a material's look and count; in the
+/// gallery the level is hidden and a type the player never owned is dimmed.
 /// </summary>
 public class FighterButton
 {
@@ -70,6 +70,8 @@ public class FighterButton
 		m_txtLevel.gameObject.SetActive(!m_isInGallery);
 		m_txtAdvance.gameObject.SetActive(!m_isInGallery && fighter.AdvanceTime > 0);
 		m_imgLineup.SetActive(!m_isInGallery && (fighter.IsLineuped() || fighter.IsWing()));
+		m_imgMaterialIcon.SetActive(false);
+		m_panMaterial.SetActive(false);
 
 		bool isOwned = !m_isInGallery || GameData.Instance.CurrentPlayerData.mPlayerGallery.FighterKeys.Contains(fighter.FighterKey);
 		m_imgFighter.color = isOwned ? Color.white : Color.gray;
