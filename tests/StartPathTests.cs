@@ -79,6 +79,39 @@ namespace Britero.Tests
             Assert.DoesNotContain("Updated", Text("click_here_login"));
         }
 
+        /// <summary>An update that cannot be downloaded is given up after a few tries, and the game
+        /// starts with the resources it has.</summary>
+        [Fact]
+        public void ResourceUpdateThatCannotBeDownloadedIsGivenUp()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "britero-update-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "data"));
+            // A copy that no other update installed, so that it is offered
+            File.WriteAllText(Path.Combine(folder, "data", "vip_data.json"), File.ReadAllText(Path.Combine(Resources.Folder, "data", "vip_data.json")) + "\n");
+            try
+            {
+                // The rc list is not there.
+                StandIn.App.Update = new ResourceUpdateSet(folder, StandIn.BaseUrl + "app/gone/");
+                Instance.Frame();
+                Game.Instance.ExitToSplash();
+                WaitFor("startPage/btn_enter");
+
+                // The list is, but its file is gone once the download is accepted.
+                StandIn.App.Update = new ResourceUpdateSet(folder, StandIn.BaseUrl + "app/res/");
+                Game.Instance.ExitToSplash();
+                WaitFor("resource_update_message_box/btn_confirm");
+                StandIn.App.Update = null;
+                Do("click resource_update_message_box/btn_confirm");
+                WaitFor("startPage/btn_enter");
+                Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "vip_data.json")));
+            }
+            finally
+            {
+                StandIn.App.Update = null;
+                Restart();
+            }
+        }
+
         [Fact]
         public void RegisterRefusesAnEmptyNameAndSavesTheNewUser()
         {

@@ -26,6 +26,12 @@ public class ResourceUpdateManager {
     private JsonData m_persistentRcJson;
     private JsonData m_localRcJson;
     private List<JsonData> m_downloadFileList;
+    /// <summary>
+    /// Downloads that failed in a row; at kMaxRetryCount the update is given up and the game goes
+    /// on with the resources it has.
+    /// </summary>
+    private const int kMaxRetryCount = 3;
+    private int m_retryCount;
 
     private ResourceUpdateManager() {
         this.m_persistentRcFileName = Application.persistentDataPath + "/" + rcFileName;
@@ -44,6 +50,7 @@ public class ResourceUpdateManager {
 
     public void CheckResourceUpdate(CheckResourceUpdateCallback callback) {
         m_checkResourceUpdateCallback = callback;
+        m_retryCount = 0;
 
         JsonData resourceUpdateJsonData = AppCenter.Instance.ResourceUpdate;
         // No update info from the app center means no check, and the callback reports no update at
@@ -58,6 +65,7 @@ public class ResourceUpdateManager {
     }
 
     public void StartUpdateResource(UnityAction callback, ResourceUpdateProgressCallback progressCallback) {
+        m_retryCount = 0;
         // Starts at index 0 and writes each finished file into the persistent list, so an
         // interrupted run resumes by re-diffing.
         UpdateResource(m_downloadFileList, (string)m_localRcJson["uh"], 0, m_persistentRcJson, callback, progressCallback);
@@ -115,13 +123,21 @@ public class ResourceUpdateManager {
                         GenerateDownloadFileList();
                     } else {
                         Debug.Log("download rc: md5 check filed");
-                        // A failed check or download retries with no limit or delay until the list
-                        // verifies.
-                        CheckLocalRcFile();
+                        // A failed check or download retries until kMaxRetryCount, then reports no
+                        // update.
+                        if (++m_retryCount < kMaxRetryCount) {
+                            CheckLocalRcFile();
+                        } else {
+                            m_checkResourceUpdateCallback.Invoke(false);
+                        }
                     }
                 } else {
                     Debug.Log("download rc: " + message);
-                    CheckLocalRcFile();
+                    if (++m_retryCount < kMaxRetryCount) {
+                        CheckLocalRcFile();
+                    } else {
+                        m_checkResourceUpdateCallback.Invoke(false);
+                    }
                 }
             });
         } else {
@@ -196,6 +212,7 @@ public class ResourceUpdateManager {
                     // Recorded after each file is saved, so a crash loses at most the one file in
                     // progress.
                     UpdatePersistentRcJson(persistentRcJson, data.Length, fileName, md5);
+                    m_retryCount = 0;
                     UpdateResource(downloadFileList, uh, index + 1, persistentRcJson, callback, progressCallback);
                 } else {
                     Debug.Log("download " + fileName + ": md5 check filed");
@@ -208,7 +225,11 @@ public class ResourceUpdateManager {
 
             if (needDownloadNext) {
                 // A failed file moves to the end and the same index is retried, so the others go
-                // first; failures retry without limit.
+                // first; after kMaxRetryCount failures in a row the update stops where it is.
+                if (++m_retryCount >= kMaxRetryCount) {
+                    callback.Invoke();
+                    return;
+                }
                 JsonData data1 = downloadFileList[index];
                 downloadFileList.RemoveAt(index);
                 downloadFileList.Add(data1);
