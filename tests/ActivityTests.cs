@@ -128,10 +128,20 @@ namespace Britero.Tests
         {
             At(10, 12, 0, () =>
             {
-                NewPlayerOnPage("new_server_award");
+                // Signed up two days before: the days count from sign-up, so day 3 is today and day 4 is shut.
+                NewPlayer();
+                ServerPlayer()["activity"]["registerTime"] = (long)ServerPlayer()["activity"]["registerTime"] - 2 * 86400000L;
+                Restart();
+                Do("click startPage/btn_enter");
+                WaitFor("home/btn_activity");
+                Do("click home/btn_activity");
+                WaitFor("toggle_new_server_award");
+                Do("click toggle_new_server_award");
                 int coins = Info.coins;
                 GameObject[] days = Cells("activity_new_servers_award_list", "activity_new_server_award_list_cell");
                 Assert.Equal(7, days.Length);
+                Assert.Equal("(" + Text("today") + ")", TextIn(days[2], "txt_day_get"));
+                Assert.False(Scene.FindChildObject(days[3], "btn_get").GetComponent<Button>().interactable);
                 Tap(days[2], "btn_get");
                 Assert.Equal(Text("pls_receive_award_inorder"), CloseMessageBox());
 

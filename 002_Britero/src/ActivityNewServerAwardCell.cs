@@ -65,8 +65,8 @@ public class ActivityNewServerAwardCell
 		string dayCondition = string.Format (promptText, bonus.day);
 
 		Watch watch = Watch.Instance;
-		// Compares with the calendar day of the month, not the number of days since sign-up.
-		int currentDay = watch.Now.Day;
+		// The day since sign-up, the sign-up day being day 1.
+		int currentDay = (watch.Now.Date - Watch.LongToDateTime (bonus.mPlayerActivity.registerTime).Date).Days + 1;
 		
 		// Future days are locked and dimmed, and the current day shows the "today" label in place
 		// of the formatted day.

@@ -32,7 +32,9 @@ public class PlayerActivity
     public int levelUpAwardStatus { get; private set; }
     public List<ActLevelUpBonusData> levelUpBonusDataList { get; private set; }
 
-    // New-server awards: the number of days received
+    // New-server awards: the sign-up time in milliseconds since 1970, and the number of days
+    // received
+    public long registerTime { get; private set; }
     public int userRegisterAwardStatus { get; private set; }
     public List<ActUserRegisterBonusData> userRegisterBonusDataList { get; private set; }
 
@@ -84,6 +86,7 @@ public class PlayerActivity
         }
 
         // One entry a day in day order; the days before the status are received.
+        registerTime = (long)data["registerTime"];
         userRegisterAwardStatus = (int)data["userRegisterAwardStatus"];
         m_userRegisterBonus = data["userRegisterBonus"];
         userRegisterBonusDataList.Clear();
@@ -155,13 +158,14 @@ public class PlayerActivity
     }
 
     /// <summary>
-    /// True when the next day's award is due; the day is a day of the month, as the award cells
+    /// True when the next day's award is due; the day counts from sign-up, as the award cells
     /// compare it.
     /// </summary>
     public bool CanGetNewServerAward()
     {
         return userRegisterAwardStatus < userRegisterBonusDataList.Count
-            && userRegisterBonusDataList[userRegisterAwardStatus].day <= Watch.Instance.Now.Day;
+            && userRegisterBonusDataList[userRegisterAwardStatus].day
+                <= (Watch.Instance.Now.Date - Watch.LongToDateTime(registerTime).Date).Days + 1;
     }
 
     // The awards entry of the given day, as the server sent it; null when there is none.

@@ -178,7 +178,7 @@ namespace Server
             return ActBonus(caller.Player, bonus);
         }
 
-        /// <summary>The next day's award, once the day of the month has come (as the cells show it).</summary>
+        /// <summary>The next day's award, once its day since sign-up has come (the sign-up day is day 1).</summary>
         [Action("getUserRegisterBonus")]
         Reply GetUserRegisterBonus(Caller caller, JsonObject command)
         {
@@ -187,7 +187,7 @@ namespace Server
             JsonArray days = activity["userRegisterBonus"].AsArray();
             if (status >= days.Count) return Answer(ErrorActOutOfOrder, null);
             JsonNode bonus = days[status];
-            if ((int)bonus["day"] > LocalTime(Now).Day) return Answer(ErrorActNotNow, null);
+            if ((int)bonus["day"] > (LocalTime(Now).Date - LocalTime((long)activity["registerTime"]).Date).Days + 1) return Answer(ErrorActNotNow, null);
             activity["userRegisterAwardStatus"] = status + 1;
             return ActBonus(caller.Player, bonus);
         }

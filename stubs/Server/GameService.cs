@@ -194,6 +194,7 @@ namespace Server
             JsonObject info = doc["playerInfo"].AsObject();
             info["id"] = playerId;
             info["nickName"] = nickName;
+            doc["activity"]["registerTime"] = Now;
             // The first fighter is the chosen one, with its type's base stats and its own innate
             // missile; the gallery holds both.
             JsonObject fighter = doc["playerFighters"][0].AsObject();
