@@ -50,6 +50,8 @@ namespace Britero.Tests
                 WaitFor("challenge_home/" + button);
                 Do("click challenge_home/" + button);
                 WaitFor(shows);
+                // Its own request answered first: a player cannot tap under the waiting screen.
+                Assert.True(Instance.WaitUntil(() => !Has("waiting")), "the screen's request was not answered");
                 test();
             }
             finally
