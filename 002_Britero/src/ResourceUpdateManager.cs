@@ -123,25 +123,26 @@ public class ResourceUpdateManager {
                         GenerateDownloadFileList();
                     } else {
                         Debug.Log("download rc: md5 check filed");
-                        // A failed check or download retries until kMaxRetryCount, then reports no
-                        // update.
-                        if (++m_retryCount < kMaxRetryCount) {
-                            CheckLocalRcFile();
-                        } else {
-                            m_checkResourceUpdateCallback.Invoke(false);
-                        }
+                        RetryCheckLocalRcFile();
                     }
                 } else {
                     Debug.Log("download rc: " + message);
-                    if (++m_retryCount < kMaxRetryCount) {
-                        CheckLocalRcFile();
-                    } else {
-                        m_checkResourceUpdateCallback.Invoke(false);
-                    }
+                    RetryCheckLocalRcFile();
                 }
             });
         } else {
             GenerateDownloadFileList();
+        }
+    }
+
+    /// <summary>
+    /// A failed check or download of the list retries until kMaxRetryCount, then reports no update.
+    /// </summary>
+    private void RetryCheckLocalRcFile() {
+        if (++m_retryCount < kMaxRetryCount) {
+            CheckLocalRcFile();
+        } else {
+            m_checkResourceUpdateCallback.Invoke(false);
         }
     }
 
