@@ -64,9 +64,7 @@ public class ActivityNewServerAwardCell
 		string promptText = TextData.Instance ["newserver_award_condition"];
 		string dayCondition = string.Format (promptText, bonus.day);
 
-		Watch watch = Watch.Instance;
-		// The day since sign-up, the sign-up day being day 1.
-		int currentDay = (watch.Now.Date - Watch.LongToDateTime (bonus.mPlayerActivity.registerTime).Date).Days + 1;
+		int currentDay = bonus.mPlayerActivity.GetUserRegisterDay ();
 		
 		// Future days are locked and dimmed, and the current day shows the "today" label in place
 		// of the formatted day.

@@ -164,8 +164,13 @@ public class PlayerActivity
     public bool CanGetNewServerAward()
     {
         return userRegisterAwardStatus < userRegisterBonusDataList.Count
-            && userRegisterBonusDataList[userRegisterAwardStatus].day
-                <= (Watch.Instance.Now.Date - Watch.LongToDateTime(registerTime).Date).Days + 1;
+            && userRegisterBonusDataList[userRegisterAwardStatus].day <= GetUserRegisterDay();
+    }
+
+    // The day since sign-up, the sign-up day being day 1
+    public int GetUserRegisterDay()
+    {
+        return (Watch.Instance.Now.Date - Watch.LongToDateTime(registerTime).Date).Days + 1;
     }
 
     // The awards entry of the given day, as the server sent it; null when there is none.
